@@ -1,0 +1,14 @@
+using Engine;
+
+/// <summary>
+/// Marks free-spin play; TotalWinnings accumulates across the run and starts at 0.
+/// </summary>
+public class AutoSpinSlotsStateMachine : SlotsStateMachine
+{
+    public AutoSpinSlotsStateMachine(SlotMachine machine, User user, SlotMachineView view, GameLogic ui) : base(machine, user, view, ui)
+    {
+        this.TotalWinnings = 0;
+    }
+
+    public double TotalWinnings { get; set; }
+}
