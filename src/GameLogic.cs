@@ -186,7 +186,7 @@ public class GameLogic : MonoBehaviour {
         }
     }
 
-    void AchievementInfo_OnClick(Achievement achievement)
+    void AchievementInfo_OnClick(Engine.Config.Achievement achievement)
     {
         AchievementDialog.HideLockedDialog();
         ShowAchievementInfoDialog(achievement);
@@ -208,7 +208,7 @@ public class GameLogic : MonoBehaviour {
         UI.Modal = ModalMode.Off;
     }
 
-    public void ShowAchievementInfoDialog(Achievement achievement)
+    public void ShowAchievementInfoDialog(Engine.Config.Achievement achievement)
     {
         if (AchievementInfoDialog == null) return;
         AchievementInfoDialog.Build(achievement, UserManager.Instance.User);
@@ -626,7 +626,7 @@ public class GameLogic : MonoBehaviour {
 
     public void Transition( TransitionTarget target,
                             TransitionType type,
-                            TransitionDialog dialog)
+                            TransitionDialog dialog = null)
     {
         // Stops any running camera tween, such as a shake. Each transition path later puts the
         // camera back at the origin.

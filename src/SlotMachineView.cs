@@ -231,7 +231,7 @@ public class SlotMachineView : ScreenBehavior {
 			matchedTimerEntries.Clear();
 		}
 
-		if(DragModeEnabled && GameLogic.UI.Modal == UILogic.ModalType.None)
+		if(DragModeEnabled && GameLogic.UI.Modal == ModalMode.Off)
 		{
 			bool up = false;
 			bool down = false;

@@ -600,7 +600,7 @@ public class UILogic : MonoBehaviour {
 		BoardWinTween.Play();
 	}
 
-	public void ShowBoardBigWin(float time, BigWinType type, Action actionOnHit)
+	public void ShowBoardBigWin(float time, BigWinType type, Action actionOnHit = null)
 	{
 		BigWin.gameObject.SetActive(true);
 		BigWin.FireBigWin(time, type, actionOnHit);
@@ -769,7 +769,7 @@ public class UILogic : MonoBehaviour {
 		});
 	}
 
-	public GenericTextDialog ShowGenericTextDialog(string text, Action actionCallback)
+	public GenericTextDialog ShowGenericTextDialog(string text, Action actionCallback = null)
 	{
 		// These handlers are added on every call and never removed, so they stack up on the shared
 		// dialog. Each one only sets Modal to Off, so running it more than once gives the same
@@ -834,7 +834,7 @@ public class UILogic : MonoBehaviour {
 	public void DisplayFreeSpinDialog(double amount)
 	{
 		FreeSpinSummaryDialog.SetActive(true);
-		FreeSpinSummaryDialog.GetComponentInChildren<tk2dTextMesh>().text = "You won " + Util.CreditFormat(amount) + " credits!";
+		FreeSpinSummaryDialog.GetComponentInChildren<tk2dTextMesh>().text = "You won " + Util.CreditFormat(amount, false, false, Util.DecimalFormat.OptionalDecimals) + " credits!";
 		FreeSpinSummaryDialog.GetComponentInChildren<tk2dTextMesh>().Commit();
 
 		FreeSpinSummaryDialog.transform.localPosition = new Vector3(FreeSpinSummaryDialog.transform.localPosition.x, 400f, FreeSpinSummaryDialog.transform.localPosition.z);
@@ -985,7 +985,7 @@ public class UILogic : MonoBehaviour {
 	public void DisplayOutOfCreditsDialog()
 	{
 		OutOfCreditsDialog.gameObject.SetActive(true);
-		SlotsAudioManager.Instance.PlaySound("VO_BuyCredits");
+		SlotsAudioManager.Instance.PlaySound("VO_BuyCredits", string.Empty);
 		AdManager.Instance.TriggerAdHook("sale_out_of_credits");
 
 		Modal = ModalMode.Dialog;

@@ -2,7 +2,7 @@ using System;
 
 using Engine;
 
-internal class Util {
+internal static class Util {
     public enum DecimalFormat {
         NoDecimals,
         OptionalDecimals,
@@ -14,7 +14,7 @@ internal class Util {
     /// NoDecimalsOverMillion applies only above a trillion. Example: 2500000 with millions and
     /// OptionalDecimals gives "2.50M".
     /// </summary>
-    public static string CreditFormat (double value, bool roundToThousands, bool roundToMillions, DecimalFormat decimals) {
+    public static string CreditFormat (this double value, bool roundToThousands, bool roundToMillions, DecimalFormat decimals) {
         string units = string.Empty;
 
         if (roundToMillions && value > 1000000)

@@ -1,0 +1,11 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Engine;
+
+public class CheckForBigWinAnimationState : SlotsGameState
+{
+}
+

@@ -1,0 +1,23 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using Engine;
+
+namespace Engine
+{
+	public class FBFriend
+	{
+		public string ID { get; set; }
+		public string Name { get; set; }
+		public string FirstName { get; set; }
+		public string LastName { get; set; }
+		public string Gender { get; set; }
+		public bool Installed { get; set; }
+		public DateTime? LastInvite { get; set; }
+		public string InstallBounty { get; set; }
+		public bool CollectedInviteBounty { get; set; }
+		public bool CollectedInstallBounty { get; set; }
+	}
+
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using Engine;
+
+namespace Engine
+{
+	public class LobbyConfig
+	{
+		public string Filename { get; set; }
+		public int Version { get; set; }
+	}
+
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using Engine;
+
+namespace Engine
+{
+	public class PaytableEntry
+	{
+		public string Type { get; set; }
+		public string Text { get; set; }
+		public string Image { get; set; }
+		public Symbol Symbol { get; set; }
+	}
+
+}

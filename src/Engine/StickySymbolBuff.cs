@@ -1,0 +1,17 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using Engine;
+
+namespace Engine
+{
+	public class StickySymbolBuff : Buff
+	{
+		public int X { get; set; }
+		public int Y { get; set; }
+		public Symbol StuckSymbol { get; set; }
+		public bool Animated { get; set; }
+	}
+
+}

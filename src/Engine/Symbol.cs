@@ -1,0 +1,21 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using Engine;
+
+namespace Engine
+{
+	public class Symbol
+	{
+		public string Name { get; set; }
+		public string Type { get; set; }
+		public string ArtAsset { get; set; }
+		public string HitSound { get; set; }
+		public string MatchSound { get; set; }
+		public string MatchAnimation { get; set; }
+		public string MatchAnimationType { get; set; }
+		public bool IsWild() { throw new NotImplementedException("issue 5"); }
+	}
+
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using Engine;
+
+namespace Engine
+{
+	public class WeightedSymbol
+	{
+		public Symbol Symbol { get; set; }
+		public int SubPiecePosition { get; set; }
+		public int TotalPieces { get; set; }
+	}
+
+}

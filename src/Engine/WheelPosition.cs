@@ -1,0 +1,13 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using Engine;
+
+namespace Engine
+{
+	public class WheelPosition
+	{
+	}
+
+}

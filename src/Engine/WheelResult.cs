@@ -1,0 +1,14 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using Engine;
+
+namespace Engine
+{
+	public class WheelResult
+	{
+		public double Winning { get; set; }
+	}
+
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Engine;
+
+public interface IPickRandomBonusView
+{
+	void InitWinnings(Queue<Resource> winnings, Queue<Resource> prepickedWinnings);
+}
+

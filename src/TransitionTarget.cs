@@ -1,0 +1,9 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Engine;
+
+public enum TransitionTarget { MainSlot, FreeSpinSlot, Bonus, Double }
+

@@ -1,0 +1,12 @@
+// Stand-in for the outside service behind DynamicParseInitializeBehaviour (see README).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Engine;
+
+public class DynamicParseInitializeBehaviour : MonoBehaviour
+{
+}
+
