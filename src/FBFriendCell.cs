@@ -1,14 +1,16 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
-using Engine;
 
+/// <summary>
+/// One selectable friend of the friend picker (MFSDialog).
+/// </summary>
 public class FBFriendCell : MonoBehaviour
 {
 	public tk2dUIToggleButton Checkbox;
-	public FBUser User { get; set; }
-	public void Populate(FBUser user) { throw new NotImplementedException("issue 9"); }
-}
 
+	public FBUser User { get; private set; }
+
+	public void Populate(FBUser user)
+	{
+		User = user;
+	}
+}

@@ -1,17 +1,61 @@
-// Stand-in for Prime31 in-app billing: purchases answer unpaid.
+// Stand-in for Prime31 in-app billing (IAP, GoogleIABManager): there is no store, so every purchase answers unpaid; only a test's own call may make one purchase succeed.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 
 public class IAP
 {
-	public static List<GooglePurchase> androidPurchasedItems { get; set; }
-	public static void init(string androidPublicKey) { throw new NotImplementedException("issue 9"); }
-	public static void requestProductData(string[] iosProductIdentifiers, string[] androidSkus, Action<List<IAPProduct>> completionHandler) { throw new NotImplementedException("issue 9"); }
-	public static void purchaseConsumableProduct(string productId, Action<bool, string, string> completionHandler) { throw new NotImplementedException("issue 9"); }
-	public static void consumeProduct(string productId, Action<bool, string, string> completionHandler) { throw new NotImplementedException("issue 9"); }
+	private const string NoStore = "Purchase failed: no billing service here";
+
+	private static bool payNextPurchase;
+
+	// Nothing is ever owned, so nothing is left to consume.
+	public static List<GooglePurchase> androidPurchasedItems { get { return new List<GooglePurchase>(); } }
+
+	public static void init(string androidPublicKey)
+	{
+		Debug.Log("Billing: init");
+	}
+
+	public static void requestProductData(string[] iosProductIdentifiers, string[] androidSkus, Action<List<IAPProduct>> completionHandler)
+	{
+		var products = new List<IAPProduct>();
+		foreach (string sku in androidSkus)
+		{
+			products.Add(new IAPProduct());
+		}
+		completionHandler(products);
+	}
+
+	/// <summary>
+	/// Answers (success, productId, error): unpaid with an error, unless a test called
+	/// PayNextPurchaseForTests just before.
+	/// </summary>
+	public static void purchaseConsumableProduct(string productId, Action<bool, string, string> completionHandler)
+	{
+		if (payNextPurchase)
+		{
+			payNextPurchase = false;
+			Debug.Log("Billing: " + productId + " paid (test)");
+			completionHandler(true, productId, null);
+			return;
+		}
+		Debug.Log("Billing: " + productId + " not paid");
+		completionHandler(false, productId, NoStore);
+	}
+
+	public static void consumeProduct(string productId, Action<bool, string, string> completionHandler)
+	{
+		completionHandler(false, productId, "Consume failed: " + productId + " is not owned");
+	}
+
+	/// <summary>
+	/// For tests only (the game never calls it): the next purchase answers paid.
+	/// </summary>
+	public static void PayNextPurchaseForTests()
+	{
+		payNextPurchase = true;
+	}
 }
 
 public class IAPProduct
@@ -20,11 +64,11 @@ public class IAPProduct
 
 public class GooglePurchase
 {
-	public string productId { get; set; }
+	public string productId { get; private set; }
 }
 
 public class GoogleIABManager
 {
+	// Receipt verification needs a network store: nothing raises it.
 	public static event Action<string, string> purchaseCompleteAwaitingVerificationEvent;
 }
-

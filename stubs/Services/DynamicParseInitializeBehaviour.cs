@@ -1,12 +1,10 @@
-// Stand-in for the outside service behind DynamicParseInitializeBehaviour (see README).
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
+// Stand-in for the Parse SDK start-up behind DynamicParseInitializeBehaviour: nothing to connect to.
 using UnityEngine;
-using Engine;
 
 public class DynamicParseInitializeBehaviour : MonoBehaviour
 {
+	void Awake()
+	{
+		Debug.Log("Parse: initialized (no remote service)");
+	}
 }
-

@@ -1,14 +1,24 @@
-// Stand-in for the outside service behind FBParseSyncPersistence (see README).
+// Stand-in for the Parse cloud save behind FBParseSyncPersistence: there is no remote user.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Engine;
 
 public class FBParseSyncPersistence : IPersistence
 {
-	public void SaveUser(User user, Action onComplete) { throw new NotImplementedException("issue 9"); }
-	public void LoadUser(Action<User> onLoaded) { throw new NotImplementedException("issue 9"); }
-}
+	public void SaveUser(User user, Action onComplete)
+	{
+		Debug.Log("Parse: no remote user, nothing saved");
+		if (onComplete != null)
+		{
+			onComplete();
+		}
+	}
 
+	/// <summary>
+	/// Answers null: no remote user, so UserManager keeps its own persistence.
+	/// </summary>
+	public void LoadUser(Action<User> onLoaded)
+	{
+		onLoaded(null);
+	}
+}

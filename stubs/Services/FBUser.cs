@@ -1,13 +1,5 @@
-// Stand-in for the outside service behind FBUser (see README).
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
-using Engine;
-
+// Stand-in for the Facebook SDK's user behind FBUser (a friend in the picker); with nobody logged in none is made.
 public class FBUser
 {
-	public string Id { get; set; }
+	public string Id { get; private set; }
 }
-

@@ -1,14 +1,24 @@
-// Stand-in for the outside service behind FacebookManager (see README).
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
+// Stand-in for the Facebook requests behind FacebookManager: nobody is logged in, so a gift is not sent.
 using UnityEngine;
-using Engine;
 
 public class FacebookManager
 {
-	public static FacebookManager Instance { get; set; }
-	public void SendGift(string objectId, string message, string[] userIds, string title, string data) { throw new NotImplementedException("issue 9"); }
-}
+	private static FacebookManager instance;
 
+	public static FacebookManager Instance
+	{
+		get
+		{
+			if (instance == null)
+			{
+				instance = new FacebookManager();
+			}
+			return instance;
+		}
+	}
+
+	public void SendGift(string objectId, string message, string[] userIds, string title, string data)
+	{
+		Debug.LogError("Facebook: gift " + objectId + " to " + userIds.Length + " friends not sent: nobody is logged in");
+	}
+}

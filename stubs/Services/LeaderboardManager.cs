@@ -1,14 +1,24 @@
-// Stand-in for the outside service behind LeaderboardManager (see README).
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
+// Stand-in for the platform leaderboards behind LeaderboardManager: scores go to the log.
 using UnityEngine;
-using Engine;
 
 public class LeaderboardManager
 {
-	public static LeaderboardManager Instance { get; set; }
-	public void ReportScore(int score, string leaderboardName) { throw new NotImplementedException("issue 9"); }
-}
+	private static LeaderboardManager instance;
 
+	public static LeaderboardManager Instance
+	{
+		get
+		{
+			if (instance == null)
+			{
+				instance = new LeaderboardManager();
+			}
+			return instance;
+		}
+	}
+
+	public void ReportScore(int score, string leaderboardName)
+	{
+		Debug.Log("Leaderboard: " + score + " on " + leaderboardName);
+	}
+}

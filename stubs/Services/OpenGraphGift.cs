@@ -1,11 +1,4 @@
-// Stand-in for the outside service behind OpenGraphGift (see README).
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
-using Engine;
-
+// Stand-in for the Facebook Open Graph gift behind OpenGraphGift (filled from FacebookGiftConfig).
 public class OpenGraphGift
 {
 	public string ObjectId { get; set; }
@@ -13,4 +6,3 @@ public class OpenGraphGift
 	public string Title { get; set; }
 	public string Data { get; set; }
 }
-

@@ -1,10 +1,2 @@
-// Stand-in for the outside service behind PurchaseVerificationResult (see README).
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
-using Engine;
-
+// Stand-in for the receipt verification service's answers behind PurchaseVerificationResult.
 public enum PurchaseVerificationResult { Real, Fake, Unknown }
-

@@ -1,10 +1,2 @@
-// Stand-in for the outside service behind StatTarget (see README).
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
-using Engine;
-
+// Stand-in for the analytics service's choice of back-ends behind StatTarget: the only back-end is the log.
 public enum StatTarget { All }
-
