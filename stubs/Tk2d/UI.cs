@@ -1,0 +1,112 @@
+// Stand-in for 2D Toolkit (tk2d) UI: items raising click events, toggles, progress bars, scroll areas, UI manager and camera.
+using System;
+using UnityEngine;
+
+public class tk2dUIItem : MonoBehaviour
+{
+	public GameObject sendMessageTarget;
+	public string SendMessageOnClickMethodName, SendMessageOnDownMethodName, SendMessageOnUpMethodName;
+	public event Action OnDown;
+	public event Action OnUp;
+	public event Action OnClick;
+
+	// Host-facing: a press and release on this item (nothing happens while it is inactive).
+	public void SimulateClick()
+	{
+		if (!gameObject.activeInHierarchy) return;
+		SimulateDown();
+		SimulateUp();
+		if (gameObject.activeInHierarchy) Raise(OnClick, SendMessageOnClickMethodName);
+	}
+
+	public void SimulateDown()
+	{
+		if (gameObject.activeInHierarchy) Raise(OnDown, SendMessageOnDownMethodName);
+	}
+
+	public void SimulateUp()
+	{
+		if (gameObject.activeInHierarchy) Raise(OnUp, SendMessageOnUpMethodName);
+	}
+
+	// Each handler is called on its own, so one that throws does not stop the others.
+	void Raise(Action handlers, string method)
+	{
+		if (handlers != null)
+			foreach (Action handler in handlers.GetInvocationList()) EngineHost.Guard(handler);
+		if (sendMessageTarget != null && !string.IsNullOrEmpty(method))
+			sendMessageTarget.transform.SendMessage(method, this, SendMessageOptions.RequireReceiver);
+	}
+}
+
+public class tk2dUIToggleButton : MonoBehaviour
+{
+	bool isOn;
+	public bool IsOn { get { return isOn; } }
+	public event Action<tk2dUIToggleButton> OnToggle;
+
+	// Host-facing: flips the button as a click on it would.
+	public void Toggle()
+	{
+		isOn = !isOn;
+		if (OnToggle != null)
+			foreach (Action<tk2dUIToggleButton> handler in OnToggle.GetInvocationList()) EngineHost.Guard(() => handler(this));
+	}
+}
+
+public class tk2dUIProgressBar : MonoBehaviour
+{
+	float value;
+	public float Value { get { return value; } set { this.value = Math.Clamp(value, 0f, 1f); } }
+}
+
+public class tk2dUIScrollableArea : MonoBehaviour
+{
+	public GameObject contentContainer;
+	float contentLength, scrollPercent;
+	public float ContentLength { get { return contentLength; } set { contentLength = value; } }
+
+	// Down to the lowest child of the content (children hang below the top at negative y; art is
+	// blank, so each child counts 100 units high).
+	public float MeasureContentLength()
+	{
+		float length = 0;
+		for (int i = 0; contentContainer != null && i < contentContainer.transform.childCount; i++)
+			length = Math.Max(length, 100 - contentContainer.transform.GetChild(i).localPosition.y);
+		return length;
+	}
+
+	public void SetScrollPercentWithoutEvent(float newScrollPercent) { scrollPercent = newScrollPercent; }
+}
+
+public class tk2dUIManager : MonoBehaviour
+{
+	static tk2dUIManager instance;
+	Camera uiCamera;
+
+	public static tk2dUIManager Instance
+	{
+		get
+		{
+			if (instance == null) instance = (tk2dUIManager)FindObjectOfType(typeof(tk2dUIManager)) ?? new GameObject("tk2dUIManager").AddComponent<tk2dUIManager>();
+			return instance;
+		}
+	}
+
+	public Camera UICamera { get { return uiCamera; } set { uiCamera = value; } }
+}
+
+[RequireComponent(typeof(Camera))]
+public class tk2dCamera : MonoBehaviour
+{
+	static tk2dCamera instance;
+
+	public static tk2dCamera Instance
+	{
+		get
+		{
+			if (instance == null) instance = (tk2dCamera)FindObjectOfType(typeof(tk2dCamera)) ?? new GameObject("tk2dCamera").AddComponent<tk2dCamera>();
+			return instance;
+		}
+	}
+}
