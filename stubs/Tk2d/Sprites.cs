@@ -12,7 +12,26 @@ public class tk2dBaseSprite : MonoBehaviour
 
 	public Color color { get { return spriteColor; } set { spriteColor = value; } }
 	public Vector3 scale { get { return spriteScale; } set { spriteScale = value; } }
-	public tk2dSpriteCollectionData Collection { get { return collection; } }
+	static tk2dSpriteCollectionData defaultCollection;
+
+	// Every sprite belongs to a collection: one not given one gets a shared blank collection.
+	public tk2dSpriteCollectionData Collection
+	{
+		get
+		{
+			if (collection == null)
+			{
+				if (defaultCollection == null)
+				{
+					GameObject go = new GameObject("tk2dSpriteCollection");
+					DontDestroyOnLoad(go);
+					defaultCollection = go.AddComponent<tk2dSpriteCollectionData>();
+				}
+				collection = defaultCollection;
+			}
+			return collection;
+		}
+	}
 	internal string SpriteName { get { return spriteName; } }
 	public void SetSprite(string spriteName) { this.spriteName = spriteName; }
 

@@ -13,21 +13,23 @@ public class tk2dUIItem : MonoBehaviour
 	// Host-facing: a press and release on this item (nothing happens while it is inactive).
 	public void SimulateClick()
 	{
-		if (!gameObject.activeInHierarchy) return;
+		if (!Live) return;
 		SimulateDown();
 		SimulateUp();
-		if (gameObject.activeInHierarchy) Raise(OnClick, SendMessageOnClickMethodName);
+		if (Live) Raise(OnClick, SendMessageOnClickMethodName);
 	}
 
 	public void SimulateDown()
 	{
-		if (gameObject.activeInHierarchy) Raise(OnDown, SendMessageOnDownMethodName);
+		if (Live) Raise(OnDown, SendMessageOnDownMethodName);
 	}
 
 	public void SimulateUp()
 	{
-		if (gameObject.activeInHierarchy) Raise(OnUp, SendMessageOnUpMethodName);
+		if (Live) Raise(OnUp, SendMessageOnUpMethodName);
 	}
+
+	bool Live { get { return this != null && gameObject.activeInHierarchy; } }
 
 	// Each handler is called on its own, so one that throws does not stop the others.
 	void Raise(Action handlers, string method)

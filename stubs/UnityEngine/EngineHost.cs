@@ -26,7 +26,7 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Action, AsyncOperation>> pendingLoads = new List<KeyValuePair<Action, AsyncOperation>>();
 		static readonly List<Object> toDestroy = new List<Object>();
 		static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
-		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
 		class InvokeEntry { public MonoBehaviour Owner; public string Method; public double Due; public int Frame; }
 
@@ -191,7 +191,7 @@ namespace UnityEngine
 		// A method of a script (private ones and those of base scripts too) by name and parameter count.
 		internal static MethodInfo FindMethod(Type type, string name, int parameterCount)
 		{
-			string key = type.FullName + ":" + name + ":" + parameterCount;
+			(Type, string, int) key = (type, name, parameterCount);
 			MethodInfo found;
 			if (methods.TryGetValue(key, out found)) return found;
 			for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
