@@ -206,17 +206,14 @@ namespace Holoville.HOTween
 
 		public float AppendInterval(float p_duration) { return length += p_duration; }
 		public void AppendCallback(Core.TweenDelegate.TweenCallback p_callback) { InsertCallback(length, p_callback); }
-		public void InsertCallback(float p_time, Core.TweenDelegate.TweenCallback p_callback) { items.Add(new Item { Time = p_time, Callback = p_callback }); }
-
-		internal override float LoopDuration
+		// An insert past the end makes the sequence longer.
+		public void InsertCallback(float p_time, Core.TweenDelegate.TweenCallback p_callback)
 		{
-			get
-			{
-				float d = length;
-				foreach (Item i in items) d = Math.Max(d, i.Time);
-				return d;
-			}
+			items.Add(new Item { Time = p_time, Callback = p_callback });
+			length = Math.Max(length, p_time);
 		}
+
+		internal override float LoopDuration { get { return length; } }
 
 		internal override void Render(int loop, float position)
 		{
