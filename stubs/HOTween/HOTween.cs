@@ -33,7 +33,7 @@ namespace Holoville.HOTween
 		internal static void Update(float dt)
 		{
 			foreach (ABSTweenComponent c in all.ToArray())
-				if (c.parent == null && !c.killed && !c.paused && !c.isComplete) c.GoTo(c.elapsed += dt);
+				if (c.parent == null && !c.killed && !c.paused && !c.isComplete) EngineHost.Guard(() => c.GoTo(c.elapsed += dt));
 			all.RemoveAll(c => c.Dead || c.Root.isComplete);
 		}
 
@@ -104,18 +104,17 @@ namespace Holoville.HOTween
 		void Startup()
 		{
 			if (started) return;
+			duration = LoopDuration;
 			started = true;
-			float distance = 0;
 			foreach (Prop p in props)
 			{
 				p.Start = Get(p);
 				p.End = p.Relative ? Values.Add(p.Start, p.Value) : p.Value;
-				distance = Math.Max(distance, Values.Distance(p.Start, p.End));
 			}
-			if (speedBased) duration = duration == 0 ? 0 : distance / Math.Abs(duration);
 		}
 
-		// Speed-based tweens get their duration from the distance, known before they start for sequences.
+		// A speed-based tween's duration is its distance over the speed, from the values at its
+		// start (or at the time asked, for a sequence placing it before it starts).
 		internal override float LoopDuration
 		{
 			get
@@ -155,7 +154,7 @@ namespace Holoville.HOTween
 		void Set(Prop p, object value)
 		{
 			if (p.Member is FieldInfo f) f.SetValue(target, value);
-			else UnityEngine.EngineHost.Guard(() => ((PropertyInfo)p.Member).SetValue(target, value));
+			else EngineHost.Guard(() => ((PropertyInfo)p.Member).SetValue(target, value));
 		}
 
 		static MemberInfo FindMember(Type type, string name)
@@ -230,7 +229,7 @@ namespace Holoville.HOTween
 			foreach (Item i in items.ToArray())
 			{
 				if (i.Time > position || killed) continue;
-				if (i.Callback != null && i.Time > lastPosition) UnityEngine.EngineHost.Guard(() => i.Callback());
+				if (i.Callback != null && i.Time > lastPosition) EngineHost.Guard(() => i.Callback());
 				else if (i.Tween != null && !i.Tween.killed) i.Tween.GoTo(position - i.Time);
 			}
 			lastPosition = position;
@@ -330,7 +329,7 @@ namespace Holoville.HOTween.Core
 				Render(n > 0 ? n - 1 : 0, Math.Max(d, 0));
 				if (killed) return;
 				isComplete = true;
-				if (onComplete != null) UnityEngine.EngineHost.Guard(() => onComplete());
+				if (onComplete != null) EngineHost.Guard(() => onComplete());
 				return;
 			}
 			int loop = float.IsInfinity(d) ? 0 : (int)(t / d);

@@ -4,8 +4,10 @@ using UnityEngine;
 
 public static class Radical
 {
+	// At once, so that a component of that type can be added again in the same frame.
 	public static void RemoveComponent(GameObject gameObject, Type componentType)
 	{
-		UnityEngine.Object.Destroy(gameObject.GetComponent(componentType));
+		Component c = gameObject.GetComponent(componentType);
+		if (c != null) EngineHost.DestroyNow(c);
 	}
 }

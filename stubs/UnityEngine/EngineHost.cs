@@ -30,12 +30,6 @@ namespace UnityEngine
 
 		class InvokeEntry { public MonoBehaviour Owner; public string Method; public double Due; public int Frame; }
 
-		static EngineHost()
-		{
-			int seed;
-			Random.Seed(int.TryParse(Environment.GetEnvironmentVariable("SLOTS_SEED"), out seed) ? seed : 1);
-		}
-
 		public static void Reset(int seed = 1)
 		{
 			// Objects are dropped without OnDestroy: the old run's scripts must not act on the new one.
@@ -320,7 +314,7 @@ namespace UnityEngine
 			if (obj is not null && !obj.destroyed && !toDestroy.Contains(obj)) toDestroy.Add(obj);
 		}
 
-		static void DestroyNow(Object obj)
+		internal static void DestroyNow(Object obj)
 		{
 			if (obj.destroyed) return;
 			if (obj is GameObject go)
