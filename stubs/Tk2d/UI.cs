@@ -6,11 +6,10 @@ public class tk2dUIItem : MonoBehaviour
 {
 	public GameObject sendMessageTarget;
 	public string SendMessageOnClickMethodName, SendMessageOnDownMethodName, SendMessageOnUpMethodName;
-	public event Action OnDown;
-	public event Action OnUp;
 	public event Action OnClick;
 
-	// Host-facing: a press and release on this item (nothing happens while it is inactive).
+	// Host-facing: a press and release on this item (nothing happens while it is inactive). The
+	// scripts listen only to OnClick; down and up reach the scene's SendMessage targets.
 	public void SimulateClick()
 	{
 		if (!Live) return;
@@ -21,21 +20,19 @@ public class tk2dUIItem : MonoBehaviour
 
 	public void SimulateDown()
 	{
-		if (Live) Raise(OnDown, SendMessageOnDownMethodName);
+		if (Live) Raise(null, SendMessageOnDownMethodName);
 	}
 
 	public void SimulateUp()
 	{
-		if (Live) Raise(OnUp, SendMessageOnUpMethodName);
+		if (Live) Raise(null, SendMessageOnUpMethodName);
 	}
 
 	bool Live { get { return this != null && gameObject.activeInHierarchy; } }
 
-	// Each handler is called on its own, so one that throws does not stop the others.
 	void Raise(Action handlers, string method)
 	{
-		if (handlers != null)
-			foreach (Action handler in handlers.GetInvocationList()) EngineHost.Guard(handler);
+		if (handlers != null) EngineHost.Guard(handlers);
 		if (sendMessageTarget != null && !string.IsNullOrEmpty(method))
 			sendMessageTarget.transform.SendMessage(method, this, SendMessageOptions.RequireReceiver);
 	}
@@ -51,8 +48,7 @@ public class tk2dUIToggleButton : MonoBehaviour
 	public void Toggle()
 	{
 		isOn = !isOn;
-		if (OnToggle != null)
-			foreach (Action<tk2dUIToggleButton> handler in OnToggle.GetInvocationList()) EngineHost.Guard(() => handler(this));
+		if (OnToggle != null) EngineHost.Guard(() => OnToggle(this));
 	}
 }
 
