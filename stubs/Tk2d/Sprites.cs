@@ -31,6 +31,7 @@ public class tk2dBaseSprite : MonoBehaviour
 			}
 			return collection;
 		}
+		set { collection = value; }
 	}
 	internal string SpriteName { get { return spriteName; } }
 	public void SetSprite(string spriteName) { this.spriteName = spriteName; }
