@@ -5,8 +5,10 @@ using System.IO;
 using UnityEngine;
 using Engine;
 
+/// <summary>
+/// A reward handed to the player by the IncentiveManager (install gift, daily bonus).
+/// </summary>
 public class Incentive
 {
 	public List<Resource> Reward { get; set; }
 }
-

@@ -348,8 +348,10 @@ public class UserManager {
     public void InitAchievements()
     {
         Achievements = new List<Achievement>();
+        foreach (var set in new[] { "Streak", "BigWin", "Classic" }) BuildAchievements(set);
 
         UpdateAchievements();
+        CheckForCompleteQuests();
     }
 
     public void CheckForCompleteQuests()
@@ -407,7 +409,8 @@ public class UserManager {
     /// </summary>
     public void BuildAchievements(string set)
     {
-        Achievements.Add(new Achievement ()
+        Achievement achieve;
+        Achievements.Add(achieve = new Achievement ()
         {
             Set = set,
             SubQuests = new List<Quest>() { 
@@ -416,6 +419,8 @@ public class UserManager {
                 GameConfig.Instance.GetQuest(set + "_3")
             }
         });
+        achieve.OnQuestProgress += achieve_OnQuestProgress;
+        achieve.OnQuestComplete += achieve_OnQuestComplete;
     }
     
     public void SortAchievements()

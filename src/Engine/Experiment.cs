@@ -6,6 +6,10 @@ using Engine;
 
 namespace Engine
 {
+	/// <summary>
+	/// An experiment override from the remote config. Type "Split" buckets the player into Value
+	/// variants using Salt; any other type gives Value itself.
+	/// </summary>
 	public class Experiment
 	{
 		public string Name { get; set; }

@@ -6,6 +6,10 @@ using Engine;
 
 namespace Engine
 {
+	/// <summary>
+	/// A Facebook friend saved on the player, with the invite and install bounty bookkeeping of the
+	/// viral rewards (InstallBounty names the BundleConfig gift paid when an invited friend installs).
+	/// </summary>
 	public class FBFriend
 	{
 		public string ID { get; set; }

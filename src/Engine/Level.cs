@@ -6,6 +6,11 @@ using Engine;
 
 namespace Engine
 {
+	/// <summary>
+	/// One row of the level table in the Game config. A player is at the highest level whose
+	/// RequiredExp their Exp reaches. CreditGrant is paid once on reaching the level; DialogType
+	/// picks the level-up notice ("Credits", "Bet", "XP", "DailyBonus", "NewMachine").
+	/// </summary>
 	public class Level
 	{
 		public int LevelNum { get; set; }

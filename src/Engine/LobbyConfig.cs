@@ -6,6 +6,9 @@ using Engine;
 
 namespace Engine
 {
+	/// <summary>
+	/// A downloadable lobby background bundle: file name on the content server and cache version.
+	/// </summary>
 	public class LobbyConfig
 	{
 		public string Filename { get; set; }
