@@ -70,8 +70,9 @@ namespace Engine
 		}
 
 		/// <summary>
-		/// The luck handed to a spin: 1 plays the machine as configured. The economy variant sets
-		/// it, and a player holding win points (from a purchase) gets that variant's extra luck.
+		/// The luck handed to a spin: the chance (0..1) that a spin paying no credits is played
+		/// once more. The economy variant sets it, and a player holding win points (from a
+		/// purchase) gets that variant's extra luck.
 		/// </summary>
 		public double CalculateLuck(User user, int economyExperiment)
 		{
