@@ -8,7 +8,10 @@ namespace Engine
 {
 	public class BonusWinning : Winning
 	{
-		public BonusWinning(double amount) { }
+		public BonusWinning(double amount)
+		{
+			Payout = new Payout { RewardType = "Credits", Amount = amount };
+		}
 	}
 
 }

@@ -10,7 +10,28 @@ namespace Engine
 	{
 		public double BetAmount { get; set; }
 		public SpinResult Result { get; set; }
-		public List<Resource> AllWinnings() { throw new NotImplementedException("issue 5"); }
+		internal User User;
+
+		/// <summary>
+		/// Every resource the spin won, each winning scaled by the bet (a line by its multiplier
+		/// too); a bonus winning carries its amount as it stands.
+		/// </summary>
+		public List<Resource> AllWinnings()
+		{
+			List<Resource> winnings = new List<Resource>();
+			foreach (Winning w in Result.Winnings)
+			{
+				if (w is BonusWinning)
+				{
+					winnings.Add(new Resource { Name = w.Payout.RewardType, Count = w.Payout.Amount });
+				}
+				else
+				{
+					winnings.Add(w.Payout.GetScaledPayout(BetAmount, User, w is WinningLine ? (w as WinningLine).Multiplier : 1));
+				}
+			}
+			return winnings;
+		}
 	}
 
 }

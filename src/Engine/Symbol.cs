@@ -15,7 +15,13 @@ namespace Engine
 		public string MatchSound { get; set; }
 		public string MatchAnimation { get; set; }
 		public string MatchAnimationType { get; set; }
-		public bool IsWild() { throw new NotImplementedException("issue 5"); }
+		// Landings counted during a spin's stop; cleared by SlotConfig.ResetSymbolHitCounts.
+		internal int HitCount;
+
+		public bool IsWild()
+		{
+			return Type == "Wild" || Type == "HiddenWild";
+		}
 	}
 
 }
