@@ -109,7 +109,7 @@ namespace Engine
 				{
 					Id = a.Id,
 					Set = a.Set,
-					SubQuests = new List<Quest> { new Quest { Name = a.Id, Title = a.Title, Description = a.Description, TrackedResource = a.Resource, ResourceTarget = a.Target, RewardCredits = a.RewardCredits } }
+					SubQuests = new List<Quest> { new Quest { Name = Name + "_" + a.Id, Title = a.Title, Description = a.Description, TrackedResource = a.Resource, ResourceTarget = a.Target, RewardCredits = a.RewardCredits } }
 				});
 			}
 			AchievementGroups = data.AchievementGroups ?? new List<AchievementGroupData>();
@@ -148,7 +148,7 @@ namespace Engine
 		internal List<WinSoundData> WinSounds { get; private set; }
 		internal List<ResourceGrantData> ResourceGrants { get; private set; }
 		internal List<TradeData> Trades { get; private set; }
-		// High-roller achievements: each completes when the player holds Target of its Resource.
+		// High-roller achievements: each is one quest, done when the player holds Target of its Resource.
 		internal List<Config.Achievement> Achievements { get; private set; }
 		internal List<AchievementGroupData> AchievementGroups { get; private set; }
 		private bool Managed;

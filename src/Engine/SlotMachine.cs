@@ -73,7 +73,7 @@ namespace Engine
 			List<Winning> winnings;
 			if (forceManaged && Results != null)
 			{
-				stops = Results.Next();
+				stops = new List<int>(Results.Next());
 				grid = BuildGrid(stops, stickies);
 				winnings = Evaluate(grid, multiplier);
 			}
@@ -401,9 +401,9 @@ namespace Engine
 		}
 
 		/// <summary>
-		/// High-roller achievements complete once the player holds their target of the tracked
-		/// resource, each once (marked by the resource "Achievement_" + Id), paying its credits; a
-		/// group completes with its last achievement and pays its own reward.
+		/// A high-roller achievement completes, once, when the player holds its quest's target of
+		/// the tracked resource: its quest is marked completed and collected and its credits are
+		/// paid. A group completes with its last achievement and pays its own reward.
 		/// </summary>
 		private void CompleteAchievements(User user, SpinResult result)
 		{
@@ -416,10 +416,10 @@ namespace Engine
 			foreach (Config.Achievement achievement in Config.Achievements)
 			{
 				Quest quest = achievement.SubQuests[0];
-				Resource done = user.GetResource("Achievement_" + achievement.Id);
-				if (done.Count == 0 && user.GetResource(quest.TrackedResource).Count >= quest.ResourceTarget)
+				if (!achievement.IsComplete(user) && quest.IsCompleted(user))
 				{
-					done.Count = 1;
+					user.GetResource(quest.GetCompletionToken()).Count = 1;
+					user.GetResource(quest.GetCollectionToken()).Count = 1;
 					user.Credits += quest.RewardCredits;
 					result.CompletedAchievements.Add(achievement);
 				}
@@ -429,7 +429,7 @@ namespace Engine
 			{
 				List<Config.Achievement> members = Config.Achievements.FindAll(a => a.Set == group.Group);
 				if (result.CompletedAchievements.Exists(a => a.Set == group.Group)
-					&& members.TrueForAll(a => user.GetResource("Achievement_" + a.Id).Count > 0))
+					&& members.TrueForAll(a => a.IsComplete(user)))
 				{
 					user.Credits += group.RewardCredits;
 					result.CompletedGroupAchievements.Add(new Config.AchievementGroupReward { Group = group.Group, RewardText = group.RewardText });
