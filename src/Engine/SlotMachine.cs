@@ -117,18 +117,8 @@ namespace Engine
 			List<Resource> won = spin.AllWinnings();
 			foreach (Resource resource in won)
 			{
-				if (resource.Name == "Credits")
-				{
-					user.Credits += resource.Count;
-				}
-				else if (resource.Name == "Exp")
-				{
-					user.Exp += resource.Count * expMultiplier;
-				}
-				else
-				{
-					user.UpdateResource(resource);
-				}
+				// Experience won is raised by the experience multiplier, as the Exp symbol shows it.
+				user.UpdateResource(resource.Name == "Exp" ? new Resource { Name = "Exp", Count = resource.Count * expMultiplier } : resource);
 			}
 			user.Exp += result.SpinExp;
 			if (won.Count > 0)
