@@ -5,8 +5,114 @@ using System.IO;
 using UnityEngine;
 using Engine;
 
-public class PickRandomBonusView : ScreenBehavior
+/// <summary>
+/// Pick-a-prize bonus: each pick reveals the next queued prize on that item. When the picks are
+/// used up the unpicked items show the prepicked prizes and the bonus completes.
+/// </summary>
+public class PickRandomBonusView : ScreenBehavior, IBonusView, IPickRandomBonusView
 {
-	public void Reset() { throw new NotImplementedException("issue 7"); }
-}
+	public tk2dUIItem[] Items;
+	public tk2dTextMesh[] ItemTexts;
+	public tk2dTextMesh WinningText;
+	public tk2dTextMesh PromptText;
 
+	public string ConfigName;
+
+	public GameLogic GameLogic;
+
+	public event Action OnComplete;
+
+	private PickRandomBonusMachine Machine;
+
+	private Queue<Resource> _winnings;
+	private Queue<Resource> _prepicked;
+	private bool[] picked;
+	private double WinSoFar;
+	private bool done = true;
+
+	void Start()
+	{
+		TextAsset a;
+		if (SlotLoader.LatestLoader != null)
+			a = SlotLoader.LatestLoader.Bundle.Load(this.ConfigName) as TextAsset;
+		else
+			a = Resources.Load(this.ConfigName) as TextAsset;
+
+		Machine = new PickRandomBonusMachine(new MemoryStream(a.bytes));
+		StateMachine = new BonusStateMachine(Machine, UserManager.Instance.User, this, this.GameLogic);
+
+		for (int i = 0; i < Items.Length; i++)
+		{
+			int index = i;
+			Items[i].OnClick += delegate() { Picked(index); };
+		}
+	}
+
+	public void InitWinnings(Queue<Resource> winnings, Queue<Resource> prepickedWinnings)
+	{
+		_winnings = winnings;
+		_prepicked = prepickedWinnings;
+		picked = new bool[Items.Length];
+		WinSoFar = 0;
+		done = false;
+		ShowText(WinningText, string.Empty);
+		ShowText(PromptText, "Pick " + winnings.Count + "!");
+	}
+
+	void Picked(int index)
+	{
+		if (done || picked[index])
+			return;
+		picked[index] = true;
+
+		Resource res = _winnings.Dequeue();
+		if (res.Name == "Credits")
+			WinSoFar += res.Count;
+		ShowText(ItemTexts[index], Util.CreditFormat(res.Count, false, false, Util.DecimalFormat.NoDecimals));
+		ShowText(WinningText, Util.CreditFormat(WinSoFar, false, false, Util.DecimalFormat.NoDecimals));
+		ShowText(PromptText, _winnings.Count > 0 ? "Pick " + _winnings.Count + " more" : "You win " + Util.CreditFormat(WinSoFar, false, false, Util.DecimalFormat.NoDecimals) + "!");
+
+		if (_winnings.Count == 0)
+		{
+			done = true;
+			StartCoroutine(CompletionAnimation());
+		}
+	}
+
+	IEnumerator CompletionAnimation()
+	{
+		yield return new WaitForSeconds(1f);
+
+		// The items not picked show what they held, dimmed.
+		for (int i = 0; i < Items.Length; i++)
+		{
+			if (!picked[i] && _prepicked.Count > 0)
+			{
+				ItemTexts[i].color = new Color(1, 1, 1, 0.5f);
+				ShowText(ItemTexts[i], Util.CreditFormat(_prepicked.Dequeue().Count, false, false, Util.DecimalFormat.NoDecimals));
+			}
+		}
+
+		yield return new WaitForSeconds(2f);
+		if (OnComplete != null)
+			OnComplete();
+	}
+
+	public void Reset()
+	{
+		done = true;
+		foreach (var text in ItemTexts)
+		{
+			text.color = Color.white;
+			ShowText(text, "?");
+		}
+		ShowText(WinningText, string.Empty);
+		ShowText(PromptText, string.Empty);
+	}
+
+	void ShowText(tk2dTextMesh mesh, string text)
+	{
+		mesh.text = text;
+		mesh.Commit();
+	}
+}
