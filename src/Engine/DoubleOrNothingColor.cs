@@ -6,6 +6,6 @@ using Engine;
 
 namespace Engine
 {
-	public enum DoubleOrNothingColor { None, Red, Black }
+	public enum DoubleOrNothingColor { None, Black, Red }
 
 }
