@@ -74,7 +74,7 @@ public class DoubleOrNothingView : ScreenBehavior, IBonusView, IDoubleOrNothingV
 	void HeartButton_OnClick()
 	{
 		if (OnAction != null)
-			OnAction(new DoubleOrNothingAction { DoubleSelection= DoubleOrNothingColor.None });
+			OnAction(new DoubleOrNothingAction { DoubleSelection= DoubleOrNothingColor.None, QuadSelection = DoubleOrNothingCard.Heart });
 	}
 
 	void SpadeButton_OnClick()
@@ -98,7 +98,7 @@ public class DoubleOrNothingView : ScreenBehavior, IBonusView, IDoubleOrNothingV
 	void RedButton_OnClick()
 	{
 		if (OnAction != null)
-			OnAction(new DoubleOrNothingAction { QuadSelection = DoubleOrNothingCard.None });
+			OnAction(new DoubleOrNothingAction { DoubleSelection = DoubleOrNothingColor.Red, QuadSelection = DoubleOrNothingCard.None });
 	}
 
 	public void Reset()

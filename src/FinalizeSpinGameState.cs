@@ -5,7 +5,35 @@ using System.IO;
 using UnityEngine;
 using Engine;
 
+/// <summary>
+/// Ends a spin: saves the player, then spins again on the free-spin slot while free spins are left
+/// (and reports OnCannotAffordSpin once they are used up), spins again while auto-spinning, and
+/// otherwise returns to idle.
+/// </summary>
 public class FinalizeSpinGameState : SlotsGameState
 {
-}
+	public override void EnterState()
+	{
+		base.EnterState();
 
+		View.SaveUser();
+
+		if (StateMachine is AutoSpinSlotsStateMachine)
+		{
+			// The free-spin slot stays here when its spins are used up; FreeSpinGameState takes
+			// it back to spinning next time.
+			if (User.GetResource("FreeSpin").Count > 0)
+				AttemptSpin();
+			else
+				View.RaiseCannotAffordSpin();
+		}
+		else if (Autospinning)
+		{
+			AttemptSpin();
+		}
+		else
+		{
+			StateMachine.TransitionTo(new IdleGameState());
+		}
+	}
+}

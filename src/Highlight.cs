@@ -1,15 +1,42 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
+using Holoville.HOTween;
 using Engine;
 
+/// <summary>
+/// Pulsing box over a cell or a whole reel. Origin is the box's top-left corner in the parent's
+/// space and Box its size (a negative height grows downward), applied as the scale of the art.
+/// </summary>
 public class Highlight : MonoBehaviour
 {
 	public Vector3 Origin { get; set; }
 	public Vector2 Box { get; set; }
-	public void Play() { throw new NotImplementedException("issue 6"); }
-	public void Stop() { throw new NotImplementedException("issue 6"); }
-}
 
+	Tweener pulse;
+
+	public void Play()
+	{
+		Stop();
+		transform.localPosition = Origin;
+		transform.localScale = new Vector3(Box.x, Box.y, 1f);
+
+		tk2dBaseSprite sprite = GetComponentInChildren<tk2dBaseSprite>();
+		if (sprite != null)
+		{
+			pulse = HOTween.To(sprite, 0.4f, new TweenParms().Prop("color", new Color(1, 1, 1, 0.3f)).Loops(-1));
+			pulse.loopType = LoopType.Yoyo;
+		}
+	}
+
+	public void Stop()
+	{
+		if (pulse == null)
+			return;
+
+		pulse.Kill();
+		pulse = null;
+		GetComponentInChildren<tk2dBaseSprite>().color = Color.white;
+	}
+}

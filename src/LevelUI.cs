@@ -1,14 +1,44 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
+using System.Linq;
 using UnityEngine;
+using Holoville.HOTween;
+using Holoville.HOTween.Plugins.Core;
 using Engine;
 
+/// <summary>
+/// The HUD's experience bar: Exp fills the bar from the current level's required experience to
+/// the next level's. Diamonds is where experience doobers fly to.
+/// </summary>
 public class LevelUI : MonoBehaviour
 {
 	public GameObject Diamonds;
-	public double Exp { get; set; }
-	public void StartAnimation(double exp, float time) { throw new NotImplementedException("issue 6"); }
-}
 
+	double exp;
+	public double Exp
+	{
+		get { return exp; }
+		set
+		{
+			exp = value;
+
+			tk2dUIProgressBar bar = GetComponentInChildren<tk2dUIProgressBar>();
+			Level level = UserManager.Instance.User.Level;
+			Level next = GameConfig.Instance.Levels.Find(l => l.LevelNum == level.LevelNum + 1);
+			if (bar == null || next == null)
+				return;
+
+			bar.Value = (float)Math.Min(1, Math.Max(0, (exp - level.RequiredExp) / (next.RequiredExp - level.RequiredExp)));
+		}
+	}
+
+	/// <summary>
+	/// Rolls Exp to exp over time seconds, from wherever a running roll had reached.
+	/// </summary>
+	public void StartAnimation(double exp, float time)
+	{
+		HOTween.Kill(this);
+		HOTween.To(this, time, new TweenParms().Prop("Exp", new PlugDouble(exp)));
+	}
+}

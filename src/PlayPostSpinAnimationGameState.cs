@@ -5,8 +5,23 @@ using System.IO;
 using UnityEngine;
 using Engine;
 
-public class PlayPostSpinAnimationGameState : SlotsGameState
+/// <summary>
+/// Plays the post-spin animation queue built by AwardWinningsGameState the way the pre-bonus queue
+/// is played, then finishes the spin.
+/// </summary>
+public class PlayPostSpinAnimationGameState : PlayPreBonusCheckAnimationGameState
 {
-	public PlayPostSpinAnimationGameState(List<SlotAnimation> anims) { }
-}
+	public PlayPostSpinAnimationGameState(List<SlotAnimation> anims) : base(anims)
+	{
+	}
 
+	protected override SlotsGameState NextAnimationState(List<SlotAnimation> anims)
+	{
+		return new PlayPostSpinAnimationGameState(anims);
+	}
+
+	protected override SlotsGameState QueueDoneState()
+	{
+		return new FinalizeSpinGameState();
+	}
+}

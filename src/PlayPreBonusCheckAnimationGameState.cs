@@ -135,20 +135,32 @@ public class PlayPreBonusCheckAnimationGameState : SlotsGameState
   
   		if (Animations.Count == 0)
   		{
-  			StateMachine.TransitionTo(new CheckBonusGameState());
+  			StateMachine.TransitionTo(QueueDoneState());
   		}
   		else
   		{
   			if (HasUnplayedAnimations())
   			{
   				NextStateIsAnimation = true;
-  				StateMachine.TransitionTo(new PlayPreBonusCheckAnimationGameState(Animations));
+  				StateMachine.TransitionTo(NextAnimationState(Animations));
   			}
   			else
   			{
-  				StateMachine.TransitionTo(new CheckBonusGameState());
+  				StateMachine.TransitionTo(QueueDoneState());
   			}
   		}
+	}
+
+	// The post-spin queue (PlayPostSpinAnimationGameState) plays the same way and only moves on to
+	// other states.
+	protected virtual SlotsGameState NextAnimationState(List<SlotAnimation> anims)
+	{
+		return new PlayPreBonusCheckAnimationGameState(anims);
+	}
+
+	protected virtual SlotsGameState QueueDoneState()
+	{
+		return new CheckBonusGameState();
 	}
 
 	private bool HasUnplayedAnimations()

@@ -40,6 +40,12 @@ public class ReelView : MonoBehaviour {
 		StopSound = Resources.Load("Audio/Reel_Stop") as AudioClip;
 	}
 
+	// A touch on the reel's collider arrives as this Unity message.
+	void OnMouseDown() {
+		if (OnReelTouched != null)
+			OnReelTouched(this, EventArgs.Empty);
+	}
+
 	float reelPosition = 0;
 	public float ReelPosition {
 		get { return reelPosition; }

@@ -1,15 +1,42 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
+using Holoville.HOTween;
 using Engine;
 
+/// <summary>
+/// Base of every screen GameLogic switches between (main slot, free-spin slot, bonus views,
+/// double-or-nothing). The screen owns its state machine; ScreenType is the message the
+/// background receives when the screen is shown.
+/// </summary>
 public class ScreenBehavior : MonoBehaviour
 {
 	public ScreenStateMachine StateMachine { get; set; }
 	public string ScreenType;
-	public ScreenStateMachine GetStateMachine() { throw new NotImplementedException("issue 6"); }
-	public void Shake(float amount) { throw new NotImplementedException("issue 6"); }
-}
 
+	public ScreenStateMachine GetStateMachine()
+	{
+		return StateMachine;
+	}
+
+	/// <summary>
+	/// Shakes the UI camera around the origin for 0.4 s, each jolt weaker than the last; 0 asks
+	/// for the default strength. The jolts are tweens on the camera, so GameLogic.Transition's
+	/// HOTween.Kill on the camera stops them.
+	/// </summary>
+	public void Shake(float amount)
+	{
+		if (amount <= 0)
+			amount = 20f;
+
+		Transform cam = ((UILogic)FindObjectOfType(typeof(UILogic))).Camera.transform;
+		HOTween.Kill(cam);
+		for (int i = 0; i < 8; i++)
+		{
+			Vector3 jolt = i == 7 ? Vector3.zero : new Vector3(UnityEngine.Random.Range(-amount, amount), UnityEngine.Random.Range(-amount, amount), 0f);
+			HOTween.To(cam, 0.05f, new TweenParms().Prop("position", jolt).Delay(i * 0.05f));
+			amount *= 0.75f;
+		}
+	}
+}

@@ -558,6 +558,7 @@ public class SlotMachineView : ScreenBehavior {
 			view.AvoidEdgeWilds = Config.AvoidEdgeWilds;
 			view.ArtSet = GameLogic.ArtSet;
 			view.OnSpinCompleted += reelView_OnSpinCompleted;
+			view.OnReelTouched += (sender, e) => RaiseReelTouched(view.ReelIndex);
 			view.Size = new Vector2(ReelRect.z / count, ReelRect.w);
 			view.SyncHiddenPrefab = SyncHiddenPrefab;
 			view.ReelIndex = i;

@@ -1,12 +1,17 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
+using Holoville.HOTween;
 using Engine;
 
+/// <summary>
+/// Effect that flies to a cell in the 1.5 s before the cell's symbol is swapped, then goes away.
+/// </summary>
 public class SwapAnimationDoober : MonoBehaviour
 {
-	public void SetTarget(Vector3 target) { throw new NotImplementedException("issue 6"); }
+	public void SetTarget(Vector3 target)
+	{
+		HOTween.To(transform, 1.5f, new TweenParms().Prop("position", target).Ease(EaseType.EaseInQuad).OnComplete(() => Destroy(gameObject)));
+	}
 }
-

@@ -133,6 +133,8 @@ public class UILogic : MonoBehaviour {
 
 		QuestCompletionDialogQueue = new List<Achievement>();
 		QuestDialog.OnClose += QuestDialog_OnClose;
+		UserManager.Instance.QuestComplete += Instance_QuestComplete;
+		UserManager.Instance.OnRewardLink += Instance_OnRewardLink;
 		QuestCompleteDialog.OnClose += QuestCompleteDialog_OnClose;
 		QuestCompleteDialog.OnReward += QuestCompleteDialog_OnReward;
 
@@ -334,6 +336,8 @@ public class UILogic : MonoBehaviour {
 
 	void OnDestroy()
 	{
+		UserManager.Instance.QuestComplete -= Instance_QuestComplete;
+		UserManager.Instance.OnRewardLink -= Instance_OnRewardLink;
 		if(BoardWinTween != null)
 			BoardWinTween.Kill();
 	}
@@ -376,6 +380,7 @@ public class UILogic : MonoBehaviour {
 			OnUIQuestsClicked();
 
 		Modal = ModalMode.Dialog;
+		QuestDialog.Init();
 		QuestDialog.Refresh();
 		QuestDialog.Open();
 	}

@@ -6,6 +6,6 @@ using Engine;
 
 namespace Engine
 {
-	public enum DoubleOrNothingColor { None, Black }
+	public enum DoubleOrNothingColor { None, Black, Red }
 
 }
