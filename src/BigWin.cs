@@ -77,8 +77,8 @@ public class BigWin : MonoBehaviour
 		{
 			banner.Kill();
 			banner = null;
+			transform.localScale = scale;
 		}
-		transform.localScale = scale;
 		gameObject.SetActive(false);
 	}
 }

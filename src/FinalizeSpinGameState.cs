@@ -7,7 +7,7 @@ using Engine;
 
 /// <summary>
 /// Ends a spin: saves the player, then spins again on the free-spin slot while free spins are left
-/// (and reports OnCannotAffordSpin once they are used up), spins again while auto-spinning, and
+/// (and shows their total and reports OnCannotAffordSpin once they are used up), spins again while auto-spinning, and
 /// otherwise returns to idle.
 /// </summary>
 public class FinalizeSpinGameState : SlotsGameState
@@ -20,12 +20,18 @@ public class FinalizeSpinGameState : SlotsGameState
 
 		if (StateMachine is AutoSpinSlotsStateMachine)
 		{
-			// The free-spin slot stays here when its spins are used up; FreeSpinGameState takes
-			// it back to spinning next time.
+			// When the spins are used up the run's total is shown, then the slot reports it and
+			// stays here; FreeSpinGameState takes it back to spinning next time.
 			if (User.GetResource("FreeSpin").Count > 0)
+			{
 				AttemptSpin();
+			}
 			else
-				View.RaiseCannotAffordSpin();
+			{
+				ShowFreeSpinSummaryDialogAnimation summary = new ShowFreeSpinSummaryDialogAnimation { TotalWinnings = (StateMachine as AutoSpinSlotsStateMachine).TotalWinnings };
+				View.DisplayAnimation(summary);
+				View.AddTimerEntry(summary.Duration, View.RaiseCannotAffordSpin);
+			}
 		}
 		else if (Autospinning)
 		{
