@@ -15,6 +15,7 @@ public class Highlight : MonoBehaviour
 	public Vector2 Box { get; set; }
 
 	Tweener pulse;
+	Color color;
 
 	public void Play()
 	{
@@ -25,6 +26,7 @@ public class Highlight : MonoBehaviour
 		tk2dBaseSprite sprite = GetComponentInChildren<tk2dBaseSprite>();
 		if (sprite != null)
 		{
+			color = sprite.color;
 			pulse = HOTween.To(sprite, 0.4f, new TweenParms().Prop("color", new Color(1, 1, 1, 0.3f)).Loops(-1));
 			pulse.loopType = LoopType.Yoyo;
 		}
@@ -37,6 +39,6 @@ public class Highlight : MonoBehaviour
 
 		pulse.Kill();
 		pulse = null;
-		GetComponentInChildren<tk2dBaseSprite>().color = Color.white;
+		GetComponentInChildren<tk2dBaseSprite>().color = color;
 	}
 }
