@@ -1,13 +1,35 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Engine;
 
+/// <summary>
+/// Popup with one high-roller achievement, drawn by a QuestBar (its open quest and progress, or
+/// complete). The close button hides it and raises OnClose.
+/// </summary>
 public class AchievementInfoDialog : MonoBehaviour
 {
-	public event Action OnClose;
-	public void Build(Engine.Config.Achievement achievement, User user) { throw new NotImplementedException("issue 6"); }
-}
+	public QuestBar Bar;
+	public tk2dUIItem CloseButton;
 
+	public event Action OnClose;
+
+	void Start()
+	{
+		CloseButton.OnClick += Close;
+	}
+
+	// The bar reads the current player itself.
+	public void Build(Engine.Config.Achievement achievement, User user)
+	{
+		Bar.Init(achievement);
+	}
+
+	void Close()
+	{
+		gameObject.SetActive(false);
+		if (OnClose != null)
+			OnClose();
+	}
+}

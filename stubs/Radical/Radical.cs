@@ -1,12 +1,13 @@
 // Stand-in for the Radical plug-in: removes a component from a GameObject.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 
 public static class Radical
 {
-	public static void RemoveComponent(GameObject gameObject, Type componentType) { throw new NotImplementedException("issue 3"); }
+	// At once, so that a component of that type can be added again in the same frame.
+	public static void RemoveComponent(GameObject gameObject, Type componentType)
+	{
+		Component c = gameObject.GetComponent(componentType);
+		if (c != null) EngineHost.DestroyNow(c);
+	}
 }
-
