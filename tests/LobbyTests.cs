@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class LobbyTests
+{
+	// Starts the game on a fresh data folder and runs it until the lobby is open.
+	static void StartToLobby()
+	{
+		EngineHost.Reset();
+		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "lobbytests-" + Guid.NewGuid().ToString("N"));
+		typeof(AssetBundleManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		LobbyScenes.Register();
+		EngineHost.RegisterScene("Slot", 3, () => new GameObject("SlotMarker"));
+		Application.LoadLevel("PreLobby");
+		for (int i = 0; i < 600 && EngineHost.Find("Lobby") == null; i++)
+			EngineHost.Step();
+		Assert.NotNull(EngineHost.Find("Lobby"));
+		EngineHost.RunFor(0.5f);
+	}
+
+	static void ClickPlay(string machine)
+	{
+		EngineHost.Find("Lobby/Map/Card_" + machine + "/PlayButton").GetComponent<tk2dUIItem>().SimulateClick();
+	}
+
+	static LoadTarget Target()
+	{
+		return (LoadTarget)UnityEngine.Object.FindObjectOfType(typeof(LoadTarget));
+	}
+
+	[Fact]
+	public void CardAboveThePlayersLevelIsLockedAndShowsTheLevel()
+	{
+		StartToLobby();
+		GameObject locked = EngineHost.Find("Lobby/Map/Card_Pachinko/LockedLevel");
+		Assert.True(locked.activeSelf);
+		Assert.Equal("5", locked.GetComponent<tk2dTextMesh>().text);
+		Assert.False(EngineHost.Find("Lobby/Map/Card_Classic/LockedLevel").activeSelf);
+
+		ClickPlay("Pachinko");
+		EngineHost.RunFor(0.5f);
+		Assert.Null(Target());
+	}
+
+	[Fact]
+	public void PlayOnAnUnlockedCardLoadsSlotWithItsLoadTarget()
+	{
+		StartToLobby();
+		Assert.IsType<LobbyGameState>(GameStateMachine.Instance.CurrentState);
+		ClickPlay("Classic");
+		EngineHost.RunFor(0.5f);
+		LoadTarget target = Target();
+		Assert.Equal("Classic", target.MachineName);
+		Assert.Equal("local", target.LoadType);
+		Assert.False(target.IsHighRoller);
+		Assert.NotNull(EngineHost.Find("SlotMarker"));
+		Assert.Equal("Classic", SlotLoader.LatestMachine);
+		Assert.Null(SlotLoader.LatestLoader);
+	}
+
+	[Fact]
+	public void RemoteMachineShowsProgressAndIsLoadedBeforeTheSlot()
+	{
+		StartToLobby();
+		Assert.False(AssetBundleManager.Instance.IsMachineLoaded("Wheel"));
+		ClickPlay("Wheel");
+		Assert.True(EngineHost.Find("Lobby/Map/Card_Wheel/DownloadProgressBar").activeSelf);
+		Assert.Null(Target());
+
+		EngineHost.RunFor(1f);
+		Assert.Equal("Wheel", Target().MachineName);
+		Assert.True(AssetBundleManager.Instance.IsMachineLoaded("Wheel"));
+		Assert.True(SlotLoader.LatestLoader.Bundle.Contains("Wheel"));
+	}
+
+	[Fact]
+	public void FailedDownloadStaysInTheLobbyAndPlayRetriesIt()
+	{
+		StartToLobby();
+		string contentBase = PlatformConstants.S3_BASE;
+		PlatformConstants.S3_BASE = "file://" + Path.Combine(Path.GetTempPath(), "no-content-" + Guid.NewGuid().ToString("N"));
+		try
+		{
+			ClickPlay("Wheel");
+			EngineHost.RunFor(1f);
+		}
+		finally
+		{
+			PlatformConstants.S3_BASE = contentBase;
+		}
+		Assert.True(AssetBundleManager.Instance.PromotedDownloadFailure);
+		Assert.False(EngineHost.Find("Lobby/Map/Card_Wheel/DownloadProgressBar").activeSelf);
+		Assert.Null(Target());
+
+		// Play again downloads it again.
+		ClickPlay("Wheel");
+		EngineHost.RunFor(1f);
+		Assert.Equal("Wheel", Target().MachineName);
+	}
+}
