@@ -46,6 +46,18 @@ public class LobbyTests
 	}
 
 	[Fact]
+	public void MapPinTogglesItsActionButton()
+	{
+		StartToLobby();
+		EngineHost.Find("Lobby/Map/Pin_Offer").GetComponent<tk2dUIItem>().SimulateClick();
+		Assert.True(EngineHost.Find("Lobby/Map/Pin_Offer/Action").activeSelf);
+		Assert.False(EngineHost.Find("Lobby/Map/Pin_Classic/Action").activeSelf);
+
+		EngineHost.Find("Lobby/Map/Pin_Offer").GetComponent<tk2dUIItem>().SimulateClick();
+		Assert.False(EngineHost.Find("Lobby/Map/Pin_Offer/Action").activeSelf);
+	}
+
+	[Fact]
 	public void PlayOnAnUnlockedCardLoadsSlotWithItsLoadTarget()
 	{
 		StartToLobby();
