@@ -68,9 +68,10 @@ public class PickRandomBonusView : ScreenBehavior, IBonusView, IPickRandomBonusV
 		Resource res = _winnings.Dequeue();
 		if (res.Name == "Credits")
 			WinSoFar += res.Count;
-		ShowText(ItemTexts[index], Util.CreditFormat(res.Count, false, false, Util.DecimalFormat.NoDecimals));
+		string prize = Util.CreditFormat(res.Count, false, false, Util.DecimalFormat.NoDecimals);
+		ShowItem(index, prize, false);
 		ShowText(WinningText, Util.CreditFormat(WinSoFar, false, false, Util.DecimalFormat.NoDecimals));
-		ShowText(PromptText, _winnings.Count > 0 ? "Pick " + _winnings.Count + " more" : "You win " + Util.CreditFormat(WinSoFar, false, false, Util.DecimalFormat.NoDecimals) + "!");
+		ShowText(PromptText, _winnings.Count > 0 ? prize + "! Pick " + _winnings.Count + " more" : "You win " + Util.CreditFormat(WinSoFar, false, false, Util.DecimalFormat.NoDecimals) + "!");
 
 		if (_winnings.Count == 0)
 		{
@@ -87,10 +88,7 @@ public class PickRandomBonusView : ScreenBehavior, IBonusView, IPickRandomBonusV
 		for (int i = 0; i < Items.Length; i++)
 		{
 			if (!picked[i] && _prepicked.Count > 0)
-			{
-				ItemTexts[i].color = new Color(1, 1, 1, 0.5f);
-				ShowText(ItemTexts[i], Util.CreditFormat(_prepicked.Dequeue().Count, false, false, Util.DecimalFormat.NoDecimals));
-			}
+				ShowItem(i, Util.CreditFormat(_prepicked.Dequeue().Count, false, false, Util.DecimalFormat.NoDecimals), true);
 		}
 
 		yield return new WaitForSeconds(2f);
@@ -108,6 +106,17 @@ public class PickRandomBonusView : ScreenBehavior, IBonusView, IPickRandomBonusV
 		}
 		ShowText(WinningText, string.Empty);
 		ShowText(PromptText, string.Empty);
+	}
+
+	/// <summary>
+	/// The item's own label, where the scene gives it one (ItemTexts parallels Items).
+	/// </summary>
+	void ShowItem(int index, string text, bool dim)
+	{
+		if (index >= ItemTexts.Length)
+			return;
+		ItemTexts[index].color = new Color(1, 1, 1, dim ? 0.5f : 1f);
+		ShowText(ItemTexts[index], text);
 	}
 
 	void ShowText(tk2dTextMesh mesh, string text)

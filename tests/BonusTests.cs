@@ -89,7 +89,7 @@ public class BonusTests
 	[Fact]
 	public void PickCreditsItsTotalAndCompletesAfterThePicks()
 	{
-		var view = View<PickRandomBonusView>("ClassicBonus", 9);
+		var view = View<PickRandomBonusView>("ClassicBonus", 12);
 		bool complete = false;
 		view.OnComplete += () => complete = true;
 		user.GetResource("Bonus").Count = 1;
@@ -101,11 +101,11 @@ public class BonusTests
 		view.Items[4].SimulateClick();
 		view.Items[4].SimulateClick();
 		view.Items[0].SimulateClick();
-		Assert.Equal("Pick 1 more", view.PromptText.text);
+		Assert.EndsWith("Pick 1 more", view.PromptText.text);
 		view.Items[8].SimulateClick();
 		EngineHost.RunFor(4);
 		Assert.True(complete);
-		// Three picks of 3 won, the six other items show what they held.
+		// Three picks won, the nine other items show what they held.
 		Assert.DoesNotContain(view.ItemTexts, t => t.text == "?");
 		Assert.Equal(sm.TotalWinnings, new[] { 0, 4, 8 }.Sum(i => double.Parse(view.ItemTexts[i].text)));
 	}
