@@ -71,7 +71,7 @@ public class AdManager
 	{
 		User user = UserManager.Instance.User;
 		Resource gift = user.LastBundleConfig.GetGift("WatchToEarn");
-		user.UpdateResource(new Resource() { Name = gift.Name, Count = gift.Count });
+		user.UpdateResource(gift);
 		user.Stats.TrackInflow("watchToEarn", gift.Count);
 		UserManager.Instance.Save(true);
 		LogEvent("watchToEarnVideoComplete", source);
