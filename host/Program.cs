@@ -1,11 +1,141 @@
-// The host: does Unity's part for the game's scripts. Scene builders and the frame loop come with issue 10.
+// The host: does Unity's part for the game's scripts. It registers the scenes, loads "PreLobby",
+// then runs the frame loop at a fixed step, driven by typed commands on standard input.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+public static class Scenes
+{
+	public static void RegisterAll()
+	{
+		LobbyScenes.Register();
+		SlotScenes.Register();
+	}
+}
 
 public static class Program
 {
+	// Game time run after every command that acts on the game (click, hold, touch, key, pause,
+	// resume), so its first effects show before the next command.
+	const float Settle = 0.25f;
+
 	public static int Main(string[] args)
 	{
-		Console.WriteLine("scene PreLobby is not built yet (issue 10)");
+		int seed;
+		if (!int.TryParse(Environment.GetEnvironmentVariable("SLOTS_SEED"), out seed))
+			seed = 1;
+		EngineHost.Reset(seed);
+		Scenes.RegisterAll();
+		Application.LoadLevel("PreLobby");
+		EngineHost.Step();
+
+		string line;
+		while ((line = Console.In.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#"))
+				continue;
+			Console.WriteLine("> " + line);
+			try
+			{
+				if (!Run(line))
+					return 0;
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("error: " + e.Message);
+			}
+		}
+		EngineHost.ApplicationQuit();
 		return 0;
+	}
+
+	// Runs one command; false on quit.
+	static bool Run(string line)
+	{
+		int space = line.IndexOf(' ');
+		string command = space < 0 ? line : line.Substring(0, space);
+		string arg = space < 0 ? "" : line.Substring(space + 1).Trim();
+		switch (command)
+		{
+		case "click":
+			Item(arg).SimulateClick();
+			break;
+		case "hold":
+			int cut = arg.LastIndexOf(' ');
+			tk2dUIItem item = Item(arg.Substring(0, cut).Trim());
+			item.SimulateDown();
+			EngineHost.RunFor(Seconds(arg.Substring(cut + 1)));
+			item.SimulateUp();
+			break;
+		case "touch":
+			Object(arg).transform.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+			break;
+		case "key":
+			EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+			break;
+		case "wait":
+			EngineHost.RunFor(Seconds(arg));
+			return true;
+		case "pause":
+			EngineHost.ApplicationPause(true);
+			break;
+		case "resume":
+			EngineHost.ApplicationPause(false);
+			break;
+		case "screen":
+			foreach (GameObject root in EngineHost.Roots())
+				Show(root);
+			return true;
+		case "quit":
+			EngineHost.ApplicationQuit();
+			return false;
+		default:
+			Console.WriteLine("commands: click <path>, hold <path> <seconds>, touch <path>, key <KeyCode>, wait <seconds>, pause, resume, screen, quit");
+			return true;
+		}
+		EngineHost.RunFor(Settle);
+		return true;
+	}
+
+	static float Seconds(string text)
+	{
+		return float.Parse(text, CultureInfo.InvariantCulture);
+	}
+
+	static GameObject Object(string path)
+	{
+		GameObject go = EngineHost.Find(path);
+		if (go == null)
+			throw new ArgumentException("no object " + path);
+		return go;
+	}
+
+	static tk2dUIItem Item(string path)
+	{
+		tk2dUIItem item = Object(path).GetComponent<tk2dUIItem>();
+		if (item == null)
+			throw new ArgumentException("no button at " + path);
+		return item;
+	}
+
+	// Prints what is on screen under an active object: dialogs (objects named "...Dialog"),
+	// buttons and texts, each with its path.
+	static void Show(GameObject go)
+	{
+		if (!go.activeSelf)
+			return;
+		string path = EngineHost.PathOf(go);
+		if (go.name.EndsWith("Dialog") || go.transform.parent == null)
+			Console.WriteLine((go.transform.parent == null ? "root " : "dialog ") + path);
+		if (go.GetComponent<tk2dUIItem>() != null)
+			Console.WriteLine("button " + path);
+		tk2dTextMesh text = go.GetComponent<tk2dTextMesh>();
+		if (text != null && !string.IsNullOrEmpty(text.text))
+			Console.WriteLine("text " + path + ": " + text.text);
+		for (int i = 0; i < go.transform.childCount; i++)
+			Show(go.transform.GetChild(i).gameObject);
 	}
 }

@@ -1,0 +1,330 @@
+// The host's "Slot" scene (the MayanLoad loading screen) and the machine levels it loads
+// additively: the GameObjects and the public fields a Unity scene would set. Art is blank.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+public static class SlotScenes
+{
+	// Level indices: "Slot" is SlotLevel, machine i of Machines is FirstMachineLevel + i.
+	public const int SlotLevel = 20;
+	public const int FirstMachineLevel = 21;
+
+	// The machines of the bundle config and the bonus view each one shows (GameLogic.Bonus).
+	public static readonly string[] Machines = { "Classic", "Offer", "Pairs", "HiLo", "Wheel", "Pachinko", "HighRoller" };
+	static readonly string[] BonusViews = { "PickRandomBonusView", "DealNoDealBonusView", "FindPairBonusView", "HiLoBonusView", "WheelBonusView", "PachinkoBonusView", "PickRandomBonusView" };
+
+	public static void Register()
+	{
+		EngineHost.RegisterScene("Slot", SlotLevel, BuildSlot);
+		for (int i = 0; i < Machines.Length; i++)
+		{
+			int machine = i;
+			EngineHost.RegisterScene("Machine" + Machines[i], FirstMachineLevel + i, () => BuildMachine(machine));
+		}
+	}
+
+	// The loading screen: MayanLoad loads the machine level of the LoadTarget behind it.
+	static void BuildSlot()
+	{
+		LoadTarget target = (LoadTarget)UnityEngine.Object.FindObjectOfType(typeof(LoadTarget));
+		int machine = Array.IndexOf(Machines, target.MachineName);
+		if (machine < 0)
+			throw new ArgumentException("no machine level for " + target.MachineName);
+
+		GameObject root = new GameObject("Loading");
+		MayanLoad load = Add<MayanLoad>(root);
+		load.LevelToLoad = FirstMachineLevel + machine;
+		load.LoadingCamera = Add<Camera>(Child(root, "LoadingCamera"));
+		load.Content = Child(root, "Content");
+		load.Progress = Add<tk2dUIProgressBar>(Child(load.Content, "Progress"));
+		load.ContinueButton = Add<tk2dUIItem>(Child(load.Content, "ContinueButton"));
+		load.BG = Child(load.Content, "BG");
+	}
+
+	// One machine level: "UI" (UILogic and its dialogs), "Game" (its screens, background and, last
+	// so that it starts after the screens, GameLogic) and the prefabs GameLogic and the slot views
+	// clone. The level is built inactive and then activated, so every field is set before Awake.
+	static void BuildMachine(int machine)
+	{
+		string name = Machines[machine];
+		prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		UILogic ui = BuildUI(name == "HighRoller");
+
+		GameObject game = new GameObject("Game");
+		game.SetActive(false);
+		GameObject reel = Prefab("Reel");
+		GameObject symbol = Prefab("Symbol");
+		Add<tk2dSpriteAnimator>(symbol);
+		Add<tk2dClippedSprite>(Child(symbol, "SymbolImage"));
+		Add<tk2dClippedSprite>(Child(symbol, "SymbolBG"));
+		SymbolView symbolView = Add<SymbolView>(symbol);
+		symbolView.SymbolImage = Named(symbol, "SymbolImage");
+		symbolView.SymbolBG = Named(symbol, "SymbolBG");
+		Fill(symbolView);
+		ReelView reelView = Add<ReelView>(reel);
+		reelView.SymbolPrefab = symbol;
+		reelView.StickyEffect = Prefab("StickyEffect");
+		Fill(reelView);
+
+		GameObject doubleOrNothing = Prefab("DoubleOrNothing");
+
+		// The screens start before GameLogic, which reads their machines in its Start.
+		SlotMachineView main = BuildSlotView(game, "MainSlot", name, name, true);
+		SlotMachineView freeSpin = BuildSlotView(game, "FreeSpinSlot", name, name + "FreeSpin", false);
+		GameObject bonusObject = Child(game, "Bonus");
+		ScreenBehavior bonus = (ScreenBehavior)Add(bonusObject, typeof(GameLogic).Assembly.GetType(BonusViews[machine]));
+		bonus.ScreenType = "Bonus";
+		Set(bonus, "MachineName", name);
+		Set(bonus, "ConfigName", name + "Bonus");
+		GameObject result = Prefab("Result");
+		Add<tk2dTextMesh>(Child(result, "Text"));
+		Add<tk2dSprite>(Child(result, "Sprite"));
+		Set(bonus, "ResultPrefab", result);
+		ScreenBehavior doubleView = Add<DoubleOrNothingView>(doubleOrNothing);
+		doubleView.ScreenType = "DoubleOrNothing";
+
+		BGManager background = Add<BGManager>(Child(game, "Background"));
+		Fill(background);
+		tk2dSpriteCollectionData artSet = Add<tk2dSpriteCollectionData>(Child(game, "ArtSet"));
+
+		GameLogic logic = Add<GameLogic>(Child(game, "Logic"));
+		logic.UI = ui;
+		logic.Screens = new ScreenBehavior[] { main, freeSpin, bonus, doubleView };
+		logic.MainSlot = main;
+		logic.FreeSpinSlot = freeSpin;
+		logic.Bonus = bonus;
+		logic.DoubleOrNothingPrefab = doubleView;
+		logic.ReelPrefab = reel;
+		logic.Background = background;
+		logic.ArtSet = artSet;
+		logic.HelpDialog = ui.HelpDialog;
+		foreach (ScreenBehavior screen in logic.Screens)
+		{
+			Set(screen, "GameLogic", logic);
+			Fill(screen);
+		}
+		ui.gameObject.SetActive(true);
+		game.SetActive(true);
+	}
+
+	static SlotMachineView BuildSlotView(GameObject game, string objectName, string machineName, string configName, bool primary)
+	{
+		GameObject go = Child(game, objectName);
+		SlotMachineView view = Add<SlotMachineView>(go);
+		view.ScreenType = objectName;
+		view.MachineName = machineName;
+		view.SlotConfigName = configName;
+		view.IsPrimarySlot = primary;
+		view.ReelRect = new Vector4 { x = -500, y = 300, z = 1000, w = 600 };
+		GameObject spawner = Prefab("DooberSpawner");
+		Fill(Add<DooberEmitter>(spawner));
+		view.DooberSpawnerPrefab = spawner;
+		GameObject highlight = Prefab("Highlight");
+		Fill(Add<Highlight>(highlight));
+		view.HighlightEffect = highlight;
+		view.PaylineRenderer = Prefab("PaylineRenderer");
+		Add<Trail>(view.PaylineRenderer);
+		view.BorderRenderer = Prefab("BorderRenderer");
+		Add<Trail>(view.BorderRenderer);
+		view.SwapAnimationDoober = Add<SwapAnimationDoober>(Prefab("SwapAnimationDoober"));
+		view.ResourceGrantDoober = Add<Doober>(Prefab("ResourceGrantDoober"));
+		Add<tk2dSprite>(view.ResourceGrantDoober.gameObject);
+		view.ResourceGrantEffects = new List<GameObject>();
+		return view;
+	}
+
+	// The UI: HUD buttons wired to UILogic's handlers, every dialog, text and camera UILogic uses.
+	static UILogic BuildUI(bool highRoller)
+	{
+		GameObject root = new GameObject("UI");
+		root.SetActive(false);
+		UILogic ui = Add<UILogic>(root);
+		ui.Camera = Add<Camera>(Child(root, "Camera"));
+		ui.FlipCamera = Add<Camera>(Child(root, "FlipCamera"));
+		ui.FlashingShader = Shader.Find("Flashing");
+		ui.NormalShader = Shader.Find("Normal");
+
+		GameObject hud = Child(root, "HUD");
+		ui.SlotUI = new GameObject[] { hud };
+		tk2dUIItem spin = Button(hud, "SpinButton", root, null, "UISpin_Down", "UISpin_Up");
+		ui.SpinButtonArt = Add<tk2dSprite>(Child(spin.gameObject, "SpinButtonArt"));
+		ui.SpinButtonText = Add<tk2dTextMesh>(Child(spin.gameObject, "SpinButtonText"));
+		ui.BetAddButton = Button(hud, "BetAddButton", root, "UIAddBet", null, null);
+		ui.BetSubtractButton = Button(hud, "BetSubtractButton", root, "UISubBet", null, null);
+		Button(hud, "MenuButton", root, "UIMenu", null, null);
+		Fill(Add<QuestButton>(Button(hud, "QuestsButton", root, "UIQuests", null, null).gameObject));
+		ui.CreditDisplay = Add<tk2dTextMesh>(Child(hud, "CreditDisplay"));
+		ui.BetDisplay = Add<tk2dTextMesh>(Child(hud, "BetDisplay"));
+		ui.WinDisplay = Add<tk2dTextMesh>(Child(hud, "WinDisplay"));
+		ui.NotifDisplay = Add<tk2dTextMesh>(Child(hud, "NotifDisplay"));
+		ui.LevelUI = Add<LevelUI>(Child(hud, "LevelUI"));
+		ui.AchievementUI = Child(hud, "AchievementUI");
+		Add<tk2dUIItem>(Child(ui.AchievementUI, "HelpTrigger"));
+		ui.AchievementButton = Add<tk2dUIItem>(Child(ui.AchievementUI, "AchievementButton"));
+		MoreGamesButton moreGames = Add<MoreGamesButton>(Child(root, "MoreGamesButton"));
+		ui.MoreGamesButton = Add<tk2dUIItem>(moreGames.gameObject);
+		moreGames.PlacementName = "more_games";
+		moreGames.Notif = Add<NotifJewel>(Child(moreGames.gameObject, "Notif"));
+		moreGames.Notif.DateTimeKey = "MoreGames";
+
+		// Dialogs start hidden, except help, which a machine opens with.
+		ui.TransitionDialog = Child(root, "TransitionDialog");
+		Button(ui.TransitionDialog, "ConfirmButton", root, "UITransitionConfirm", null, null);
+		ui.FreeSpinSummaryDialog = Child(root, "FreeSpinSummaryDialog");
+		Add<tk2dTextMesh>(Child(ui.FreeSpinSummaryDialog, "Text"));
+		ui.HelpDialog = Add<HelpDialog>(Child(root, "HelpDialog"));
+		ui.PurchaseDialog = Add<PurchaseDialog>(Child(root, "PurchaseDialog"));
+		ui.PurchaseDialog.Buttons = new PurchaseButton[6];
+		for (int i = 0; i < ui.PurchaseDialog.Buttons.Length; i++)
+			ui.PurchaseDialog.Buttons[i] = Add<PurchaseButton>(Child(ui.PurchaseDialog.gameObject, "PurchaseButton" + i));
+		ui.RateAppFlow = Add<RateAppFlow>(Child(root, "RateAppFlow"));
+		ui.RateAppFlow.RateAppDialog = Add<RateAppDialog>(Child(ui.RateAppFlow.gameObject, "RateAppDialog"));
+		ui.RateAppFlow.RateAppDialog.StarButton = new tk2dUIItem[5];
+		for (int i = 0; i < 5; i++)
+			ui.RateAppFlow.RateAppDialog.StarButton[i] = Add<tk2dUIItem>(Child(ui.RateAppFlow.RateAppDialog.gameObject, "StarButton" + (i + 1)));
+		ui.QuestDialog = Add<QuestDialog>(Child(root, "QuestDialog"));
+		FBViralDialog viral = Add<FBViralDialog>(Child(root, "FBViralDialog"));
+		Fill(viral);
+		Button(hud, "FacebookButton", viral.gameObject, "Open", null, null);
+		MFSDialog gifts = Add<MFSDialog>(Child(root, "MFSDialog"));
+		Fill(gifts);
+		Fill(Add<NetworkIssuesDialog>(Child(root, "NetworkIssuesDialog")));
+		UserModNotif notif = Add<UserModNotif>(Child(root, "UserModNotif"));
+		Fill(notif);
+		Button(notif.gameObject, "PlayButton", notif.gameObject, "UIPlay", null, null);
+		if (highRoller)
+		{
+			ui.AchievementsDialog = Add<AchievementDialog>(Prefab("AchievementsDialog"));
+			Fill(ui.AchievementsDialog);
+			ui.AchievementInfoDialog = Add<AchievementInfoDialog>(Prefab("AchievementInfoDialog"));
+			Fill(ui.AchievementInfoDialog);
+		}
+		Fill(ui);
+		Add<tk2dSprite>(Child(ui.MenuDialog.MuteSound.gameObject, "Art"));
+		Add<tk2dSprite>(Child(ui.MenuDialog.MuteMusic.gameObject, "Art"));
+		foreach (string dialog in new string[] { "TransitionDialog", "FreeSpinSummaryDialog", "LevelUpDialog", "GenericTextDialog", "MenuDialog",
+			"OutOfCreditsDialog", "BigWin", "BetReminderDialog", "PurchaseDialog", "QuestDialog", "QuestCompleteDialog", "WatchToEarnDialog",
+			"RedeemedCreditsDialog", "FBViralDialog", "MFSDialog", "NetworkIssuesDialog", "UserModNotif", "ModalBG", "BoardWinDisplay",
+			"LargeNotifDisplay", "DoubleOrNothingButton", "WatchToEarnButton" })
+			Named(root, dialog).SetActive(false);
+		foreach (string dialog in new string[] { "RateAppDialog", "RateAppRequest", "RateAppFeedback" })
+			Named(ui.RateAppFlow.gameObject, dialog).SetActive(false);
+		Named(ui.PurchaseDialog.gameObject, "WaitingDialog").SetActive(false);
+		return ui;
+	}
+
+	// A button under parent that sends its click, down and up to target's methods of those names.
+	static tk2dUIItem Button(GameObject parent, string name, GameObject target, string click, string down, string up)
+	{
+		tk2dUIItem item = Add<tk2dUIItem>(Child(parent, name));
+		Set(item, "sendMessageTarget", target);
+		Set(item, "SendMessageOnClickMethodName", click);
+		Set(item, "SendMessageOnDownMethodName", down);
+		Set(item, "SendMessageOnUpMethodName", up);
+		return item;
+	}
+
+	// The machine level's prefabs hang under the inactive root "Prefabs": they stay out of the
+	// frame loop, and a clone made by Instantiate comes out active, as from a prefab asset.
+	static GameObject prefabs;
+
+	static GameObject Prefab(string name)
+	{
+		return Child(prefabs, name);
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	static GameObject Named(GameObject parent, string name)
+	{
+		return parent.transform.FindChild(name).gameObject;
+	}
+
+	static T Add<T>(GameObject go) where T : Component
+	{
+		return go.AddComponent<T>();
+	}
+
+	static Component Add(GameObject go, Type type)
+	{
+		return (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(type).Invoke(go, null);
+	}
+
+	static void Set(Component c, string field, object value)
+	{
+		FieldInfo f = c.GetType().GetField(field);
+		if (f != null)
+			f.SetValue(c, value);
+	}
+
+	// Fills every unset public field of c as a scene would: a GameObject, text, button, sprite,
+	// camera or game component gets a child object named after the field, a "...Prefab" field a
+	// prefab (game components, new or set by the builder, are filled the same way); arrays of
+	// buttons get twelve, other arrays and lists start empty. The game logic links are set by hand.
+	static void Fill(Component c)
+	{
+		Fill(c, new HashSet<Component>());
+	}
+
+	static void Fill(Component c, HashSet<Component> done)
+	{
+		if (!done.Add(c))
+			return;
+		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			Type t = f.FieldType;
+			object value = f.GetValue(c);
+			if (t.IsValueType || t == typeof(string) || typeof(Delegate).IsAssignableFrom(t) || Array.IndexOf(Unfilled, f.Name) >= 0)
+				continue;
+			if (value == null && t.IsArray)
+			{
+				Array items = Array.CreateInstance(t.GetElementType(), t.GetElementType() == typeof(tk2dUIItem) ? 12 : 0);
+				for (int i = 0; i < items.Length; i++)
+				{
+					items.SetValue(Add<tk2dUIItem>(Child(c.gameObject, f.Name + (i + 1))), i);
+					Add<tk2dSprite>(((Component)items.GetValue(i)).gameObject);
+				}
+				f.SetValue(c, items);
+			}
+			else if (value == null && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+				f.SetValue(c, Activator.CreateInstance(t));
+			else if (value == null && f.Name.Contains("Prefab"))
+			{
+				GameObject prefab = Prefab(f.Name.Replace("Prefab", ""));
+				if (t == typeof(GameObject))
+					f.SetValue(c, prefab);
+				else if (typeof(Component).IsAssignableFrom(t))
+				{
+					Component added = Add(prefab, t);
+					f.SetValue(c, added);
+					if (t.Assembly == typeof(GameLogic).Assembly)
+						Fill(added, done);
+				}
+			}
+			else if (value == null && t == typeof(GameObject))
+				f.SetValue(c, Child(c.gameObject, f.Name));
+			else if (value == null && t == typeof(Shader))
+				f.SetValue(c, Shader.Find(f.Name));
+			else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(GameLogic) && t != typeof(UILogic) && !typeof(ScreenBehavior).IsAssignableFrom(t))
+			{
+				Component added = value == null ? Add(Child(c.gameObject, f.Name), t) : (Component)value;
+				f.SetValue(c, added);
+				if (t.Assembly == typeof(GameLogic).Assembly)
+					Fill(added, done);
+			}
+		}
+	}
+
+	// Fields a scene leaves empty: the achievement dialogs exist only on the high-roller machine;
+	// the symbol background effect is optional.
+	static readonly string[] Unfilled = { "AchievementsDialog", "AchievementInfoDialog", "SymbolBGEffectPrefab" };
+}
