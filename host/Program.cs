@@ -100,14 +100,36 @@ public static class Program
 		return true;
 	}
 
+	// A dialog that hides its panel stays active with nothing active under it.
+	static bool Shown(GameObject go)
+	{
+		for (int i = 0; i < go.transform.childCount; i++)
+			if (go.transform.GetChild(i).gameObject.activeSelf)
+				return true;
+		return go.transform.childCount == 0;
+	}
+
 	static float Seconds(string text)
 	{
 		return float.Parse(text, CultureInfo.InvariantCulture);
 	}
 
+	// A path whose last name ends in "#n" picks the n-th child of that name (1 for the first), as
+	// for the reels a slot clones from one prefab: "Game/MainSlot/Content/Reel(Clone)#3".
 	static GameObject Object(string path)
 	{
 		GameObject go = EngineHost.Find(path);
+		int hash = path.LastIndexOf('#');
+		int slash = path.LastIndexOf('/');
+		if (go == null && hash > slash && slash > 0)
+		{
+			GameObject parent = EngineHost.Find(path.Substring(0, slash));
+			string name = path.Substring(slash + 1, hash - slash - 1);
+			int n = int.Parse(path.Substring(hash + 1));
+			for (int i = 0; parent != null && i < parent.transform.childCount && go == null; i++)
+				if (parent.transform.GetChild(i).name == name && --n == 0)
+					go = parent.transform.GetChild(i).gameObject;
+		}
 		if (go == null)
 			throw new ArgumentException("no object " + path);
 		return go;
@@ -121,15 +143,19 @@ public static class Program
 		return item;
 	}
 
-	// Prints what is on screen under an active object: dialogs (objects named "...Dialog"),
-	// buttons and texts, each with its path.
+	// Prints what is on screen under an active object: roots, dialogs (objects named "...Dialog"),
+	// slot and bonus views, buttons and texts, each with its path.
 	static void Show(GameObject go)
 	{
 		if (!go.activeSelf)
 			return;
 		string path = EngineHost.PathOf(go);
-		if (go.name.EndsWith("Dialog") || go.transform.parent == null)
-			Console.WriteLine((go.transform.parent == null ? "root " : "dialog ") + path);
+		if (go.transform.parent == null)
+			Console.WriteLine("root " + path);
+		else if (go.name.EndsWith("Dialog") && Shown(go))
+			Console.WriteLine("dialog " + path);
+		if (go.GetComponent<ScreenBehavior>() != null)
+			Console.WriteLine("view " + path);
 		if (go.GetComponent<tk2dUIItem>() != null)
 			Console.WriteLine("button " + path);
 		tk2dTextMesh text = go.GetComponent<tk2dTextMesh>();

@@ -165,6 +165,9 @@ public static class SlotScenes
 		ui.AchievementUI = Child(hud, "AchievementUI");
 		Add<tk2dUIItem>(Child(ui.AchievementUI, "HelpTrigger"));
 		ui.AchievementButton = Add<tk2dUIItem>(Child(ui.AchievementUI, "AchievementButton"));
+		ui.FireText = Add<tk2dTextMesh>(Child(ui.AchievementUI, "FireText"));
+		ui.WaterText = Add<tk2dTextMesh>(Child(ui.AchievementUI, "WaterText"));
+		ui.LightningText = Add<tk2dTextMesh>(Child(ui.AchievementUI, "LightningText"));
 		MoreGamesButton moreGames = Add<MoreGamesButton>(Child(root, "MoreGamesButton"));
 		ui.MoreGamesButton = Add<tk2dUIItem>(moreGames.gameObject);
 		moreGames.PlacementName = "more_games";
@@ -180,7 +183,11 @@ public static class SlotScenes
 		ui.PurchaseDialog = Add<PurchaseDialog>(Child(root, "PurchaseDialog"));
 		ui.PurchaseDialog.Buttons = new PurchaseButton[6];
 		for (int i = 0; i < ui.PurchaseDialog.Buttons.Length; i++)
-			ui.PurchaseDialog.Buttons[i] = Add<PurchaseButton>(Child(ui.PurchaseDialog.gameObject, "PurchaseButton" + i));
+		{
+			GameObject button = Child(ui.PurchaseDialog.gameObject, "PurchaseButton" + (i + 1));
+			Add<tk2dUIItem>(button);
+			ui.PurchaseDialog.Buttons[i] = Add<PurchaseButton>(button);
+		}
 		ui.RateAppFlow = Add<RateAppFlow>(Child(root, "RateAppFlow"));
 		ui.RateAppFlow.RateAppDialog = Add<RateAppDialog>(Child(ui.RateAppFlow.gameObject, "RateAppDialog"));
 		ui.RateAppFlow.RateAppDialog.StarButton = new tk2dUIItem[5];
@@ -204,17 +211,40 @@ public static class SlotScenes
 			Fill(ui.AchievementInfoDialog);
 		}
 		Fill(ui);
+		// These dialogs stay active and show or hide a panel that holds their buttons and texts.
+		Panel(ui.PurchaseDialog.WaitingDialog, ui.PurchaseDialog.CloseWaitingDialogButton, ui.PurchaseDialog.CustomerSupportButton, ui.PurchaseDialog.WaitingDialogText);
+		Panel(ui.PurchaseDialog.Content, Children(ui.PurchaseDialog.gameObject, ui.PurchaseDialog.Content, ui.PurchaseDialog.WaitingDialog));
+		Panel(ui.QuestDialog.ScrollContainer.gameObject, Children(ui.QuestDialog.gameObject, ui.QuestDialog.ScrollContainer.gameObject));
+		ui.QuestDialog.ScrollContainer.contentContainer = ui.QuestDialog.ContentContainer;
+		Panel(viral.Content, Children(viral.gameObject, viral.Content));
 		Add<tk2dSprite>(Child(ui.MenuDialog.MuteSound.gameObject, "Art"));
 		Add<tk2dSprite>(Child(ui.MenuDialog.MuteMusic.gameObject, "Art"));
 		foreach (string dialog in new string[] { "TransitionDialog", "FreeSpinSummaryDialog", "LevelUpDialog", "GenericTextDialog", "MenuDialog",
-			"OutOfCreditsDialog", "BigWin", "BetReminderDialog", "PurchaseDialog", "QuestDialog", "QuestCompleteDialog", "WatchToEarnDialog",
-			"RedeemedCreditsDialog", "FBViralDialog", "MFSDialog", "NetworkIssuesDialog", "UserModNotif", "ModalBG", "BoardWinDisplay",
+			"OutOfCreditsDialog", "BigWin", "BetReminderDialog", "QuestCompleteDialog", "WatchToEarnDialog",
+			"RedeemedCreditsDialog", "MFSDialog", "NetworkIssuesDialog", "UserModNotif", "ModalBG", "BoardWinDisplay",
 			"LargeNotifDisplay", "DoubleOrNothingButton", "WatchToEarnButton" })
 			Named(root, dialog).SetActive(false);
 		foreach (string dialog in new string[] { "RateAppDialog", "RateAppRequest", "RateAppFeedback" })
 			Named(ui.RateAppFlow.gameObject, dialog).SetActive(false);
-		Named(ui.PurchaseDialog.gameObject, "WaitingDialog").SetActive(false);
 		return ui;
+	}
+
+	// Moves the parts under panel and hides it.
+	static void Panel(GameObject panel, params Component[] parts)
+	{
+		foreach (Component part in parts)
+			part.transform.parent = panel.transform;
+		panel.SetActive(false);
+	}
+
+	// The children of go other than those kept.
+	static Component[] Children(GameObject go, params GameObject[] kept)
+	{
+		List<Component> children = new List<Component>();
+		for (int i = 0; i < go.transform.childCount; i++)
+			if (Array.IndexOf(kept, go.transform.GetChild(i).gameObject) < 0)
+				children.Add(go.transform.GetChild(i));
+		return children.ToArray();
 	}
 
 	// A button under parent that sends its click, down and up to target's methods of those names.
@@ -285,7 +315,13 @@ public static class SlotScenes
 			object value = f.GetValue(c);
 			if (t.IsValueType || t == typeof(string) || typeof(Delegate).IsAssignableFrom(t) || Array.IndexOf(Unfilled, f.Name) >= 0)
 				continue;
-			if (value == null && t.IsArray)
+			if (value != null && t.IsArray)
+			{
+				foreach (object item in (Array)value)
+					if (item is Component && item.GetType().Assembly == typeof(GameLogic).Assembly)
+						Fill((Component)item, done);
+			}
+			else if (value == null && t.IsArray)
 			{
 				Array items = Array.CreateInstance(t.GetElementType(), t.GetElementType() == typeof(tk2dUIItem) ? 12 : 0);
 				for (int i = 0; i < items.Length; i++)
@@ -320,8 +356,18 @@ public static class SlotScenes
 				f.SetValue(c, added);
 				if (t.Assembly == typeof(GameLogic).Assembly)
 					Fill(added, done);
+				else
+					EmptyArrays(added);
 			}
 		}
+	}
+
+	// An outside component (as a sprite animation library) starts with empty lists, not null.
+	static void EmptyArrays(Component c)
+	{
+		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+			if (f.FieldType.IsArray && f.GetValue(c) == null)
+				f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
 	}
 
 	// Fields a scene leaves empty: the achievement dialogs exist only on the high-roller machine;
