@@ -197,6 +197,8 @@ public static class SlotScenes
 		FBViralDialog viral = Add<FBViralDialog>(Child(root, "FBViralDialog"));
 		Fill(viral);
 		Button(hud, "FacebookButton", viral.gameObject, "Open", null, null);
+		Wire(viral.InviteButton, viral.gameObject, "InviteChain");
+		Wire(viral.LogInButton, viral.gameObject, "GrantLoginReward");
 		MFSDialog gifts = Add<MFSDialog>(Child(root, "MFSDialog"));
 		Fill(gifts);
 		Fill(Add<NetworkIssuesDialog>(Child(root, "NetworkIssuesDialog")));
@@ -217,8 +219,6 @@ public static class SlotScenes
 		Panel(ui.QuestDialog.ScrollContainer.gameObject, Children(ui.QuestDialog.gameObject, ui.QuestDialog.ScrollContainer.gameObject));
 		ui.QuestDialog.ScrollContainer.contentContainer = ui.QuestDialog.ContentContainer;
 		Panel(viral.Content, Children(viral.gameObject, viral.Content));
-		Add<tk2dSprite>(Child(ui.MenuDialog.MuteSound.gameObject, "Art"));
-		Add<tk2dSprite>(Child(ui.MenuDialog.MuteMusic.gameObject, "Art"));
 		foreach (string dialog in new string[] { "TransitionDialog", "FreeSpinSummaryDialog", "LevelUpDialog", "GenericTextDialog", "MenuDialog",
 			"OutOfCreditsDialog", "BigWin", "BetReminderDialog", "QuestCompleteDialog", "WatchToEarnDialog",
 			"RedeemedCreditsDialog", "MFSDialog", "NetworkIssuesDialog", "UserModNotif", "ModalBG", "BoardWinDisplay",
@@ -247,14 +247,21 @@ public static class SlotScenes
 		return children.ToArray();
 	}
 
+	static void Wire(tk2dUIItem item, GameObject target, string click)
+	{
+		item.sendMessageTarget = target;
+		item.SendMessageOnClickMethodName = click;
+	}
+
 	// A button under parent that sends its click, down and up to target's methods of those names.
 	static tk2dUIItem Button(GameObject parent, string name, GameObject target, string click, string down, string up)
 	{
 		tk2dUIItem item = Add<tk2dUIItem>(Child(parent, name));
-		Set(item, "sendMessageTarget", target);
-		Set(item, "SendMessageOnClickMethodName", click);
-		Set(item, "SendMessageOnDownMethodName", down);
-		Set(item, "SendMessageOnUpMethodName", up);
+		Add<tk2dSprite>(item.gameObject);
+		item.sendMessageTarget = target;
+		item.SendMessageOnClickMethodName = click;
+		item.SendMessageOnDownMethodName = down;
+		item.SendMessageOnUpMethodName = up;
 		return item;
 	}
 
@@ -297,7 +304,8 @@ public static class SlotScenes
 	}
 
 	// Fills every unset public field of c as a scene would: a GameObject, text, button, sprite,
-	// camera or game component gets a child object named after the field, a "...Prefab" field a
+	// camera or game component gets a child object named after the field (a button with its
+	// sprite), a "...Prefab" field a
 	// prefab (game components, new or set by the builder, are filled the same way); arrays of
 	// buttons get twelve, other arrays and lists start empty. The game logic links are set by hand.
 	static void Fill(Component c)
@@ -354,6 +362,8 @@ public static class SlotScenes
 			{
 				Component added = value == null ? Add(Child(c.gameObject, f.Name), t) : (Component)value;
 				f.SetValue(c, added);
+				if (value == null && t == typeof(tk2dUIItem))
+					Add<tk2dSprite>(added.gameObject);
 				if (t.Assembly == typeof(GameLogic).Assembly)
 					Fill(added, done);
 				else
