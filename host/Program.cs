@@ -27,9 +27,11 @@ public static class Program
 		if (!int.TryParse(Environment.GetEnvironmentVariable("SLOTS_SEED"), out seed))
 			seed = 1;
 		EngineHost.Reset(seed);
+		EngineHost.Output += Print;
 		Scenes.RegisterAll();
 		Application.LoadLevel("PreLobby");
 		EngineHost.Step();
+		Flush();
 
 		string line;
 		while ((line = Console.In.ReadLine()) != null)
@@ -41,15 +43,51 @@ public static class Program
 			try
 			{
 				if (!Run(line))
-					return 0;
+					break;
 			}
 			catch (Exception e)
 			{
 				Console.WriteLine("error: " + e.Message);
 			}
+			Flush();
 		}
-		EngineHost.ApplicationQuit();
+		if (line == null)
+			EngineHost.ApplicationQuit();
+		Flush();
 		return 0;
+	}
+
+	// Committed texts are shown once per command: the last text of each object, when it differs
+	// from what was shown before (a rolling counter shows where it ended). Other lines print at once.
+	static readonly Dictionary<string, string> shown = new Dictionary<string, string>();
+	static readonly List<string> changed = new List<string>();
+	static readonly Dictionary<string, string> latest = new Dictionary<string, string>();
+
+	static void Print(string line)
+	{
+		int colon = line.IndexOf(": ");
+		if (!line.StartsWith("text ") || colon < 0)
+		{
+			Console.WriteLine(line);
+			return;
+		}
+		string path = line.Substring(5, colon - 5);
+		if (!latest.ContainsKey(path))
+			changed.Add(path);
+		latest[path] = line.Substring(colon + 2);
+	}
+
+	static void Flush()
+	{
+		foreach (string path in changed)
+		{
+			string old;
+			if (!shown.TryGetValue(path, out old) || old != latest[path])
+				Console.WriteLine("text " + path + ": " + latest[path]);
+			shown[path] = latest[path];
+		}
+		changed.Clear();
+		latest.Clear();
 	}
 
 	// Runs one command; false on quit.

@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Text.Json;
 using UnityEngine;
 
 public static class SlotScenes
@@ -50,6 +51,9 @@ public static class SlotScenes
 	static void BuildMachine(int machine)
 	{
 		string name = Machines[machine];
+		TextAsset bonusConfig = Resources.Load(name + "Bonus") as TextAsset;
+		JsonElement items;
+		itemCount = bonusConfig != null && JsonDocument.Parse(bonusConfig.bytes).RootElement.TryGetProperty("Items", out items) ? items.GetInt32() : 12;
 		prefabs = new GameObject("Prefabs");
 		prefabs.SetActive(false);
 		UILogic ui = BuildUI(name == "HighRoller");
@@ -307,7 +311,12 @@ public static class SlotScenes
 	// camera or game component gets a child object named after the field (a button with its
 	// sprite), a "...Prefab" field a
 	// prefab (game components, new or set by the builder, are filled the same way); arrays of
-	// buttons get twelve, other arrays and lists start empty. The game logic links are set by hand.
+	// buttons or texts get itemCount, other arrays and lists start empty. The game logic links are
+	// set by hand.
+	// How many buttons (and texts) an array of them gets: the pick bonus's "Items" when its config
+	// names them, else twelve.
+	static int itemCount = 12;
+
 	static void Fill(Component c)
 	{
 		Fill(c, new HashSet<Component>());
@@ -331,11 +340,15 @@ public static class SlotScenes
 			}
 			else if (value == null && t.IsArray)
 			{
-				Array items = Array.CreateInstance(t.GetElementType(), t.GetElementType() == typeof(tk2dUIItem) ? 12 : 0);
+				Type element = t.GetElementType();
+				bool parts = element == typeof(tk2dUIItem) || element == typeof(tk2dTextMesh);
+				Array items = Array.CreateInstance(element, parts ? itemCount : 0);
 				for (int i = 0; i < items.Length; i++)
 				{
-					items.SetValue(Add<tk2dUIItem>(Child(c.gameObject, f.Name + (i + 1))), i);
-					Add<tk2dSprite>(((Component)items.GetValue(i)).gameObject);
+					Component item = Add(Child(c.gameObject, f.Name + (i + 1)), element);
+					if (element == typeof(tk2dUIItem))
+						Add<tk2dSprite>(item.gameObject);
+					items.SetValue(item, i);
 				}
 				f.SetValue(c, items);
 			}
