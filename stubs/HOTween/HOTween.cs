@@ -333,7 +333,7 @@ namespace Holoville.HOTween.Core
 				return;
 			}
 			int loop = float.IsInfinity(d) ? 0 : (int)(t / d);
-			Render(loop, t - loop * d);
+			Render(loop, float.IsInfinity(d) ? t : t - loop * d);
 		}
 	}
 
