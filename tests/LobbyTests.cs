@@ -12,8 +12,7 @@ public class LobbyTests
 		EngineHost.Reset();
 		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "lobbytests-" + Guid.NewGuid().ToString("N"));
 		typeof(AssetBundleManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		LobbyScenes.Register();
-		EngineHost.RegisterScene("Slot", 3, () => new GameObject("SlotMarker"));
+		Scenes.RegisterAll();
 		Application.LoadLevel("PreLobby");
 		for (int i = 0; i < 600 && EngineHost.Find("Lobby") == null; i++)
 			EngineHost.Step();
@@ -68,7 +67,7 @@ public class LobbyTests
 		Assert.Equal("Classic", target.MachineName);
 		Assert.Equal("local", target.LoadType);
 		Assert.False(target.IsHighRoller);
-		Assert.NotNull(EngineHost.Find("SlotMarker"));
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(MayanLoad)));
 		Assert.Equal("Classic", SlotLoader.LatestMachine);
 		Assert.Null(SlotLoader.LatestLoader);
 	}
@@ -111,5 +110,23 @@ public class LobbyTests
 		ClickPlay("Wheel");
 		EngineHost.RunFor(1f);
 		Assert.Equal("Wheel", Target().MachineName);
+	}
+
+	[Fact]
+	public void LobbyFromAMachineAndBackEntersPlayingAgain()
+	{
+		StartToLobby();
+		ClickPlay("Classic");
+		EngineHost.RunFor(2f);
+		Assert.IsType<PlayingGameState>(GameStateMachine.Instance.CurrentState);
+
+		EngineHost.PressKey(KeyCode.Escape);
+		EngineHost.RunFor(1f);
+		Assert.IsType<LobbyGameState>(GameStateMachine.Instance.CurrentState);
+
+		ClickPlay("Offer");
+		EngineHost.RunFor(2f);
+		Assert.IsType<PlayingGameState>(GameStateMachine.Instance.CurrentState);
+		Assert.Equal("Offer", Assert.Single(UnityEngine.Object.FindObjectsOfType<LoadTarget>()).MachineName);
 	}
 }

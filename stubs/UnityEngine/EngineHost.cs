@@ -71,6 +71,9 @@ namespace UnityEngine
 			now += FixedStep;
 			keysDown = keysPressed;
 			keysPressed = new HashSet<KeyCode>();
+			// A Destroy from a host command (between frames) is done before the frame, as in Unity.
+			foreach (Object o in toDestroy.ToArray()) DestroyNow(o);
+			toDestroy.Clear();
 			RunSceneLoads();
 			for (int pass = 0; pass < 5; pass++)
 			{
