@@ -45,6 +45,14 @@ public class LobbyTests
 	}
 
 	[Fact]
+	public void DownloadedBackgroundReloadsTheLobbyWhichShowsIt()
+	{
+		StartToLobby();
+		Assert.NotNull(EngineHost.Find("Lobby/Temple(Clone)"));
+		Assert.IsType<LobbyGameState>(GameStateMachine.Instance.CurrentState);
+	}
+
+	[Fact]
 	public void MapPinTogglesItsActionButton()
 	{
 		StartToLobby();
