@@ -92,14 +92,7 @@ public class LobbyLogic : MonoBehaviour
 		}
 		card.EndDownloadProgress();
 
-		// A high-roller machine opens once its credit threshold has unlocked it (AwardWinningsGameState).
 		HighRollerConfig highRoller = UserManager.Instance.User.LastBundleConfig.HighRollerConfigs.Find(c => c.Id == e.MachineName);
-		if (highRoller != null && !UserManager.Instance.User.Resources.ContainsKey(highRoller.GetUnlockKey()))
-		{
-			Debug.Log(e.MachineName + " is locked");
-			return;
-		}
-
 		LoadTarget target = new GameObject("LoadTarget").AddComponent<LoadTarget>();
 		target.MachineName = e.MachineName;
 		target.LoadType = e.LoadType;

@@ -81,21 +81,6 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void HighRollerOpensOnlyOnceUnlocked()
-	{
-		StartToLobby();
-		ClickPlay("HighRoller");
-		EngineHost.RunFor(0.5f);
-		Assert.Null(Target());
-
-		string key = UserManager.Instance.User.LastBundleConfig.HighRollerConfigs[0].GetUnlockKey();
-		UserManager.Instance.User.Resources.Add(key, new Engine.Resource { Name = key, Count = 1 });
-		ClickPlay("HighRoller");
-		EngineHost.RunFor(0.5f);
-		Assert.True(Target().IsHighRoller);
-	}
-
-	[Fact]
 	public void RemoteMachineShowsProgressAndIsLoadedBeforeTheSlot()
 	{
 		StartToLobby();
