@@ -14,6 +14,8 @@ using Engine;
 /// </summary>
 public class BigWin : MonoBehaviour
 {
+	public tk2dTextMesh Title;
+
 	public event Action OnShakeScreen;
 	public event Action<float> OnMusicPlayed;
 
@@ -39,12 +41,8 @@ public class BigWin : MonoBehaviour
 		if (banner != null)
 			banner.Kill();
 
-		tk2dTextMesh title = GetComponentInChildren<tk2dTextMesh>();
-		if (title != null)
-		{
-			title.text = Titles[type];
-			title.Commit();
-		}
+		Title.text = Titles[type];
+		Title.Commit();
 
 		transform.localScale = Vector3.zero;
 		banner = new Sequence();

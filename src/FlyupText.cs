@@ -11,12 +11,12 @@ using Engine;
 public class FlyupText : MonoBehaviour
 {
 	public bool SmallMode;
+	public tk2dTextMesh Text;
 
 	public void Fire(string text, Vector3 position)
 	{
-		tk2dTextMesh mesh = GetComponentInChildren<tk2dTextMesh>();
-		mesh.text = text;
-		mesh.Commit();
+		Text.text = text;
+		Text.Commit();
 
 		transform.position = position;
 		if (SmallMode)

@@ -14,6 +14,7 @@ using Engine;
 public class LevelUI : MonoBehaviour
 {
 	public GameObject Diamonds;
+	public tk2dUIProgressBar Bar;
 
 	double exp;
 	public double Exp
@@ -23,13 +24,12 @@ public class LevelUI : MonoBehaviour
 		{
 			exp = value;
 
-			tk2dUIProgressBar bar = GetComponentInChildren<tk2dUIProgressBar>();
 			Level level = UserManager.Instance.User.Level;
 			Level next = GameConfig.Instance.Levels.Find(l => l.LevelNum == level.LevelNum + 1);
-			if (bar == null || next == null)
+			if (next == null)
 				return;
 
-			bar.Value = (float)Math.Min(1, Math.Max(0, (exp - level.RequiredExp) / (next.RequiredExp - level.RequiredExp)));
+			Bar.Value = (float)Math.Min(1, Math.Max(0, (exp - level.RequiredExp) / (next.RequiredExp - level.RequiredExp)));
 		}
 	}
 
