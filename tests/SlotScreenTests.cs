@@ -219,4 +219,34 @@ public class SlotScreenTests
 		Assert.Equal(credits + 5000, user.Credits);
 		Assert.Equal(user.Credits, game.UI.Credits);
 	}
+
+	[Fact]
+	public void DoubleOrNothingRedAndHeartResolveTheirRounds()
+	{
+		OpenClassic();
+		StopAt(main, "Seven");
+		Click("UI/HUD/SpinButton");
+		RunUntil(() => slot.CurrentState is IdleGameState, 30);
+		double credits = user.Credits;
+		int drawn = user.DoubleOrNothingData.History.Count;
+		DoubleOrNothingView view = (DoubleOrNothingView)game.DoubleOrNothing;
+
+		Click("UI/DoubleOrNothingButton");
+		RunUntil(() => game.CurrentScreen == view, 10);
+		int rounds = 0;
+		// Red (colour) first, then Heart (suit), until a loss or the session's last bet.
+		for (; game.CurrentScreen == view && rounds < 5; rounds++)
+		{
+			RunUntil(() => view.StateMachine.CurrentState is DoubleOrNothingChoiceState, 5);
+			(rounds == 0 ? view.RedButton : view.HeartButton).SimulateClick();
+			RunUntil(() => !(view.StateMachine.CurrentState is DoubleOrNothingResultState) || game.CurrentScreen != view, 10);
+		}
+		RunUntil(() => game.CurrentScreen == main && slot.CurrentState is IdleGameState, 20);
+
+		Assert.True(rounds >= 2);
+		Assert.Equal(drawn + rounds, user.DoubleOrNothingData.History.Count);
+		Assert.IsType<IdleGameState>(slot.CurrentState);
+		Assert.Equal(credits + slot.LastSpin.Result.Winnings.OfType<BonusWinning>().Single().Payout.Amount, user.Credits);
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }
