@@ -74,14 +74,17 @@ public class ServicesTests
 		double credits = Player.Credits;
 
 		dialog.BuyButton.SimulateClick();
+		Assert.True(dialog.WaitingDialog.activeSelf);
+		Assert.Equal("Waiting for purchase data...", dialog.WaitingDialogText.text);
+		EngineHost.Step();
 
 		Assert.Equal(credits, Player.Credits);
-		Assert.True(dialog.WaitingDialog.activeSelf);
 		Assert.StartsWith("We were unable to process your order", dialog.WaitingDialogText.text);
 		Assert.False(dialog.CustomerSupportButton.gameObject.activeSelf);
 
 		// A second failure within six hours offers customer support, which opens a mail.
 		dialog.BuyButton.SimulateClick();
+		EngineHost.Step();
 		Assert.Equal(credits, Player.Credits);
 		Assert.Equal(2, Player.GetResource("FailedPurchases").Count);
 		List<string> output = new List<string>();
@@ -108,12 +111,14 @@ public class ServicesTests
 
 		IAP.PayNextPurchaseForTests();
 		dialog.BuyButton.SimulateClick();
+		EngineHost.Step();
 
 		Assert.Equal(credits + package.Amount, Player.Credits);
 		Assert.Equal("Purchase Successful! Press OK to continue.", dialog.WaitingDialogText.text);
 
 		// The mark covers one purchase: the next buy is unpaid again.
 		dialog.BuyButton.SimulateClick();
+		EngineHost.Step();
 		Assert.Equal(credits + package.Amount, Player.Credits);
 	}
 

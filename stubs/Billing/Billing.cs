@@ -28,20 +28,17 @@ public class IAP
 	}
 
 	/// <summary>
-	/// Answers (success, productId, error): unpaid with an error, unless a test called
-	/// PayNextPurchaseForTests just before.
+	/// Answers (success, productId, error) the next frame, as a store answers later: unpaid with
+	/// an error, unless a test called PayNextPurchaseForTests just before.
 	/// </summary>
 	public static void purchaseConsumableProduct(string productId, Action<bool, string, string> completionHandler)
 	{
-		if (payNextPurchase)
-		{
-			payNextPurchase = false;
-			Debug.Log("Billing: " + productId + " paid (test)");
-			completionHandler(true, productId, null);
-			return;
-		}
-		Debug.Log("Billing: " + productId + " not paid");
-		completionHandler(false, productId, NoStore);
+		bool paid = payNextPurchase;
+		payNextPurchase = false;
+		new GameObject("BillingAnswer").AddComponent<BillingAnswer>().Answer = () => {
+			Debug.Log("Billing: " + productId + (paid ? " paid (test)" : " not paid"));
+			completionHandler(paid, productId, paid ? null : NoStore);
+		};
 	}
 
 	public static void consumeProduct(string productId, Action<bool, string, string> completionHandler)
@@ -55,6 +52,20 @@ public class IAP
 	public static void PayNextPurchaseForTests()
 	{
 		payNextPurchase = true;
+	}
+}
+
+/// <summary>
+/// The store's answer, given on its first frame.
+/// </summary>
+class BillingAnswer : MonoBehaviour
+{
+	internal Action Answer;
+
+	void Update()
+	{
+		Destroy(gameObject);
+		Answer();
 	}
 }
 
