@@ -76,7 +76,7 @@ public class ServicesTests
 		dialog.BuyButton.SimulateClick();
 		Assert.True(dialog.WaitingDialog.activeSelf);
 		Assert.Equal("Waiting for purchase data...", dialog.WaitingDialogText.text);
-		EngineHost.Step();
+		EngineHost.RunFor(1.1f);
 
 		Assert.Equal(credits, Player.Credits);
 		Assert.StartsWith("We were unable to process your order", dialog.WaitingDialogText.text);
@@ -84,7 +84,7 @@ public class ServicesTests
 
 		// A second failure within six hours offers customer support, which opens a mail.
 		dialog.BuyButton.SimulateClick();
-		EngineHost.Step();
+		EngineHost.RunFor(1.1f);
 		Assert.Equal(credits, Player.Credits);
 		Assert.Equal(2, Player.GetResource("FailedPurchases").Count);
 		List<string> output = new List<string>();
@@ -111,14 +111,14 @@ public class ServicesTests
 
 		IAP.PayNextPurchaseForTests();
 		dialog.BuyButton.SimulateClick();
-		EngineHost.Step();
+		EngineHost.RunFor(1.1f);
 
 		Assert.Equal(credits + package.Amount, Player.Credits);
 		Assert.Equal("Purchase Successful! Press OK to continue.", dialog.WaitingDialogText.text);
 
 		// The mark covers one purchase: the next buy is unpaid again.
 		dialog.BuyButton.SimulateClick();
-		EngineHost.Step();
+		EngineHost.RunFor(1.1f);
 		Assert.Equal(credits + package.Amount, Player.Credits);
 	}
 

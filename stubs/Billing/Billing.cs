@@ -1,5 +1,6 @@
 // Stand-in for Prime31 in-app billing (IAP, GoogleIABManager): there is no store, so every purchase answers unpaid; only a test's own call may make one purchase succeed.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -28,7 +29,7 @@ public class IAP
 	}
 
 	/// <summary>
-	/// Answers (success, productId, error) the next frame, as a store answers later: unpaid with
+	/// Answers (success, productId, error) a second later, as a store takes a moment: unpaid with
 	/// an error, unless a test called PayNextPurchaseForTests just before.
 	/// </summary>
 	public static void purchaseConsumableProduct(string productId, Action<bool, string, string> completionHandler)
@@ -56,14 +57,15 @@ public class IAP
 }
 
 /// <summary>
-/// The store's answer, given on its first frame.
+/// The store's answer, given after a second.
 /// </summary>
 class BillingAnswer : MonoBehaviour
 {
 	internal Action Answer;
 
-	void Update()
+	IEnumerator Start()
 	{
+		yield return new WaitForSeconds(1);
 		Destroy(gameObject);
 		Answer();
 	}
