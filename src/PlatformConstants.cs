@@ -12,10 +12,8 @@ using Engine;
 public class PlatformConstants
 {
 	public static string GAME_VERSION = "1.0";
-	// The content server; on this machine a folder (setting SLOTS_CONTENT, else "content" beside the program).
-	public static string S3_BASE = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("SLOTS_CONTENT"))
-		? "file://" + Path.Combine(AppContext.BaseDirectory, "content")
-		: Environment.GetEnvironmentVariable("SLOTS_CONTENT");
+	// The content server on this machine: setting SLOTS_CONTENT (a URL, or a folder), else the "content" folder beside the program.
+	public static string S3_BASE = ContentServer(Environment.GetEnvironmentVariable("SLOTS_CONTENT"));
 	public static string APP_PREFIX = "slots";
 	public static string SUPPORT_EMAIL = "support@slots-studio.example";
 	public static string FACEBOOK_APP_ID = "YOUR_FACEBOOK_APP_ID";
@@ -55,6 +53,15 @@ public class PlatformConstants
 			}
 		},
 	};
+
+	private static string ContentServer(string setting)
+	{
+		if (string.IsNullOrEmpty(setting))
+		{
+			return "file://" + Path.Combine(AppContext.BaseDirectory, "content");
+		}
+		return setting.Contains("://") ? setting.TrimEnd('/') : "file://" + Path.GetFullPath(setting).TrimEnd('/');
+	}
 
 	/// <summary>
 	/// The platform's config of that type, or null when the platform has none.
