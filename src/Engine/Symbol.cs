@@ -15,7 +15,8 @@ namespace Engine
 		public string MatchSound { get; set; }
 		public string MatchAnimation { get; set; }
 		public string MatchAnimationType { get; set; }
-		// Landings counted during a spin's stop; cleared by SlotConfig.ResetSymbolHitCounts.
+		// The symbol's landings in the current spin; SlotConfig.ResetSymbolHitCounts clears it before
+		// the reels stop. Nothing in the game counts or reads it yet.
 		internal int HitCount;
 
 		public bool IsWild()
