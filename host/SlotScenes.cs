@@ -213,6 +213,7 @@ public static class SlotScenes
 		{
 			ui.AchievementsDialog = Add<AchievementDialog>(Prefab("AchievementsDialog"));
 			Fill(ui.AchievementsDialog);
+			Panel(ui.AchievementsDialog.LockedDialog, ui.AchievementsDialog.LockedText);
 			ui.AchievementInfoDialog = Add<AchievementInfoDialog>(Prefab("AchievementInfoDialog"));
 			Fill(ui.AchievementInfoDialog);
 		}
