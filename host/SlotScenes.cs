@@ -1,7 +1,6 @@
 // The host's "Slot" scene (the MayanLoad loading screen) and the machine levels it loads
 // additively: the GameObjects and the public fields a Unity scene would set. Art is blank.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text.Json;
@@ -137,7 +136,6 @@ public static class SlotScenes
 		view.SwapAnimationDoober = Add<SwapAnimationDoober>(Prefab("SwapAnimationDoober"));
 		view.ResourceGrantDoober = Add<Doober>(Prefab("ResourceGrantDoober"));
 		Add<tk2dSprite>(view.ResourceGrantDoober.gameObject);
-		view.ResourceGrantEffects = new List<GameObject>();
 		return view;
 	}
 
