@@ -26,10 +26,12 @@ public static class SlotScenes
 		}
 	}
 
-	// The loading screen: MayanLoad loads the machine level of the LoadTarget behind it.
+	// The loading screen: MayanLoad loads the machine level of the LoadTarget behind it (the newest:
+	// on a jump from a machine the one before is still there until the end of this frame).
 	static void BuildSlot()
 	{
-		LoadTarget target = (LoadTarget)UnityEngine.Object.FindObjectOfType(typeof(LoadTarget));
+		LoadTarget[] targets = UnityEngine.Object.FindObjectsOfType<LoadTarget>();
+		LoadTarget target = targets[targets.Length - 1];
 		int machine = Array.IndexOf(Machines, target.MachineName);
 		if (machine < 0)
 			throw new ArgumentException("no machine level for " + target.MachineName);
