@@ -1,7 +1,6 @@
 // The host's "Slot" scene (the MayanLoad loading screen) and the machine levels it loads
 // additively: the GameObjects and the public fields a Unity scene would set. Art is blank.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text.Json;
@@ -27,10 +26,12 @@ public static class SlotScenes
 		}
 	}
 
-	// The loading screen: MayanLoad loads the machine level of the LoadTarget behind it.
+	// The loading screen: MayanLoad loads the machine level of the LoadTarget behind it (the newest:
+	// on a jump from a machine the one before is still there until the end of this frame).
 	static void BuildSlot()
 	{
-		LoadTarget target = (LoadTarget)UnityEngine.Object.FindObjectOfType(typeof(LoadTarget));
+		LoadTarget[] targets = UnityEngine.Object.FindObjectsOfType<LoadTarget>();
+		LoadTarget target = targets[targets.Length - 1];
 		int machine = Array.IndexOf(Machines, target.MachineName);
 		if (machine < 0)
 			throw new ArgumentException("no machine level for " + target.MachineName);
@@ -137,7 +138,6 @@ public static class SlotScenes
 		view.SwapAnimationDoober = Add<SwapAnimationDoober>(Prefab("SwapAnimationDoober"));
 		view.ResourceGrantDoober = Add<Doober>(Prefab("ResourceGrantDoober"));
 		Add<tk2dSprite>(view.ResourceGrantDoober.gameObject);
-		view.ResourceGrantEffects = new List<GameObject>();
 		return view;
 	}
 
@@ -213,6 +213,7 @@ public static class SlotScenes
 		{
 			ui.AchievementsDialog = Add<AchievementDialog>(Prefab("AchievementsDialog"));
 			Fill(ui.AchievementsDialog);
+			Panel(ui.AchievementsDialog.LockedDialog, ui.AchievementsDialog.LockedText);
 			ui.AchievementInfoDialog = Add<AchievementInfoDialog>(Prefab("AchievementInfoDialog"));
 			Fill(ui.AchievementInfoDialog);
 		}
