@@ -5,7 +5,7 @@ using Engine;
 using UnityEngine;
 using Xunit;
 
-public class ServicesTests
+public class ServicesTests : IDisposable
 {
 	public ServicesTests()
 	{
@@ -19,6 +19,11 @@ public class ServicesTests
 		UserManager.Instance.NewUser();
 		UserManager.Instance.InitExperiments();
 		UserManager.Instance.User.LastBundleConfig = new BundleConfig(new MemoryStream((Resources.Load("Bundles") as TextAsset).bytes));
+	}
+
+	public void Dispose()
+	{
+		Directory.Delete(EngineHost.PersistentDataPath, true);
 	}
 
 	static User Player { get { return UserManager.Instance.User; } }
