@@ -32,7 +32,10 @@ namespace UnityEngine
 
 		public static void Reset(int seed = 1)
 		{
-			// Objects are dropped without OnDestroy: the old run's scripts must not act on the new one.
+			// As when a scene ends, every live object gets OnDestroy (so scripts unsubscribe from the
+			// game's singletons) before the new run's settings are made.
+			foreach (GameObject go in objects.ToArray())
+				if (!go.destroyed && go.transform.parent == null) DestroyNow(go);
 			foreach (GameObject go in objects)
 			{
 				go.destroyed = true;
