@@ -181,4 +181,19 @@ public class SlotMachineTests
 		Assert.Equal("Bronze", first.Result.CompletedGroupAchievements.Single().Group);
 		Assert.Empty(Play(machine, user, false).Result.CompletedAchievements.Where(a => a.Set == "Bronze"));
 	}
+
+	[Fact]
+	public void HoldingTheTradeCostTradesItForFreeSpins()
+	{
+		EngineHost.Reset(9);
+		User user = NewUser();
+		user.GetResource("Lightning").Count = 5;
+		Spin spin = Play(Load("HighRoller"), user, false);
+
+		Assert.Equal(-5, spin.Result.Winnings.OfType<TradeSource>().Single().Payout.Amount);
+		Assert.Equal("FreeSpin", spin.Result.Winnings.OfType<TradeResult>().Single().Payout.RewardType);
+		Assert.Equal(spin.AllWinnings().SumResource("Lightning"), user.GetResource("Lightning").Count - 5);
+		Assert.Equal(spin.AllWinnings().SumResource("FreeSpin"), user.GetResource("FreeSpin").Count);
+		Assert.True(user.GetResource("FreeSpin").Count >= 8);
+	}
 }
