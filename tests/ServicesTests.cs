@@ -5,7 +5,7 @@ using Engine;
 using UnityEngine;
 using Xunit;
 
-public class ServicesTests
+public class ServicesTests : IDisposable
 {
 	public ServicesTests()
 	{
@@ -19,6 +19,11 @@ public class ServicesTests
 		UserManager.Instance.NewUser();
 		UserManager.Instance.InitExperiments();
 		UserManager.Instance.User.LastBundleConfig = new BundleConfig(new MemoryStream((Resources.Load("Bundles") as TextAsset).bytes));
+	}
+
+	public void Dispose()
+	{
+		Directory.Delete(EngineHost.PersistentDataPath, true);
 	}
 
 	static User Player { get { return UserManager.Instance.User; } }
@@ -74,14 +79,17 @@ public class ServicesTests
 		double credits = Player.Credits;
 
 		dialog.BuyButton.SimulateClick();
+		Assert.True(dialog.WaitingDialog.activeSelf);
+		Assert.Equal("Waiting for purchase data...", dialog.WaitingDialogText.text);
+		EngineHost.RunFor(1.1f);
 
 		Assert.Equal(credits, Player.Credits);
-		Assert.True(dialog.WaitingDialog.activeSelf);
 		Assert.StartsWith("We were unable to process your order", dialog.WaitingDialogText.text);
 		Assert.False(dialog.CustomerSupportButton.gameObject.activeSelf);
 
 		// A second failure within six hours offers customer support, which opens a mail.
 		dialog.BuyButton.SimulateClick();
+		EngineHost.RunFor(1.1f);
 		Assert.Equal(credits, Player.Credits);
 		Assert.Equal(2, Player.GetResource("FailedPurchases").Count);
 		List<string> output = new List<string>();
@@ -108,12 +116,14 @@ public class ServicesTests
 
 		IAP.PayNextPurchaseForTests();
 		dialog.BuyButton.SimulateClick();
+		EngineHost.RunFor(1.1f);
 
 		Assert.Equal(credits + package.Amount, Player.Credits);
 		Assert.Equal("Purchase Successful! Press OK to continue.", dialog.WaitingDialogText.text);
 
 		// The mark covers one purchase: the next buy is unpaid again.
 		dialog.BuyButton.SimulateClick();
+		EngineHost.RunFor(1.1f);
 		Assert.Equal(credits + package.Amount, Player.Credits);
 	}
 

@@ -1,5 +1,6 @@
 // Stand-in for Prime31 in-app billing (IAP, GoogleIABManager): there is no store, so every purchase answers unpaid; only a test's own call may make one purchase succeed.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -28,20 +29,17 @@ public class IAP
 	}
 
 	/// <summary>
-	/// Answers (success, productId, error): unpaid with an error, unless a test called
-	/// PayNextPurchaseForTests just before.
+	/// Answers (success, productId, error) a second later, as a store takes a moment: unpaid with
+	/// an error, unless a test called PayNextPurchaseForTests just before.
 	/// </summary>
 	public static void purchaseConsumableProduct(string productId, Action<bool, string, string> completionHandler)
 	{
-		if (payNextPurchase)
-		{
-			payNextPurchase = false;
-			Debug.Log("Billing: " + productId + " paid (test)");
-			completionHandler(true, productId, null);
-			return;
-		}
-		Debug.Log("Billing: " + productId + " not paid");
-		completionHandler(false, productId, NoStore);
+		bool paid = payNextPurchase;
+		payNextPurchase = false;
+		new GameObject("BillingAnswer").AddComponent<BillingAnswer>().Answer = () => {
+			Debug.Log("Billing: " + productId + (paid ? " paid (test)" : " not paid"));
+			completionHandler(paid, productId, paid ? null : NoStore);
+		};
 	}
 
 	public static void consumeProduct(string productId, Action<bool, string, string> completionHandler)
@@ -55,6 +53,21 @@ public class IAP
 	public static void PayNextPurchaseForTests()
 	{
 		payNextPurchase = true;
+	}
+}
+
+/// <summary>
+/// The store's answer, given after a second.
+/// </summary>
+class BillingAnswer : MonoBehaviour
+{
+	internal Action Answer;
+
+	IEnumerator Start()
+	{
+		yield return new WaitForSeconds(1);
+		Destroy(gameObject);
+		Answer();
 	}
 }
 
