@@ -108,6 +108,7 @@ public class SlotScreenTests
 		User saved = null;
 		new LocalFilePersistence().LoadUser(u => saved = u);
 		Assert.Equal(user.Credits, saved.Credits);
+		Assert.Equal("Epic Win!", game.UI.BigWin.Title.text);
 		// The big win completes a quest, whose dialog holds the spin until it is collected.
 		Assert.True(questsCollected > 0);
 		Assert.Empty(EngineHost.Exceptions);
@@ -248,5 +249,27 @@ public class SlotScreenTests
 		Assert.IsType<IdleGameState>(slot.CurrentState);
 		Assert.Equal(credits + slot.LastSpin.Result.Winnings.OfType<BonusWinning>().Single().Payout.Amount, user.Credits);
 		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void HoldingSpinAutoSpinsUntilABetChange()
+	{
+		OpenClassic();
+		tk2dUIItem spin = EngineHost.Find("UI/HUD/SpinButton").GetComponent<tk2dUIItem>();
+		spin.SimulateDown();
+		EngineHost.RunFor(1.1f);
+		spin.SimulateUp();
+		Assert.True(game.Autospinning);
+
+		int spins = user.Stats.SpinCount;
+		RunUntil(() => user.Stats.SpinCount == spins + 2, 30);
+		Assert.Equal(spins + 2, user.Stats.SpinCount);
+
+		Click("UI/HUD/BetSubtractButton");
+		Assert.False(game.Autospinning);
+		RunUntil(() => slot.CurrentState is IdleGameState, 30);
+		spins = user.Stats.SpinCount;
+		EngineHost.RunFor(5);
+		Assert.Equal(spins, user.Stats.SpinCount);
 	}
 }
