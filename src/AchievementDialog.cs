@@ -8,10 +8,10 @@ using Holoville.HOTween.Plugins.Core;
 using Engine;
 
 /// <summary>
-/// The high-roller achievements screen: lists the player's high-roller achievements (the quest
-/// chains that are Engine.Config.Achievement), with lobby, rules and play buttons. Choosing an
-/// entry raises OnInfoClick for an open or completed achievement, or OnLockedClick for one that
-/// waits on an earlier one; the locked popup shows a text until hidden.
+/// The high-roller achievements screen: lists the achievements of the high-roller machine's config
+/// by tier (Set), with lobby, rules and play buttons. Choosing an entry raises OnInfoClick for an
+/// open or completed achievement, or OnLockedClick for one whose earlier tier is not complete;
+/// the locked popup shows a text until hidden.
 /// </summary>
 public class AchievementDialog : MonoBehaviour
 {
@@ -41,19 +41,20 @@ public class AchievementDialog : MonoBehaviour
 	public void Build(User user, GameConfig config)
 	{
 		this.user = user;
-		achievements = UserManager.Instance.Achievements.OfType<Engine.Config.Achievement>().ToList();
+		achievements = ((GameLogic)FindObjectOfType(typeof(GameLogic))).CurrentSlotMachine.Config.Achievements;
 
 		string list = "";
 		for (int i = 0; i < achievements.Count; i++)
-			list += (i + 1) + ". " + achievements[i].Set + (achievements[i].IsComplete(user) ? " - complete" : IsLocked(i) ? " - locked" : " - open") + "\n";
+			list += (i + 1) + ". " + achievements[i].Set + " " + achievements[i].SubQuests[0].Title + (achievements[i].IsComplete(user) ? " - complete" : IsLocked(i) ? " - locked" : " - open") + "\n";
 		ListText.text = list;
 		ListText.Commit();
 	}
 
-	// Achievements open one after another: one is locked while an earlier one is not complete.
+	// Tiers open one after another: an achievement is locked while one of an earlier tier is not
+	// complete.
 	bool IsLocked(int index)
 	{
-		return achievements.Take(index).Any(a => !a.IsComplete(user));
+		return achievements.Take(index).Any(a => a.Set != achievements[index].Set && !a.IsComplete(user));
 	}
 
 	// Entry button i stands for the i-th listed achievement.
