@@ -9,8 +9,9 @@ using Engine;
 using UnityEngine;
 using Xunit;
 
-public class SlotScreenTests
+public class SlotScreenTests : IDisposable
 {
+	string data = Path.Combine(Path.GetTempPath(), "screentests-" + Guid.NewGuid().ToString("N"));
 	GameLogic game;
 	int questsCollected;
 	SlotMachineView main;
@@ -20,7 +21,7 @@ public class SlotScreenTests
 	void OpenClassic()
 	{
 		EngineHost.Reset();
-		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "screentests-" + Guid.NewGuid().ToString("N"));
+		EngineHost.PersistentDataPath = data;
 		EngineHost.Output -= Quiet;
 		EngineHost.Output += Quiet;
 		// Singletons outside the engine outlive EngineHost.Reset, and with them the handlers of the
@@ -40,6 +41,12 @@ public class SlotScreenTests
 		main = (SlotMachineView)game.MainSlot;
 		slot = (SlotsStateMachine)main.GetStateMachine();
 		user = UserManager.Instance.User;
+	}
+
+	public void Dispose()
+	{
+		if (Directory.Exists(data))
+			Directory.Delete(data, true);
 	}
 
 	static void Quiet(string line)
