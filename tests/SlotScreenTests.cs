@@ -11,6 +11,7 @@ using Xunit;
 
 public class SlotScreenTests : IDisposable
 {
+	static readonly string defaultData = EngineHost.PersistentDataPath;
 	string data = Path.Combine(Path.GetTempPath(), "screentests-" + Guid.NewGuid().ToString("N"));
 	GameLogic game;
 	int questsCollected;
@@ -45,6 +46,7 @@ public class SlotScreenTests : IDisposable
 
 	public void Dispose()
 	{
+		EngineHost.PersistentDataPath = defaultData;
 		if (Directory.Exists(data))
 			Directory.Delete(data, true);
 	}
