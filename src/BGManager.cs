@@ -7,8 +7,9 @@ using Engine;
 
 /// <summary>
 /// The machine background: the win prefabs and animation names the slot view reads, the
-/// transition sounds, and the background music, which answers the messages GameLogic sends it
-/// (UpdateSounds, DuckBGAudio, TriggerEffects). Messages it has no handler for are ignored.
+/// transition sounds, the background music and the pick of the multiplier free spins; it answers
+/// the messages GameLogic sends it (UpdateSounds, DuckBGAudio, TriggerEffects, the transition
+/// messages). Messages it has no handler for are ignored.
 /// </summary>
 public class BGManager : MonoBehaviour
 {
@@ -23,6 +24,7 @@ public class BGManager : MonoBehaviour
 	public string ShiftingBGAnimation;
 	public string FreeSpinTransitionSound;
 	public string BonusTransitionSound;
+	public tk2dTextMesh TransitionText;
 
 	AudioSource music;
 	bool playing;
@@ -74,5 +76,43 @@ public class BGManager : MonoBehaviour
 			CancelInvoke("UpdateSounds");
 			UpdateSounds();
 		}
+	}
+
+	void ShowBonusTransition(TransitionDialog dialog)
+	{
+		ShowTransition(dialog);
+	}
+
+	void ShowFreeSpinTransition(TransitionDialog dialog)
+	{
+		ShowTransition(dialog);
+	}
+
+	void HideTransition()
+	{
+		TransitionText.gameObject.SetActive(false);
+	}
+
+	/// <summary>
+	/// A pick-reward transition (multiplier free spins) shows the value picked and the others, then
+	/// reports the dialog complete, which confirms the transition. A touch-to-begin transition is
+	/// confirmed by the UI's own dialog.
+	/// </summary>
+	void ShowTransition(TransitionDialog dialog)
+	{
+		PickRewardTransitionDialog pick = dialog as PickRewardTransitionDialog;
+		if (pick == null)
+			return;
+
+		TransitionText.text = "x" + pick.PickedValue + "!\nOthers: x" + String.Join(", x", pick.UnpickedValue.ToArray());
+		TransitionText.Commit();
+		TransitionText.gameObject.SetActive(true);
+		StartCoroutine(CompletePick(pick));
+	}
+
+	IEnumerator CompletePick(PickRewardTransitionDialog pick)
+	{
+		yield return new WaitForSeconds(2f);
+		pick.RaiseComplete();
 	}
 }
