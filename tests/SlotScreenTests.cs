@@ -53,6 +53,7 @@ public class SlotScreenTests : IDisposable
 	public void Dispose()
 	{
 		EngineHost.PersistentDataPath = defaultData;
+		EngineHost.Output -= Quiet;
 		if (Directory.Exists(data))
 			Directory.Delete(data, true);
 	}
