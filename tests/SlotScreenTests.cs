@@ -25,10 +25,7 @@ public class SlotScreenTests : IDisposable
 		EngineHost.PersistentDataPath = data;
 		EngineHost.Output -= Quiet;
 		EngineHost.Output += Quiet;
-		// Singletons outside the engine outlive EngineHost.Reset, and with them the handlers of the
-		// last test's scene (Reset runs no OnDestroy).
-		typeof(AssetBundleManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		typeof(UserManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		DropSingletons();
 		Scenes.RegisterAll();
 		Application.LoadLevel("PreLobby");
 		for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType(typeof(LobbyLogic)) == null; i++)
@@ -50,8 +47,17 @@ public class SlotScreenTests : IDisposable
 		user = UserManager.Instance.User;
 	}
 
+	// Singletons outside the engine outlive EngineHost.Reset, and with them the handlers of a
+	// scene it dropped (Reset runs no OnDestroy).
+	static void DropSingletons()
+	{
+		typeof(AssetBundleManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(UserManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+	}
+
 	public void Dispose()
 	{
+		DropSingletons();
 		EngineHost.PersistentDataPath = defaultData;
 		EngineHost.Output -= Quiet;
 		if (Directory.Exists(data))
