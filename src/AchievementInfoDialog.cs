@@ -6,7 +6,7 @@ using Engine;
 
 /// <summary>
 /// Popup with one high-roller achievement, drawn by a QuestBar (its open quest and progress, or
-/// complete). The close button hides it and raises OnClose.
+/// complete). The close button hides it and raises OnClose once.
 /// </summary>
 public class AchievementInfoDialog : MonoBehaviour
 {
@@ -26,10 +26,13 @@ public class AchievementInfoDialog : MonoBehaviour
 		Bar.Init(achievement);
 	}
 
+	// Each showing adds its own handler (SlotMachineView), so a close runs and drops them.
 	void Close()
 	{
 		gameObject.SetActive(false);
-		if (OnClose != null)
-			OnClose();
+		Action close = OnClose;
+		OnClose = null;
+		if (close != null)
+			close();
 	}
 }

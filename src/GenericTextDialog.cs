@@ -58,22 +58,22 @@ public class GenericTextDialog : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Hides the dialog before invoking callbacks, so a callback may call Show again. OnAction is
-	/// never cleared here, so it persists across shows.
+	/// Hides the dialog and clears its callbacks before invoking them, so a callback may call Show
+	/// again. OnAction is never cleared here, so it persists across shows.
 	/// </summary>
 	private void Trigger(Action action, bool actionClick) {
 		gameObject.SetActive(false);
+		Action close = OnClose;
+		OnClose = null;
+		ClickAction = null;
 		
 		if(action != null) {
 			action.Invoke();
 		}
 		if(!actionClick) {
-			if(OnClose != null) OnClose.Invoke();
+			if(close != null) close.Invoke();
 		} else {
 			if(OnAction != null) OnAction.Invoke();
 		}
-		
-		OnClose = null;
-		ClickAction = null;
 	}
 }

@@ -397,6 +397,7 @@ namespace Engine
 		/// </summary>
 		private void CompleteAchievements(User user, SpinResult result)
 		{
+			user.Stats.HighRollerTotalSpins++;
 			user.Stats.HighRollerTierSpins++;
 			if (user.Stats.HighRollerTierStartDate == null)
 			{

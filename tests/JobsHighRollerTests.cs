@@ -1,0 +1,124 @@
+// High roller and Pairs' sticky free spins through the host's scenes: the unlock at the credit
+// threshold, the trials completing on a spin, and sticky symbols held over free spins.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Engine;
+using UnityEngine;
+using Xunit;
+
+public class JobsHighRollerTests : IDisposable
+{
+	static readonly string defaultData = EngineHost.PersistentDataPath;
+	string data = Path.Combine(Path.GetTempPath(), "hrtests-" + Guid.NewGuid().ToString("N"));
+	GameLogic game;
+	SlotsStateMachine slot;
+	User user;
+
+	public void Dispose()
+	{
+		DropSingletons();
+		EngineHost.PersistentDataPath = defaultData;
+		EngineHost.Output -= Quiet;
+		if (Directory.Exists(data))
+			Directory.Delete(data, true);
+	}
+
+	static void Quiet(string line)
+	{
+	}
+
+	// Singletons outside the engine outlive EngineHost.Reset with the handlers of a dropped scene.
+	static void DropSingletons()
+	{
+		typeof(AssetBundleManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(UserManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+	}
+
+	void Open(string machine)
+	{
+		EngineHost.Reset();
+		EngineHost.PersistentDataPath = data;
+		EngineHost.Output -= Quiet;
+		EngineHost.Output += Quiet;
+		DropSingletons();
+		Scenes.RegisterAll();
+		Application.LoadLevel("PreLobby");
+		RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(LobbyLogic)) != null, 20);
+		EngineHost.RunFor(0.5f);
+		UnityEngine.Object.FindObjectsOfType<MapCard>().First(c => c.MachineName == machine).PlayButton.SimulateClick();
+		EngineHost.RunFor(5);
+		Enter();
+	}
+
+	void Enter()
+	{
+		Click("Loading/Content/ContinueButton");
+		Click("UI/HelpDialog/PlayButton");
+		game = (GameLogic)UnityEngine.Object.FindObjectOfType(typeof(GameLogic));
+		slot = (SlotsStateMachine)game.MainSlot.GetStateMachine();
+		user = UserManager.Instance.User;
+	}
+
+	// A step first: a dialog shown this frame starts (and wires its buttons) in the next.
+	static void Click(string path)
+	{
+		EngineHost.Step();
+		EngineHost.Find(path).GetComponent<tk2dUIItem>().SimulateClick();
+		EngineHost.Step();
+	}
+
+	static void RunUntil(Func<bool> done, float seconds)
+	{
+		for (float end = Time.time + seconds; !done() && Time.time < end; )
+			EngineHost.Step();
+	}
+
+	static bool Shown(string path)
+	{
+		return EngineHost.Find(path).activeInHierarchy;
+	}
+
+	// The unlock shows when a spin leaves the player at the threshold; its action jumps there. Four
+	// trials and both tiers complete on one spin: each pays once and shows its popup in turn.
+	[Fact]
+	public void CreditsAtTheThresholdUnlockHighRollerWhoseTrialsEachShowAndPay()
+	{
+		Open("Classic");
+		HighRollerConfig config = user.LastBundleConfig.HighRollerConfigs.Single();
+		user.Credits = config.CreditAmount + user.BetAmount;
+		Click("UI/HUD/SpinButton");
+		RunUntil(() => Shown("UI/GenericTextDialog"), 15);
+		Assert.Equal(1, user.GetResource(config.GetUnlockKey()).Count);
+		Click("UI/GenericTextDialog/ActionButton");
+		EngineHost.RunFor(5);
+		Enter();
+		Assert.Equal(config.Id, game.CurrentSlotMachine.Config.Name);
+
+		user.GetResource("Fire").Count = 10;
+		user.GetResource("Water").Count = 10;
+		double credits = user.Credits - user.BetAmount;
+		Click("UI/HUD/SpinButton");
+		List<string> shown = new List<string>();
+		for (int i = 0; i < 10 && !(slot.CurrentState is IdleGameState); i++)
+		{
+			RunUntil(() => Shown("AchievementInfoDialog(Clone)") || Shown("UI/GenericTextDialog") || slot.CurrentState is IdleGameState, 15);
+			if (Shown("AchievementInfoDialog(Clone)"))
+			{
+				shown.Add(game.AchievementInfoDialog.Bar.Title.text);
+				Click("AchievementInfoDialog(Clone)/CloseButton");
+			}
+			else if (Shown("UI/GenericTextDialog"))
+			{
+				shown.Add(EngineHost.Find("UI/GenericTextDialog/BodyText").GetComponent<tk2dTextMesh>().text.Split(' ')[0]);
+				Click("UI/GenericTextDialog/CloseButton");
+			}
+		}
+		Assert.Equal(new[] { "Kindling", "Rain", "Blaze", "Flood", "Bronze", "Silver" }, shown);
+		Assert.IsType<IdleGameState>(slot.CurrentState);
+		Assert.Equal(credits + slot.LastSpin.AllWinnings().SumResource("Credits") + 2000 + 2000 + 10000 + 10000 + 10000 + 50000, user.Credits);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+}
