@@ -70,15 +70,33 @@ public class JobsHighRollerTests : IDisposable
 		EngineHost.Step();
 	}
 
+	// Steps until done, collecting any completed quest as a player would (its dialog holds spins).
 	static void RunUntil(Func<bool> done, float seconds)
 	{
 		for (float end = Time.time + seconds; !done() && Time.time < end; )
+		{
 			EngineHost.Step();
+			GameLogic game = (GameLogic)UnityEngine.Object.FindObjectOfType(typeof(GameLogic));
+			if (game != null && game.UI.QuestCompleteDialog.CollectButton.gameObject.activeInHierarchy)
+				game.UI.QuestCompleteDialog.CollectButton.SimulateClick();
+		}
 	}
 
 	static bool Shown(string path)
 	{
 		return EngineHost.Find(path).activeInHierarchy;
+	}
+
+	// Each reel from the first stops with the given symbol (the last one for the remaining reels)
+	// in its top row.
+	static void StopAt(SlotMachineView view, int first, params string[] symbols)
+	{
+		for (int x = first; x < view.Config.ReelCount; x++)
+		{
+			int stop = view.Config.Layout[x].FindIndex(s => s.Symbol.Name == symbols[Math.Min(x - first, symbols.Length - 1)]);
+			for (int i = 0; i < view.Config.Weights[x].Count; i++)
+				view.Config.Weights[x][i] = i == stop ? 1 : 0;
+		}
 	}
 
 	// The unlock shows when a spin leaves the player at the threshold; its action jumps there. Four
@@ -119,6 +137,44 @@ public class JobsHighRollerTests : IDisposable
 		Assert.Equal(new[] { "Kindling", "Rain", "Blaze", "Flood", "Bronze", "Silver" }, shown);
 		Assert.IsType<IdleGameState>(slot.CurrentState);
 		Assert.Equal(credits + slot.LastSpin.AllWinnings().SumResource("Credits") + 2000 + 2000 + 10000 + 10000 + 10000 + 50000, user.Credits);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Pairs' free spins, reached from the lobby at level 2: the wild of the first free spin stays
+	// in its cell on the next spins, line wins pay times the picked multiplier, and both go when
+	// the free spins end.
+	[Fact]
+	public void PairsFreeSpinWildsStickAndWinsMultiplyUntilTheFreeSpinsEnd()
+	{
+		Open("Classic");
+		user.Exp = GameConfig.Instance.Levels[1].RequiredExp;
+		EngineHost.PressKey(KeyCode.Escape);
+		EngineHost.RunFor(5);
+		UnityEngine.Object.FindObjectsOfType<MapCard>().First(c => c.MachineName == "Pairs").PlayButton.SimulateClick();
+		EngineHost.RunFor(5);
+		Enter();
+		SlotMachineView free = (SlotMachineView)game.FreeSpinSlot;
+		SlotsStateMachine freeSlot = (SlotsStateMachine)free.GetStateMachine();
+		StopAt((SlotMachineView)game.MainSlot, 0, "Freespin", "Freespin", "Freespin", "Seven");
+		StopAt(free, 0, "Cherry", "Cherry", "Wild", "Cherry");
+		Click("UI/HUD/SpinButton");
+		RunUntil(() => freeSlot.LastSpin != null, 30);
+		StopAt(free, 2, "Bell", "Cherry");
+		Spin first = freeSlot.LastSpin;
+		RunUntil(() => freeSlot.LastSpin != first && freeSlot.CurrentState is PlayPostSpinAnimationGameState, 30);
+
+		// Reel 2 stopped on a Bell, yet the top line still pays five in a row through the wild.
+		Assert.Equal("Bell", free.Config.Layout[2][freeSlot.LastSpin.Result.FinalPositions[2]].Symbol.Name);
+		WinningLine top = freeSlot.LastSpin.Result.Winnings.OfType<WinningLine>().Single(l => l.Symbols.All(s => s.y == 0));
+		Assert.Equal(5, top.Payout.Count);
+		double multiplier = user.BuffManager.ActiveBuffs.OfType<MultiplierBuff>().Single().Multiplier;
+		Assert.Equal(multiplier, top.Multiplier);
+		FieldInfo overlays = typeof(ReelView).GetField("stickySymbolViews", BindingFlags.NonPublic | BindingFlags.Instance);
+		Assert.Single((System.Collections.IList)overlays.GetValue(free.Reels[2]));
+
+		RunUntil(() => game.CurrentScreen == game.MainSlot && slot.CurrentState is IdleGameState, 120);
+		Assert.Empty(user.BuffManager.GetValidActiveBuffs("Pairs", "FreeSpin"));
+		Assert.Empty((System.Collections.IList)overlays.GetValue(free.Reels[2]));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }
