@@ -366,6 +366,7 @@ public class AwardWinningsGameState : SlotsGameState
             // Stored as a multiple of the bet: 1500 won on a bet of 100 gives 15.
             double winAmount = billboardPayout / LastSpin.BetAmount;
             UserManager.Instance.SetQuestResource("Single_Spin_Multiplier", winAmount, false);
+            GameLogic.TryRateAppFlow(winAmount);
             UserManager.Instance.SetQuestResource("Single_Spin_Absolute", billboardPayout, false);
 
             // This stores per-game, total won

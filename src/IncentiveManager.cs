@@ -7,7 +7,8 @@ using Engine;
 
 /// <summary>
 /// Builds and pays the player's incentives: the install gift of a new player (pending in the
-/// "InstallIncentive" resource until collected) and the level's daily bonus once a day.
+/// "InstallIncentive" resource until collected) and the level's daily bonus once a day, which also
+/// counts a session day for the rate-the-app prompt (RateAppFlow).
 /// </summary>
 public class IncentiveManager
 {
@@ -63,6 +64,7 @@ public class IncentiveManager
 		if (lastDaily == null || DateTime.UtcNow - lastDaily.Value >= TimeSpan.FromDays(1))
 		{
 			user.SetDate(DAILY_BONUS, DateTime.UtcNow);
+			user.GetResource("RatingSessionDays").Count++;
 			collected.Add(Grant(new Resource() { Name = User.CREDITS, Count = user.Level.DailyBonus }));
 		}
 
