@@ -9,8 +9,10 @@ using Engine;
 using UnityEngine;
 using Xunit;
 
-public class SlotScreenTests
+public class SlotScreenTests : IDisposable
 {
+	static readonly string defaultData = EngineHost.PersistentDataPath;
+	string data = Path.Combine(Path.GetTempPath(), "screentests-" + Guid.NewGuid().ToString("N"));
 	GameLogic game;
 	int questsCollected;
 	SlotMachineView main;
@@ -20,13 +22,10 @@ public class SlotScreenTests
 	void OpenClassic()
 	{
 		EngineHost.Reset();
-		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "screentests-" + Guid.NewGuid().ToString("N"));
+		EngineHost.PersistentDataPath = data;
 		EngineHost.Output -= Quiet;
 		EngineHost.Output += Quiet;
-		// Singletons outside the engine outlive EngineHost.Reset, and with them the handlers of the
-		// last test's scene (Reset runs no OnDestroy).
-		typeof(AssetBundleManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		typeof(UserManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		DropSingletons();
 		Scenes.RegisterAll();
 		Application.LoadLevel("PreLobby");
 		for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType(typeof(LobbyLogic)) == null; i++)
@@ -34,12 +33,35 @@ public class SlotScreenTests
 		EngineHost.RunFor(0.5f);
 		UnityEngine.Object.FindObjectsOfType<MapCard>().First(c => c.MachineName == "Classic").PlayButton.SimulateClick();
 		EngineHost.RunFor(5);
+		EnterMachine();
+	}
+
+	// Past the loading screen and the help of the machine loading behind it.
+	void EnterMachine()
+	{
 		Click("Loading/Content/ContinueButton");
 		Click("UI/HelpDialog/PlayButton");
 		game = (GameLogic)UnityEngine.Object.FindObjectOfType(typeof(GameLogic));
 		main = (SlotMachineView)game.MainSlot;
 		slot = (SlotsStateMachine)main.GetStateMachine();
 		user = UserManager.Instance.User;
+	}
+
+	// Singletons outside the engine outlive EngineHost.Reset, and with them the handlers of a
+	// scene it dropped (Reset runs no OnDestroy).
+	static void DropSingletons()
+	{
+		typeof(AssetBundleManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(UserManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+	}
+
+	public void Dispose()
+	{
+		DropSingletons();
+		EngineHost.PersistentDataPath = defaultData;
+		EngineHost.Output -= Quiet;
+		if (Directory.Exists(data))
+			Directory.Delete(data, true);
 	}
 
 	static void Quiet(string line)
@@ -297,6 +319,28 @@ public class SlotScreenTests
 		EngineHost.Step();
 		game.AchievementInfoDialog.CloseButton.SimulateClick();
 		Assert.False(game.AchievementInfoDialog.gameObject.activeSelf);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void MultiplierFreeSpinsShowTheirPickBeforeStarting()
+	{
+		OpenClassic();
+		user.Exp = GameConfig.Instance.Levels[1].RequiredExp;
+		typeof(GameLogic).GetMethod("UI_OnJumpToMachine", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game, new object[] { "Pairs", "local", false });
+		EngineHost.RunFor(5);
+		EnterMachine();
+		StopAt(main, "Freespin", "Freespin", "Freespin", "Seven");
+
+		Click("UI/HUD/SpinButton");
+		tk2dTextMesh pick = game.Background.TransitionText;
+		RunUntil(() => !string.IsNullOrEmpty(pick.text), 15);
+		Assert.StartsWith("x" + user.BuffManager.ActiveBuffs.OfType<MultiplierBuff>().Single().Multiplier + "!", pick.text);
+
+		SlotsStateMachine free = (SlotsStateMachine)game.FreeSpinSlot.GetStateMachine();
+		RunUntil(() => free.CurrentState is SpinningGameState, 10);
+		Assert.IsType<SpinningGameState>(free.CurrentState);
+		Assert.False(pick.gameObject.activeSelf);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }
