@@ -9,8 +9,10 @@ using Engine;
 using UnityEngine;
 using Xunit;
 
-public class JobsPlayTests
+public class JobsPlayTests : IDisposable
 {
+	static readonly string defaultData = EngineHost.PersistentDataPath;
+	readonly string data = Path.Combine(Path.GetTempPath(), "jobsplay-" + Guid.NewGuid().ToString("N"));
 	GameLogic game;
 	SlotMachineView main;
 	SlotsStateMachine slot;
@@ -21,13 +23,11 @@ public class JobsPlayTests
 	void OpenClassic(Action<User> inLobby)
 	{
 		EngineHost.Reset();
-		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "jobsplay-" + Guid.NewGuid().ToString("N"));
+		EngineHost.PersistentDataPath = data;
 		log.Clear();
 		EngineHost.Output -= log.Add;
 		EngineHost.Output += log.Add;
-		// Singletons outside the engine outlive EngineHost.Reset.
-		typeof(AssetBundleManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		typeof(UserManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		DropSingletons();
 		Scenes.RegisterAll();
 		Application.LoadLevel("PreLobby");
 		for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType(typeof(LobbyLogic)) == null; i++)
@@ -43,6 +43,22 @@ public class JobsPlayTests
 		game = (GameLogic)UnityEngine.Object.FindObjectOfType(typeof(GameLogic));
 		main = (SlotMachineView)game.MainSlot;
 		slot = (SlotsStateMachine)main.GetStateMachine();
+	}
+
+	// Singletons outside the engine outlive EngineHost.Reset, with the handlers of its dropped scene.
+	static void DropSingletons()
+	{
+		typeof(AssetBundleManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(UserManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+	}
+
+	public void Dispose()
+	{
+		DropSingletons();
+		EngineHost.PersistentDataPath = defaultData;
+		EngineHost.Output -= log.Add;
+		if (Directory.Exists(data))
+			Directory.Delete(data, true);
 	}
 
 	static void Click(string path)
