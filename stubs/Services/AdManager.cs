@@ -40,11 +40,12 @@ public class AdManager
 	}
 
 	/// <summary>
-	/// No placement exists, so onExists is never called.
+	/// The stand-in serves every more-games placement (its page shows nothing), so onExists is called.
 	/// </summary>
 	public void DoesMoreGamesExist(string placement, Action onExists)
 	{
-		Debug.Log("Ads: no more-games placement " + placement);
+		Debug.Log("Ads: more-games placement " + placement);
+		onExists();
 	}
 
 	public bool EligableForWatchToEarn()
