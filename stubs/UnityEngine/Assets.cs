@@ -5,6 +5,8 @@ using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -108,10 +110,30 @@ namespace UnityEngine
 	public sealed class WWW
 	{
 		AssetBundle bundle;
+		Task fetch;
+		// Downloads under way: meanwhile a frame takes its real time (EngineHost.Step).
+		internal static int downloading;
+		string cacheKey;
 
 		public WWW(string url) : this(url, null) { }
 
+		// A download from 127.0.0.1 runs in the background, as in Unity: the game runs on until isDone.
 		public WWW(string url, WWWForm form)
+		{
+			if (!url.StartsWith("http"))
+			{
+				Read(url, form);
+				return;
+			}
+			Interlocked.Increment(ref downloading);
+			fetch = Task.Run(() =>
+			{
+				Read(url, form);
+				Interlocked.Decrement(ref downloading);
+			});
+		}
+
+		void Read(string url, WWWForm form)
 		{
 			try
 			{
@@ -138,17 +160,27 @@ namespace UnityEngine
 			}
 		}
 
-		internal bool isDone { get { return true; } }
+		internal bool isDone { get { return Arrived(); } }
+
+		// True once the download is over; a bundle from LoadFromCacheOrDownload is then cached.
+		bool Arrived()
+		{
+			if (fetch != null && !fetch.IsCompleted) return false;
+			if (cacheKey != null && assetBundle != null) Caching.versions.Add(cacheKey);
+			return true;
+		}
+
 		public string error { get; private set; }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 		public byte[] bytes { get; private set; }
-		public float progress { get { return 1f; } }
-		public AssetBundle assetBundle { get { return error != null ? null : bundle ?? (bundle = AssetBundle.Parse(bytes)); } }
+		public float progress { get { return isDone ? 1f : 0f; } }
+		public AssetBundle assetBundle { get { return fetch != null && !fetch.IsCompleted || error != null ? null : bundle ?? (bundle = AssetBundle.Parse(bytes)); } }
 
 		public static WWW LoadFromCacheOrDownload(string url, int version)
 		{
 			WWW www = new WWW(url);
-			if (www.assetBundle != null) Caching.versions.Add(url + "#" + version);
+			www.cacheKey = url + "#" + version;
+			www.Arrived();
 			return www;
 		}
 	}

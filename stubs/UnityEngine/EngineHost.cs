@@ -70,6 +70,7 @@ namespace UnityEngine
 
 		public static void Step()
 		{
+			if (WWW.downloading > 0) System.Threading.Thread.Sleep((int)(FixedStep * 1000));
 			frame++;
 			now += FixedStep;
 			keysDown = keysPressed;
