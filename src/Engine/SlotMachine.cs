@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Engine;
 
 namespace Engine
@@ -392,8 +393,9 @@ namespace Engine
 
 		/// <summary>
 		/// A high-roller achievement completes, once, when the player holds its quest's target of
-		/// the tracked resource: its quest is marked completed and collected and its credits are
-		/// paid. A group completes with its last achievement and pays its own reward.
+		/// the tracked resource and its tier is open: its quest is marked completed and collected
+		/// and its credits are paid. A group completes with its last achievement and pays its own
+		/// reward.
 		/// </summary>
 		private void CompleteAchievements(User user, SpinResult result)
 		{
@@ -407,7 +409,7 @@ namespace Engine
 			foreach (Config.Achievement achievement in Config.Achievements)
 			{
 				Quest quest = achievement.SubQuests[0];
-				if (!achievement.IsComplete(user) && quest.IsCompleted(user))
+				if (!achievement.IsComplete(user) && quest.IsCompleted(user) && !IsLocked(user, achievement))
 				{
 					user.GetResource(quest.GetCompletionToken()).Count = 1;
 					user.GetResource(quest.GetCollectionToken()).Count = 1;
@@ -426,6 +428,13 @@ namespace Engine
 					result.CompletedGroupAchievements.Add(new Config.AchievementGroupReward { Group = group.Group, RewardText = group.RewardText });
 				}
 			}
+		}
+
+		// Tiers open one after another: an achievement is locked while one listed before it in
+		// another tier is not complete ("Complete the current open trials to unlock more").
+		private bool IsLocked(User user, Config.Achievement achievement)
+		{
+			return Config.Achievements.TakeWhile(a => a != achievement).Any(a => a.Set != achievement.Set && !a.IsComplete(user));
 		}
 	}
 
