@@ -122,6 +122,9 @@ public static class Program
 		case "resume":
 			EngineHost.ApplicationPause(false);
 			break;
+		case "link":
+			FB.OpenByLink(arg);
+			break;
 		case "screen":
 			foreach (GameObject root in EngineHost.Roots())
 				Show(root);
@@ -130,7 +133,7 @@ public static class Program
 			EngineHost.ApplicationQuit();
 			return false;
 		default:
-			Console.WriteLine("commands: click <path>, hold <path> <seconds>, touch <path>, key <KeyCode>, wait <seconds>, pause, resume, screen, quit");
+			Console.WriteLine("commands: click <path>, hold <path> <seconds>, touch <path>, key <KeyCode>, wait <seconds>, link <url>, pause, resume, screen, quit");
 			return true;
 		}
 		EngineHost.RunFor(Settle);

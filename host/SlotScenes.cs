@@ -208,6 +208,7 @@ public static class SlotScenes
 		Fill(Add<NetworkIssuesDialog>(Child(root, "NetworkIssuesDialog")));
 		UserModNotif notif = Add<UserModNotif>(Child(root, "UserModNotif"));
 		Fill(notif);
+		ui.UserModNotif = notif;
 		Button(notif.gameObject, "PlayButton", notif.gameObject, "UIPlay", null, null);
 		if (highRoller)
 		{

@@ -74,6 +74,7 @@ public class UILogic : MonoBehaviour {
 	public QuestCompleteDialog QuestCompleteDialog;
 	public WatchToEarnDialog WatchToEarnDialog;
 	public RedeemedCreditsDialog RedeemedCreditsDialog;
+	public UserModNotif UserModNotif;
 	public AchievementDialog AchievementsDialog;
 	public AchievementInfoDialog AchievementInfoDialog;
 
@@ -289,7 +290,8 @@ public class UILogic : MonoBehaviour {
 	public IEnumerator RedeemReward(string rewardID)
 	{
 		// The reward file is fetched by its ID. On a download error nothing happens and nothing is
-		// reported. If the mod runs, credits are refreshed and its message is passed to listeners.
+		// reported. If the mod runs, credits are refreshed, its notice shows its message and the
+		// message is passed to listeners.
 		WWW usermodwww = new WWW(PlatformConstants.S3_BASE + "/Rewards/" + rewardID + ".bytes");
 
 		yield return usermodwww;
@@ -307,6 +309,9 @@ public class UILogic : MonoBehaviour {
 				});
 
 				UpdateCredits(UserManager.Instance.User.Credits);
+				UserModNotif.Text.text = userMod.Message;
+				UserModNotif.Text.Commit();
+				UserModNotif.gameObject.SetActive(true);
 
 				if(OnRewardRedeemed != null)
 					OnRewardRedeemed(userMod.Message);

@@ -98,6 +98,7 @@ public class UserManager {
             FB.Init(() =>
             {
                 waitingForFBAuth = false;
+                FB.GetDeepLink(CheckDeepLink);
 
                 if (OnFBInitialized != null)
                 {

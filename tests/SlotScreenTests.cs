@@ -231,13 +231,14 @@ public class SlotScreenTests : IDisposable
 	{
 		OpenClassic();
 		double credits = user.Credits;
-		FBResult link = (FBResult)Activator.CreateInstance(typeof(FBResult), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { PlatformConstants.LINK_SCHEME + "://reward/welcome", null }, null);
 
-		UserManager.Instance.CheckDeepLink(link);
+		FB.OpenByLink(PlatformConstants.LINK_SCHEME + "://reward/welcome");
 		EngineHost.RunFor(11);
 
 		Assert.Equal(credits + 5000, user.Credits);
 		Assert.Equal(user.Credits, game.UI.Credits);
+		Assert.True(game.UI.UserModNotif.gameObject.activeSelf);
+		Assert.Equal("Welcome back! Here are 5,000 free credits.", game.UI.UserModNotif.Text.text);
 	}
 
 	[Fact]

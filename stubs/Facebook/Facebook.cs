@@ -32,6 +32,24 @@ public sealed class FB
 		callback(new FBResult(string.Empty, NotLoggedIn));
 	}
 
+	private static FacebookDelegate deepLinkCallback;
+	private static string deepLink = string.Empty;
+
+	/// <summary>Answers with the link the app was opened by, and again for each new one.</summary>
+	public static void GetDeepLink(FacebookDelegate callback)
+	{
+		deepLinkCallback = callback;
+		callback(new FBResult(deepLink, null));
+	}
+
+	/// <summary>Host side: the app is opened by this link, as the OS does for a tapped link.</summary>
+	public static void OpenByLink(string url)
+	{
+		deepLink = url;
+		if (deepLinkCallback != null)
+			deepLinkCallback(new FBResult(url, null));
+	}
+
 	public static void API(string query, Facebook.HttpMethod method, FacebookDelegate callback)
 	{
 		callback(new FBResult(string.Empty, NotLoggedIn));
