@@ -1,10 +1,7 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Holoville.HOTween;
-using Holoville.HOTween.Plugins.Core;
 using Engine;
 
 /// <summary>

@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Holoville.HOTween;
-using Engine;
 
 /// <summary>
 /// The machine background: the win prefabs and animation names the slot view reads, the

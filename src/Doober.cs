@@ -1,9 +1,6 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 using Holoville.HOTween;
-using Engine;
 
 /// <summary>
 /// One flying pickup: thrown to a random point of the spread, then flown to the target, where it

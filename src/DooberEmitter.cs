@@ -1,9 +1,5 @@
-using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using Holoville.HOTween;
-using Engine;
 
 /// <summary>
 /// Sends a stream of doobers (experience diamonds) from this point to Target.

@@ -1,9 +1,5 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 using Holoville.HOTween;
-using Engine;
 
 /// <summary>
 /// "+N Credits" text that rises from a point, then is destroyed. SmallMode shows it at half size.

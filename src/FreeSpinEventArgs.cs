@@ -1,9 +1,4 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
-using Engine;
 
 /// <summary>
 /// Carries the trade that paid for the free spins, or null when a spin result triggered them.

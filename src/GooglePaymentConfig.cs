@@ -1,10 +1,3 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
-using Engine;
-
 public class GooglePaymentConfig
 {
 	public string StoreKey { get; set; }

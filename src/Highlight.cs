@@ -1,9 +1,5 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 using Holoville.HOTween;
-using Engine;
 
 /// <summary>
 /// Pulsing box over a cell or a whole reel. Origin is the box's top-left corner in the parent's

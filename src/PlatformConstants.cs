@@ -1,9 +1,6 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using UnityEngine;
-using Engine;
 
 /// <summary>
 /// The settings of the platform the game is built for (a plain Android-like store build): URLs,

@@ -1,9 +1,4 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
-using Engine;
 
 /// <summary>
 /// Plays the post-spin animation queue built by AwardWinningsGameState the way the pre-bonus queue

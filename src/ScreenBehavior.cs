@@ -1,9 +1,5 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 using Holoville.HOTween;
-using Engine;
 
 /// <summary>
 /// Base of every screen GameLogic switches between (main slot, free-spin slot, bonus views,

@@ -1,9 +1,5 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 using Holoville.HOTween;
-using Engine;
 
 /// <summary>
 /// Effect that flies to a cell in the 1.5 s before the cell's symbol is swapped, then goes away.

@@ -1,9 +1,5 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using UnityEngine;
-using Holoville.HOTween;
-using Engine;
 
 /// <summary>
 /// Keeps released reel cells for reuse, and holds the value the Exp symbols show (set from the

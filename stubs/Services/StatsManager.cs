@@ -1,5 +1,4 @@
 // Stand-in for the analytics service behind StatsManager: events go to the log (UnityEngine.Debug.Log), nothing is sent.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Engine;

@@ -1,5 +1,4 @@
 // Stand-in for 2D Toolkit (tk2d) sprites, collections and animators: they keep their values and draw nothing.
-using System;
 using UnityEngine;
 
 [RequireComponent(typeof(Renderer))]
