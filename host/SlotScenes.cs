@@ -264,8 +264,7 @@ public static class SlotScenes
 	{
 		tk2dUIItem item = Add<tk2dUIItem>(Child(parent, name));
 		Add<tk2dSprite>(item.gameObject);
-		item.sendMessageTarget = target;
-		item.SendMessageOnClickMethodName = click;
+		Wire(item, target, click);
 		item.SendMessageOnDownMethodName = down;
 		item.SendMessageOnUpMethodName = up;
 		return item;
@@ -309,16 +308,15 @@ public static class SlotScenes
 			f.SetValue(c, value);
 	}
 
-	// Fills every unset public field of c as a scene would: a GameObject, text, button, sprite,
-	// camera or game component gets a child object named after the field (a button with its
-	// sprite), a "...Prefab" field a
-	// prefab (game components, new or set by the builder, are filled the same way); arrays of
-	// buttons or texts get itemCount, other arrays and lists start empty. The game logic links are
-	// set by hand.
 	// How many buttons (and texts) an array of them gets: the pick bonus's "Items" when its config
 	// names them, else twelve.
 	static int itemCount = 12;
 
+	// Fills every unset public field of c as a scene would: a GameObject, text, button, sprite,
+	// camera or game component gets a child object named after the field (a button with its
+	// sprite), a "...Prefab" field a prefab (game components, new or set by the builder, are filled
+	// the same way); arrays of buttons or texts get itemCount, other arrays and lists start empty.
+	// The game logic links are set by hand.
 	static void Fill(Component c)
 	{
 		Fill(c, new HashSet<Component>());
