@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Engine;
 
@@ -31,13 +30,7 @@ public class HiLoBonusView : ScreenBehavior, IBonusView
 
 	void Start()
 	{
-		TextAsset a;
-		if (SlotLoader.LatestLoader != null)
-			a = SlotLoader.LatestLoader.Bundle.Load(this.ConfigName) as TextAsset;
-		else
-			a = Resources.Load(this.ConfigName) as TextAsset;
-
-		Machine = new HiLoBonusMachine(new HiLoConfig(new MemoryStream(a.bytes)));
+		Machine = new HiLoBonusMachine(new HiLoConfig(LoadConfig(ConfigName)));
 		StateMachine = new BonusStateMachine(Machine, UserManager.Instance.User, this, this.GameLogic);
 
 		HigherButton.OnClick += delegate() { Choose(HiLoChoice.Higher, HigherEnabled); };
@@ -120,11 +113,5 @@ public class HiLoBonusView : ScreenBehavior, IBonusView
 		ShowText(PromptText, string.Empty);
 		foreach (var text in RewardTexts)
 			ShowText(text, string.Empty);
-	}
-
-	void ShowText(tk2dTextMesh mesh, string text)
-	{
-		mesh.text = text;
-		mesh.Commit();
 	}
 }

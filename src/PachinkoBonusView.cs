@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.IO;
 using UnityEngine;
 using Engine;
 
@@ -30,13 +29,7 @@ public class PachinkoBonusView : ScreenBehavior, IBonusView
 
 	void Start()
 	{
-		TextAsset a;
-		if (SlotLoader.LatestLoader != null)
-			a = SlotLoader.LatestLoader.Bundle.Load(this.ConfigName) as TextAsset;
-		else
-			a = Resources.Load(this.ConfigName) as TextAsset;
-
-		Machine = new PachinkoBonusMachine(new MemoryStream(a.bytes));
+		Machine = new PachinkoBonusMachine(LoadConfig(ConfigName));
 		StateMachine = new BonusStateMachine(Machine, UserManager.Instance.User, this, this.GameLogic);
 
 		DropButton.OnClick += DropButton_OnClick;
@@ -94,11 +87,5 @@ public class PachinkoBonusView : ScreenBehavior, IBonusView
 		ShowText(BallsText, string.Empty);
 		ShowText(RewardText, string.Empty);
 		ShowText(WinningText, string.Empty);
-	}
-
-	void ShowText(tk2dTextMesh mesh, string text)
-	{
-		mesh.text = text;
-		mesh.Commit();
 	}
 }

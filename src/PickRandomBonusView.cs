@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Engine;
 
@@ -32,13 +31,7 @@ public class PickRandomBonusView : ScreenBehavior, IBonusView, IPickRandomBonusV
 
 	void Start()
 	{
-		TextAsset a;
-		if (SlotLoader.LatestLoader != null)
-			a = SlotLoader.LatestLoader.Bundle.Load(this.ConfigName) as TextAsset;
-		else
-			a = Resources.Load(this.ConfigName) as TextAsset;
-
-		Machine = new PickRandomBonusMachine(new MemoryStream(a.bytes));
+		Machine = new PickRandomBonusMachine(LoadConfig(ConfigName));
 		StateMachine = new BonusStateMachine(Machine, UserManager.Instance.User, this, this.GameLogic);
 
 		for (int i = 0; i < Items.Length; i++)
@@ -117,11 +110,5 @@ public class PickRandomBonusView : ScreenBehavior, IBonusView, IPickRandomBonusV
 			return;
 		ItemTexts[index].color = new Color(1, 1, 1, dim ? 0.5f : 1f);
 		ShowText(ItemTexts[index], text);
-	}
-
-	void ShowText(tk2dTextMesh mesh, string text)
-	{
-		mesh.text = text;
-		mesh.Commit();
 	}
 }

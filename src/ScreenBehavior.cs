@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Holoville.HOTween;
 
@@ -14,6 +15,26 @@ public class ScreenBehavior : MonoBehaviour
 	public ScreenStateMachine GetStateMachine()
 	{
 		return StateMachine;
+	}
+
+	/// <summary>
+	/// The named config of the machine being played: from its downloaded bundle, else from
+	/// Resources.
+	/// </summary>
+	protected static Stream LoadConfig(string name)
+	{
+		TextAsset config;
+		if (SlotLoader.LatestLoader != null)
+			config = SlotLoader.LatestLoader.Bundle.Load(name) as TextAsset;
+		else
+			config = Resources.Load(name) as TextAsset;
+		return new MemoryStream(config.bytes);
+	}
+
+	protected static void ShowText(tk2dTextMesh mesh, string text)
+	{
+		mesh.text = text;
+		mesh.Commit();
 	}
 
 	/// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Engine;
 
@@ -30,13 +29,7 @@ public class WheelBonusView : ScreenBehavior, IBonusView
 
 	void Start()
 	{
-		TextAsset a;
-		if (SlotLoader.LatestLoader != null)
-			a = SlotLoader.LatestLoader.Bundle.Load(this.ConfigName) as TextAsset;
-		else
-			a = Resources.Load(this.ConfigName) as TextAsset;
-
-		Machine = new WheelBonusMachine(new MemoryStream(a.bytes));
+		Machine = new WheelBonusMachine(LoadConfig(ConfigName));
 		StateMachine = new BonusStateMachine(Machine, UserManager.Instance.User, this, this.GameLogic);
 
 		SpinButton.OnClick += SpinButton_OnClick;
@@ -96,11 +89,5 @@ public class WheelBonusView : ScreenBehavior, IBonusView
 		ShowText(ResultText, string.Empty);
 		ShowText(WinningText, string.Empty);
 		ShowText(PromptText, string.Empty);
-	}
-
-	void ShowText(tk2dTextMesh mesh, string text)
-	{
-		mesh.text = text;
-		mesh.Commit();
 	}
 }
