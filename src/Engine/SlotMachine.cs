@@ -110,7 +110,7 @@ namespace Engine
 				result.SpinExp = betAmount * expMultiplier;
 			}
 
-			Spin spin = new Spin { BetAmount = betAmount, Result = result, User = user };
+			Spin spin = new Spin { BetAmount = betAmount, Result = result };
 
 			List<Resource> won = spin.AllWinnings();
 			foreach (Resource resource in won)

@@ -6,7 +6,6 @@ namespace Engine
 	{
 		public double BetAmount { get; set; }
 		public SpinResult Result { get; set; }
-		internal User User;
 
 		/// <summary>
 		/// Every resource the spin won, each winning scaled by the bet (a line by its multiplier
@@ -23,7 +22,7 @@ namespace Engine
 				}
 				else
 				{
-					winnings.Add(w.Payout.GetScaledPayout(BetAmount, User, w is WinningLine ? (w as WinningLine).Multiplier : 1));
+					winnings.Add(w.Payout.GetScaledPayout(BetAmount, null, w is WinningLine ? (w as WinningLine).Multiplier : 1));
 				}
 			}
 			return winnings;
