@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using Engine;
 
@@ -23,6 +22,7 @@ public class AchievementDialog : MonoBehaviour
 	public event Action<Engine.Config.Achievement> OnInfoClick;
 	public event Action OnLockedClick;
 
+	SlotConfig slot;
 	List<Engine.Config.Achievement> achievements = new List<Engine.Config.Achievement>();
 	User user;
 
@@ -38,20 +38,14 @@ public class AchievementDialog : MonoBehaviour
 	public void Build(User user, GameConfig config)
 	{
 		this.user = user;
-		achievements = ((GameLogic)FindObjectOfType(typeof(GameLogic))).CurrentSlotMachine.Config.Achievements;
+		slot = ((GameLogic)FindObjectOfType(typeof(GameLogic))).CurrentSlotMachine.Config;
+		achievements = slot.Achievements;
 
 		string list = "";
 		for (int i = 0; i < achievements.Count; i++)
-			list += (i + 1) + ". " + achievements[i].Set + " " + achievements[i].SubQuests[0].Title + (achievements[i].IsComplete(user) ? " - complete" : IsLocked(i) ? " - locked" : " - open") + "\n";
+			list += (i + 1) + ". " + achievements[i].Set + " " + achievements[i].SubQuests[0].Title + (achievements[i].IsComplete(user) ? " - complete" : slot.IsLocked(user, achievements[i]) ? " - locked" : " - open") + "\n";
 		ListText.text = list;
 		ListText.Commit();
-	}
-
-	// Tiers open one after another: an achievement is locked while one of an earlier tier is not
-	// complete.
-	bool IsLocked(int index)
-	{
-		return achievements.Take(index).Any(a => a.Set != achievements[index].Set && !a.IsComplete(user));
 	}
 
 	// Entry button i stands for the i-th listed achievement.
@@ -59,7 +53,7 @@ public class AchievementDialog : MonoBehaviour
 	{
 		if (index >= achievements.Count)
 			return;
-		if (IsLocked(index))
+		if (slot.IsLocked(user, achievements[index]))
 		{
 			if (OnLockedClick != null)
 				OnLockedClick();

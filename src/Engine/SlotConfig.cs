@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 
 namespace Engine
@@ -171,6 +172,13 @@ namespace Engine
 				}
 			}
 			return sound;
+		}
+
+		// Tiers open one after another: an achievement is locked while one listed before it in
+		// another tier is not complete ("Complete the current open trials to unlock more").
+		internal bool IsLocked(User user, Config.Achievement achievement)
+		{
+			return Achievements.TakeWhile(a => a != achievement).Any(a => a.Set != achievement.Set && !a.IsComplete(user));
 		}
 
 		public void ResetSymbolHitCounts()

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Engine
 {
@@ -406,7 +405,7 @@ namespace Engine
 			foreach (Config.Achievement achievement in Config.Achievements)
 			{
 				Quest quest = achievement.SubQuests[0];
-				if (!achievement.IsComplete(user) && quest.IsCompleted(user) && !IsLocked(user, achievement))
+				if (!achievement.IsComplete(user) && quest.IsCompleted(user) && !Config.IsLocked(user, achievement))
 				{
 					user.GetResource(quest.GetCompletionToken()).Count = 1;
 					user.GetResource(quest.GetCollectionToken()).Count = 1;
@@ -425,13 +424,6 @@ namespace Engine
 					result.CompletedGroupAchievements.Add(new Config.AchievementGroupReward { Group = group.Group, RewardText = group.RewardText });
 				}
 			}
-		}
-
-		// Tiers open one after another: an achievement is locked while one listed before it in
-		// another tier is not complete ("Complete the current open trials to unlock more").
-		private bool IsLocked(User user, Config.Achievement achievement)
-		{
-			return Config.Achievements.TakeWhile(a => a != achievement).Any(a => a.Set != achievement.Set && !a.IsComplete(user));
 		}
 	}
 
