@@ -52,7 +52,7 @@ public class AssetBundleManager
 	public IEnumerator PreloadLoop(int startDelay, int retryDelay)
 	{
 		yield return new WaitForSeconds(startDelay);
-		string cardsUrl = PlatformConstants.S3_BASE + "/Content/" + PlatformConstants.GAME_VERSION + "/Android/LobbyCards.unity3d";
+		string cardsUrl = BundleUrl("LobbyCards");
 		int cardsVersion = UserManager.Instance.User.LastBundleConfig.LobbyCardsVersion;
 		if (!Caching.IsVersionCached(cardsUrl, cardsVersion))
 			yield return WWW.LoadFromCacheOrDownload(cardsUrl, cardsVersion);
@@ -121,9 +121,13 @@ public class AssetBundleManager
 	{
 		AssetBundleLoader loader = new AssetBundleLoader();
 		loaders[machineName] = loader;
-		string url = PlatformConstants.S3_BASE + "/Content/" + PlatformConstants.GAME_VERSION + "/Android/" + machineName + ".unity3d";
-		UnityRunner.Instance.StartCoroutine(loader.Load(url, BundleVersion));
+		UnityRunner.Instance.StartCoroutine(loader.Load(BundleUrl(machineName), BundleVersion));
 		return loader;
+	}
+
+	private static string BundleUrl(string name)
+	{
+		return PlatformConstants.S3_BASE + "/Content/" + PlatformConstants.GAME_VERSION + "/Android/" + name + ".unity3d";
 	}
 
 	private static bool IsLocal(string loadType)
