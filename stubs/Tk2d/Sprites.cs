@@ -7,7 +7,6 @@ public class tk2dBaseSprite : MonoBehaviour
 	Color spriteColor = Color.white;
 	Vector3 spriteScale = Vector3.one;
 	tk2dSpriteCollectionData collection;
-	string spriteName;
 
 	public Color color { get { return spriteColor; } set { spriteColor = value; } }
 	public Vector3 scale { get { return spriteScale; } set { spriteScale = value; } }
@@ -32,13 +31,11 @@ public class tk2dBaseSprite : MonoBehaviour
 		}
 		set { collection = value; }
 	}
-	internal string SpriteName { get { return spriteName; } }
-	public void SetSprite(string spriteName) { this.spriteName = spriteName; }
+	public void SetSprite(string spriteName) { }
 
 	public void SetSprite(tk2dSpriteCollectionData newCollection, string spriteName)
 	{
 		collection = newCollection;
-		this.spriteName = spriteName;
 	}
 
 	// Art is blank: every sprite is 100 x 100 units before scaling.
@@ -94,9 +91,7 @@ public class tk2dSpriteAnimation : MonoBehaviour
 public class tk2dSpriteAnimator : MonoBehaviour
 {
 	tk2dSpriteAnimation library;
-	string clipName;
 	public tk2dSpriteAnimation Library { get { return library; } set { library = value; } }
-	internal string ClipName { get { return clipName; } }
-	public void Play(string name) { clipName = name; }
-	public void Stop() { clipName = null; }
+	public void Play(string name) { }
+	public void Stop() { }
 }

@@ -61,7 +61,7 @@ public class tk2dUIProgressBar : MonoBehaviour
 public class tk2dUIScrollableArea : MonoBehaviour
 {
 	public GameObject contentContainer;
-	float contentLength, scrollPercent;
+	float contentLength;
 	public float ContentLength { get { return contentLength; } set { contentLength = value; } }
 
 	// Down to the lowest child of the content (children hang below the top at negative y; art is
@@ -74,7 +74,7 @@ public class tk2dUIScrollableArea : MonoBehaviour
 		return length;
 	}
 
-	public void SetScrollPercentWithoutEvent(float newScrollPercent) { scrollPercent = newScrollPercent; }
+	public void SetScrollPercentWithoutEvent(float newScrollPercent) { }
 }
 
 public class tk2dUIManager : MonoBehaviour
