@@ -76,8 +76,7 @@ namespace UnityEngine
 			keysDown = keysPressed;
 			keysPressed = new HashSet<KeyCode>();
 			// A Destroy from a host command (between frames) is done before the frame, as in Unity.
-			foreach (Object o in toDestroy.ToArray()) DestroyNow(o);
-			toDestroy.Clear();
+			DestroyQueued();
 			RunSceneLoads();
 			for (int pass = 0; pass < 5; pass++)
 			{
@@ -96,9 +95,7 @@ namespace UnityEngine
 			RunInvokes();
 			Holoville.HOTween.HOTween.Update(FixedStep);
 			Coroutines.Run(true);
-			Object[] doomed = toDestroy.ToArray();
-			toDestroy.Clear();
-			foreach (Object o in doomed) DestroyNow(o);
+			DestroyQueued();
 			objects.RemoveAll(go => go.destroyed);
 			keysDown.Clear();
 		}
@@ -319,6 +316,14 @@ namespace UnityEngine
 		internal static void QueueDestroy(Object obj)
 		{
 			if (obj is not null && !obj.destroyed && !toDestroy.Contains(obj)) toDestroy.Add(obj);
+		}
+
+		// A Destroy called from an OnDestroy run here waits for the next flush.
+		static void DestroyQueued()
+		{
+			Object[] doomed = toDestroy.ToArray();
+			toDestroy.Clear();
+			foreach (Object o in doomed) DestroyNow(o);
 		}
 
 		internal static void DestroyNow(Object obj)
