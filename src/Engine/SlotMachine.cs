@@ -241,14 +241,7 @@ namespace Engine
 					continue;
 				}
 				List<Point2> matches = FindSymbol(grid, scatter.Symbol);
-				Payout payout = null;
-				foreach (Payout p in Config.Payouts)
-				{
-					if (p.Kind == "Scatter" && p.Symbol == scatter.Symbol && p.RewardType == scatter.RewardType && p.Count <= matches.Count && (payout == null || p.Count > payout.Count))
-					{
-						payout = p;
-					}
-				}
+				Payout payout = BestPayout("Scatter", scatter.Symbol, matches.Count, scatter.RewardType);
 				paid.Add(scatter);
 				if (payout != null)
 				{
@@ -272,14 +265,15 @@ namespace Engine
 		}
 
 		/// <summary>
-		/// The payout of that kind for the symbol with the highest count the run reaches.
+		/// The payout of that kind for the symbol (and reward type, when one is given) with the
+		/// highest count the run reaches.
 		/// </summary>
-		private Payout BestPayout(string kind, Symbol symbol, int count)
+		private Payout BestPayout(string kind, Symbol symbol, int count, string rewardType = null)
 		{
 			Payout best = null;
 			foreach (Payout p in Config.Payouts)
 			{
-				if (p.Kind == kind && p.Symbol == symbol && p.Count <= count && (best == null || p.Count > best.Count))
+				if (p.Kind == kind && p.Symbol == symbol && (rewardType == null || p.RewardType == rewardType) && p.Count <= count && (best == null || p.Count > best.Count))
 				{
 					best = p;
 				}
