@@ -8,7 +8,7 @@ namespace Engine
 		/// Index drawn at random with the given weights (UnityEngine.Random, so the run's seed
 		/// governs it).
 		/// </summary>
-		protected static int PickWeighted(IList<double> weights)
+		internal static int PickWeighted(IList<double> weights)
 		{
 			double total = 0;
 			foreach (double w in weights)

@@ -144,20 +144,7 @@ namespace Engine
 			List<int> stops = new List<int>();
 			for (int x = 0; x < Config.ReelCount; x++)
 			{
-				List<double> weights = Config.Weights[x];
-				double total = 0;
-				foreach (double w in weights)
-				{
-					total += w;
-				}
-				double pick = UnityEngine.Random.Range(0f, 1f) * total;
-				int stop = 0;
-				while (stop < weights.Count - 1 && pick >= weights[stop])
-				{
-					pick -= weights[stop];
-					stop++;
-				}
-				stops.Add(stop);
+				stops.Add(BonusMachine.PickWeighted(Config.Weights[x]));
 			}
 			return stops;
 		}
