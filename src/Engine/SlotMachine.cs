@@ -103,7 +103,8 @@ namespace Engine
 			FindAnticipation(grid, result);
 			GrantResources(user, winnings);
 
-			// Experience comes with spins paid in credits: one point per credit bet.
+			// Experience comes with spins paid in credits: one point per credit bet, times the
+			// experience multiplier.
 			if (Config.BetResource == "Credits")
 			{
 				result.SpinExp = betAmount * expMultiplier;
