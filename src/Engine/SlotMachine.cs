@@ -1,9 +1,5 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using Engine;
 
 namespace Engine
 {
@@ -107,13 +103,14 @@ namespace Engine
 			FindAnticipation(grid, result);
 			GrantResources(user, winnings);
 
-			// Experience comes with spins paid in credits: one point per credit bet.
+			// Experience comes with spins paid in credits: one point per credit bet, times the
+			// experience multiplier.
 			if (Config.BetResource == "Credits")
 			{
 				result.SpinExp = betAmount * expMultiplier;
 			}
 
-			Spin spin = new Spin { BetAmount = betAmount, Result = result, User = user };
+			Spin spin = new Spin { BetAmount = betAmount, Result = result };
 
 			List<Resource> won = spin.AllWinnings();
 			foreach (Resource resource in won)
@@ -148,20 +145,7 @@ namespace Engine
 			List<int> stops = new List<int>();
 			for (int x = 0; x < Config.ReelCount; x++)
 			{
-				List<double> weights = Config.Weights[x];
-				double total = 0;
-				foreach (double w in weights)
-				{
-					total += w;
-				}
-				double pick = UnityEngine.Random.Range(0f, 1f) * total;
-				int stop = 0;
-				while (stop < weights.Count - 1 && pick >= weights[stop])
-				{
-					pick -= weights[stop];
-					stop++;
-				}
-				stops.Add(stop);
+				stops.Add(BonusMachine.PickWeighted(Config.Weights[x]));
 			}
 			return stops;
 		}
@@ -245,14 +229,7 @@ namespace Engine
 					continue;
 				}
 				List<Point2> matches = FindSymbol(grid, scatter.Symbol);
-				Payout payout = null;
-				foreach (Payout p in Config.Payouts)
-				{
-					if (p.Kind == "Scatter" && p.Symbol == scatter.Symbol && p.RewardType == scatter.RewardType && p.Count <= matches.Count && (payout == null || p.Count > payout.Count))
-					{
-						payout = p;
-					}
-				}
+				Payout payout = BestPayout("Scatter", scatter.Symbol, matches.Count, scatter.RewardType);
 				paid.Add(scatter);
 				if (payout != null)
 				{
@@ -276,14 +253,15 @@ namespace Engine
 		}
 
 		/// <summary>
-		/// The payout of that kind for the symbol with the highest count the run reaches.
+		/// The payout of that kind for the symbol (and reward type, when one is given) with the
+		/// highest count the run reaches.
 		/// </summary>
-		private Payout BestPayout(string kind, Symbol symbol, int count)
+		private Payout BestPayout(string kind, Symbol symbol, int count, string rewardType = null)
 		{
 			Payout best = null;
 			foreach (Payout p in Config.Payouts)
 			{
-				if (p.Kind == kind && p.Symbol == symbol && p.Count <= count && (best == null || p.Count > best.Count))
+				if (p.Kind == kind && p.Symbol == symbol && (rewardType == null || p.RewardType == rewardType) && p.Count <= count && (best == null || p.Count > best.Count))
 				{
 					best = p;
 				}
@@ -409,7 +387,7 @@ namespace Engine
 			foreach (Config.Achievement achievement in Config.Achievements)
 			{
 				Quest quest = achievement.SubQuests[0];
-				if (!achievement.IsComplete(user) && quest.IsCompleted(user) && !IsLocked(user, achievement))
+				if (!achievement.IsComplete(user) && quest.IsCompleted(user) && !Config.IsLocked(user, achievement))
 				{
 					user.GetResource(quest.GetCompletionToken()).Count = 1;
 					user.GetResource(quest.GetCollectionToken()).Count = 1;
@@ -428,13 +406,6 @@ namespace Engine
 					result.CompletedGroupAchievements.Add(new Config.AchievementGroupReward { Group = group.Group, RewardText = group.RewardText });
 				}
 			}
-		}
-
-		// Tiers open one after another: an achievement is locked while one listed before it in
-		// another tier is not complete ("Complete the current open trials to unlock more").
-		private bool IsLocked(User user, Config.Achievement achievement)
-		{
-			return Config.Achievements.TakeWhile(a => a != achievement).Any(a => a.Set != achievement.Set && !a.IsComplete(user));
 		}
 	}
 
