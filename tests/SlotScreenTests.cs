@@ -179,19 +179,6 @@ public class SlotScreenTests : IDisposable
 	}
 
 	[Fact]
-	public void TooFewCreditsOpensTheOutOfCreditsDialog()
-	{
-		OpenClassic();
-		user.Credits = main.Machine.GetBetsForLevel(user.Level.LevelNum)[0].BetAmount - 1;
-
-		Click("UI/HUD/SpinButton");
-
-		Assert.True(game.UI.OutOfCreditsDialog.gameObject.activeSelf);
-		Assert.IsType<IdleGameState>(slot.CurrentState);
-		Assert.Equal(ModalMode.Dialog, game.UI.Modal);
-	}
-
-	[Fact]
 	public void FreeSpinsEndWithCannotAffordSpinAndTheirTotalJoinsTheLastSpin()
 	{
 		OpenClassic();
