@@ -128,6 +128,7 @@ public class JobsPlayTests : IDisposable
 		Assert.IsType<IdleGameState>(slot.CurrentState);
 
 		Click("UI/HUD/QuestsButton");
+		Assert.Equal(UserManager.Instance.Achievements.Count, game.UI.QuestDialog.ContentContainer.transform.childCount);
 		QuestBar[] bars = UnityEngine.Object.FindObjectsOfType<QuestBar>();
 		Assert.Contains(streak.SubQuests[1].Title, bars.Select(b => b.Title.text));
 		Assert.Empty(EngineHost.Exceptions);

@@ -203,17 +203,6 @@ public class SlotScreenTests : IDisposable
 	}
 
 	[Fact]
-	public void QuestsOpenWithABarPerQuestChain()
-	{
-		OpenClassic();
-		Click("UI/HUD/QuestsButton");
-
-		Assert.True(game.UI.QuestDialog.ScrollContainer.gameObject.activeSelf);
-		Assert.Equal(UserManager.Instance.Achievements.Count, game.UI.QuestDialog.ContentContainer.transform.childCount);
-		Assert.Empty(EngineHost.Exceptions);
-	}
-
-	[Fact]
 	public void RewardLinkRedeemsTheRewardFile()
 	{
 		OpenClassic();
