@@ -140,11 +140,11 @@ public class JobsHighRollerTests : IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Pairs' free spins, reached from the lobby at level 2: the wild of the first free spin stays
-	// in its cell on the next spins, line wins pay times the picked multiplier, and both go when
-	// the free spins end.
+	// Pairs' free spins, reached from the lobby at level 2: the picked multiplier shows before they
+	// start, the wild of the first free spin stays in its cell on the next spins, line wins pay
+	// times the picked multiplier, and both go when the free spins end.
 	[Fact]
-	public void PairsFreeSpinWildsStickAndWinsMultiplyUntilTheFreeSpinsEnd()
+	public void PairsFreeSpinsShowTheirPickThenWildsStickAndWinsMultiplyUntilTheFreeSpinsEnd()
 	{
 		Open("Classic");
 		user.Exp = GameConfig.Instance.Levels[1].RequiredExp;
@@ -158,7 +158,11 @@ public class JobsHighRollerTests : IDisposable
 		StopAt((SlotMachineView)game.MainSlot, 0, "Freespin", "Freespin", "Freespin", "Seven");
 		StopAt(free, 0, "Cherry", "Cherry", "Wild", "Cherry");
 		Click("UI/HUD/SpinButton");
+		tk2dTextMesh pick = game.Background.TransitionText;
+		RunUntil(() => !string.IsNullOrEmpty(pick.text), 15);
+		Assert.StartsWith("x" + user.BuffManager.ActiveBuffs.OfType<MultiplierBuff>().Single().Multiplier + "!", pick.text);
 		RunUntil(() => freeSlot.LastSpin != null, 30);
+		Assert.False(pick.gameObject.activeSelf);
 		StopAt(free, 2, "Bell", "Cherry");
 		Spin first = freeSlot.LastSpin;
 		RunUntil(() => freeSlot.LastSpin != first && freeSlot.CurrentState is PlayPostSpinAnimationGameState, 30);

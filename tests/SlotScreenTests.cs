@@ -298,26 +298,4 @@ public class SlotScreenTests : IDisposable
 		Assert.False(game.AchievementInfoDialog.gameObject.activeSelf);
 		Assert.Empty(EngineHost.Exceptions);
 	}
-
-	[Fact]
-	public void MultiplierFreeSpinsShowTheirPickBeforeStarting()
-	{
-		OpenClassic();
-		user.Exp = GameConfig.Instance.Levels[1].RequiredExp;
-		typeof(GameLogic).GetMethod("UI_OnJumpToMachine", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(game, new object[] { "Pairs", "local", false });
-		EngineHost.RunFor(5);
-		EnterMachine();
-		StopAt(main, "Freespin", "Freespin", "Freespin", "Seven");
-
-		Click("UI/HUD/SpinButton");
-		tk2dTextMesh pick = game.Background.TransitionText;
-		RunUntil(() => !string.IsNullOrEmpty(pick.text), 15);
-		Assert.StartsWith("x" + user.BuffManager.ActiveBuffs.OfType<MultiplierBuff>().Single().Multiplier + "!", pick.text);
-
-		SlotsStateMachine free = (SlotsStateMachine)game.FreeSpinSlot.GetStateMachine();
-		RunUntil(() => free.CurrentState is SpinningGameState, 10);
-		Assert.IsType<SpinningGameState>(free.CurrentState);
-		Assert.False(pick.gameObject.activeSelf);
-		Assert.Empty(EngineHost.Exceptions);
-	}
 }
