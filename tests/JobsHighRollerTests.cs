@@ -99,10 +99,11 @@ public class JobsHighRollerTests : IDisposable
 		}
 	}
 
-	// The unlock shows when a spin leaves the player at the threshold; its action jumps there. Four
-	// trials and both tiers complete on one spin: each pays once and shows its popup in turn.
+	// The unlock shows when a spin leaves the player at the threshold; its action jumps there, where
+	// the achievements dialog lists the trials. Four trials and both tiers complete on one spin:
+	// each pays once and shows its popup in turn.
 	[Fact]
-	public void CreditsAtTheThresholdUnlockHighRollerWhoseTrialsEachShowAndPay()
+	public void CreditsAtTheThresholdUnlockHighRollerWhoseTrialsAreListedAndEachShowAndPay()
 	{
 		Open("Classic");
 		HighRollerConfig config = user.LastBundleConfig.HighRollerConfigs.Single();
@@ -114,6 +115,19 @@ public class JobsHighRollerTests : IDisposable
 		EngineHost.RunFor(5);
 		Enter();
 		Assert.Equal(config.Id, game.CurrentSlotMachine.Config.Name);
+
+		// The achievements dialog lists the trials by tier; a locked one says so, an open one shows its info.
+		Click("UI/HUD/AchievementUI/AchievementButton");
+		AchievementDialog dialog = game.AchievementDialog;
+		Assert.Equal("1. Bronze Kindling - open\n2. Bronze Rain - open\n3. Silver Blaze - locked\n4. Silver Flood - locked\n", dialog.ListText.text);
+		dialog.EntryButtons[2].SimulateClick();
+		Assert.True(dialog.LockedDialog.activeSelf);
+		dialog.EntryButtons[0].SimulateClick();
+		Assert.False(dialog.LockedDialog.activeSelf);
+		Assert.Equal("Kindling", game.AchievementInfoDialog.Bar.Title.text);
+		Click("AchievementInfoDialog(Clone)/CloseButton");
+		Assert.False(Shown("AchievementInfoDialog(Clone)"));
+		dialog.PlayButton.SimulateClick();
 
 		user.GetResource("Fire").Count = 10;
 		user.GetResource("Water").Count = 10;

@@ -268,34 +268,4 @@ public class SlotScreenTests : IDisposable
 		EngineHost.RunFor(5);
 		Assert.Equal(spins, user.Stats.SpinCount);
 	}
-
-	[Fact]
-	public void HighRollerAchievementsListByTierWithLockedAndInfoPopups()
-	{
-		OpenClassic();
-		game.UI.ShowHighRollerUnlockDialog(user.LastBundleConfig.HighRollerConfigs[0]);
-		EngineHost.Step();
-		Click("UI/GenericTextDialog/ActionButton");
-		EngineHost.RunFor(5);
-		Click("Loading/Content/ContinueButton");
-		Click("UI/HelpDialog/PlayButton");
-		game = (GameLogic)UnityEngine.Object.FindObjectOfType(typeof(GameLogic));
-		Assert.Equal("HighRoller", game.CurrentSlotMachine.Config.Name);
-
-		Click("UI/HUD/AchievementUI/AchievementButton");
-		AchievementDialog dialog = game.AchievementDialog;
-		Assert.True(dialog.gameObject.activeSelf);
-		Assert.Equal("1. Bronze Kindling - open\n2. Bronze Rain - open\n3. Silver Blaze - locked\n4. Silver Flood - locked\n", dialog.ListText.text);
-
-		dialog.EntryButtons[2].SimulateClick();
-		Assert.True(dialog.LockedDialog.activeSelf);
-		dialog.EntryButtons[0].SimulateClick();
-		Assert.False(dialog.LockedDialog.activeSelf);
-		Assert.True(game.AchievementInfoDialog.gameObject.activeSelf);
-		Assert.Equal("Kindling", game.AchievementInfoDialog.Bar.Title.text);
-		EngineHost.Step();
-		game.AchievementInfoDialog.CloseButton.SimulateClick();
-		Assert.False(game.AchievementInfoDialog.gameObject.activeSelf);
-		Assert.Empty(EngineHost.Exceptions);
-	}
 }
