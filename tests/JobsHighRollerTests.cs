@@ -195,23 +195,4 @@ public class JobsHighRollerTests : IDisposable
 		Assert.Empty((System.Collections.IList)overlays.GetValue(free.Reels[2]));
 		Assert.Empty(EngineHost.Exceptions);
 	}
-
-	// A later tier's trial stays locked while the open tier is not complete, however much of its
-	// resource is held; it completes on the spin its tier opens.
-	[Fact]
-	public void LockedTrialsCompleteOnlyOnceTheirTierOpens()
-	{
-		EngineHost.Reset(7);
-		User user = new User();
-		user.EnsureSetup();
-		user.Credits = 10000;
-		user.GetResource("Fire").Count = 10;
-		SlotMachine machine;
-		using (Stream s = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Resources", "HighRoller.json")))
-			machine = new SlotMachine(new SlotConfig(s), null);
-
-		Assert.Equal(new[] { "Fire3" }, machine.Spin(100, user, 0, 0, 1, false, false).Result.CompletedAchievements.Select(a => a.Id));
-		user.GetResource("Water").Count = 3;
-		Assert.Equal(new[] { "Water3", "Fire10" }, machine.Spin(100, user, 0, 0, 1, false, false).Result.CompletedAchievements.Select(a => a.Id));
-	}
 }

@@ -167,19 +167,22 @@ public class SlotMachineTests
 		Assert.Empty(user.BuffManager.GetValidActiveBuffs("Pairs", "FreeSpin"));
 	}
 
+	// A later tier's trial stays locked while the open tier is not complete, however much of its
+	// resource is held; it completes on the spin its tier opens. Each completes once.
 	[Fact]
-	public void HighRollerAchievementsCompleteOnceWhenTheirResourceIsHeld()
+	public void HighRollerTrialsCompleteOnceAndALaterTierOnlyOnceTheOpenTierIsComplete()
 	{
 		EngineHost.Reset(7);
 		User user = NewUser();
-		user.GetResource("Fire").Count = 3;
-		user.GetResource("Water").Count = 3;
+		user.GetResource("Fire").Count = 10;
 		SlotMachine machine = Load("HighRoller");
 
-		Spin first = Play(machine, user, false);
-		Assert.Equal(new[] { "Fire3", "Water3" }, first.Result.CompletedAchievements.Select(a => a.Id));
-		Assert.Equal("Bronze", first.Result.CompletedGroupAchievements.Single().Group);
-		Assert.Empty(Play(machine, user, false).Result.CompletedAchievements.Where(a => a.Set == "Bronze"));
+		Assert.Equal(new[] { "Fire3" }, Play(machine, user, false).Result.CompletedAchievements.Select(a => a.Id));
+		user.GetResource("Water").Count = 3;
+		Spin open = Play(machine, user, false);
+		Assert.Equal(new[] { "Water3", "Fire10" }, open.Result.CompletedAchievements.Select(a => a.Id));
+		Assert.Equal("Bronze", open.Result.CompletedGroupAchievements.Single().Group);
+		Assert.Empty(Play(machine, user, false).Result.CompletedAchievements);
 	}
 
 	[Fact]
