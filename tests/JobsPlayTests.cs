@@ -104,8 +104,10 @@ public class JobsPlayTests : IDisposable
 		EngineHost.RunFor(5);
 		Click("Loading/Content/ContinueButton");
 		Click("UI/HelpDialog/PlayButton");
-		game = (GameLogic)UnityEngine.Object.FindObjectOfType(typeof(GameLogic));
+		// The jump leaves one machine behind it: Classic's is gone.
+		game = Assert.Single(UnityEngine.Object.FindObjectsOfType<GameLogic>());
 		Assert.Equal("Pairs", game.CurrentSlotMachine.Config.Name);
+		Assert.Equal("Pairs", Assert.Single(UnityEngine.Object.FindObjectsOfType<LoadTarget>()).MachineName);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 

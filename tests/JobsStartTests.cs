@@ -211,7 +211,7 @@ public class JobsStartTests : IDisposable
 	}
 
 	[Fact]
-	public void BackKeySavesAndReturnsToTheLobbyAndALevelUpJumpsToTheNewMachine()
+	public void BackKeySavesAndReturnsToTheLobby()
 	{
 		PlayClassic();
 		Player.Credits += 1234;
@@ -219,21 +219,6 @@ public class JobsStartTests : IDisposable
 		EngineHost.RunFor(3);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(LobbyLogic)));
 		Assert.Contains("\"Credits\":" + Player.Credits + ",", File.ReadAllText(Path.Combine(folder, LocalFilePersistence.FILE_NAME)));
-
-		Open("Classic");
-		Click("Loading/Content/ContinueButton");
-		Click("UI/HelpDialog/PlayButton");
-		Player.UpdateResource(new Resource() { Name = "Exp", Count = GameConfig.Instance.Levels[1].RequiredExp });
-		Assert.True(Player.CheckLevelUp());
-		game.UI.ShowLevelUpDialog(Player.Level);
-		EngineHost.Step();
-		Click("UI/LevelUpDialog/GotoMachineButton");
-		EngineHost.RunFor(5);
-
-		GameLogic pairs = Assert.Single(UnityEngine.Object.FindObjectsOfType<GameLogic>());
-		Assert.Equal("Pairs", ((SlotMachineView)pairs.MainSlot).MachineName);
-		Assert.Equal("Pairs", Assert.Single(UnityEngine.Object.FindObjectsOfType<LoadTarget>()).MachineName);
-		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	[Fact]
