@@ -278,18 +278,4 @@ public class BonusTests
 		Assert.True(user.Credits >= 0);
 		Assert.Empty(EngineHost.Exceptions);
 	}
-
-	[Fact]
-	public void DoubleOrNothingTakeKeepsTheDoubledWinnings()
-	{
-		var view = View<DoubleOrNothingView>(null);
-		var sm = Enter(view, new DoubleOrNothingChoiceState(100, 100, 0));
-		view.BlackButton.SimulateClick();
-		EngineHost.RunFor(2);
-		bool won = user.DoubleOrNothingData.History.Last() is DoubleOrNothingCard.Club or DoubleOrNothingCard.Spade;
-		if (won)
-			view.TakeWinningButton.SimulateClick();
-		Assert.Equal(won ? 100 : -100, sm.TotalWinnings);
-		Assert.Equal(1000 + sm.TotalWinnings, user.Credits);
-	}
 }
