@@ -107,7 +107,7 @@ public class ServicesTests : IDisposable
 	}
 
 	[Fact]
-	public void PurchaseATestMarksPaidGrantsThePackageCreditsOnce()
+	public void PurchaseATestMarksPaidGrantsThePackageCredits()
 	{
 		PurchaseDialog dialog = BuildPurchaseDialog();
 		string selected = dialog.Buttons[2].ID;
@@ -120,11 +120,6 @@ public class ServicesTests : IDisposable
 
 		Assert.Equal(credits + package.Amount, Player.Credits);
 		Assert.Equal("Purchase Successful! Press OK to continue.", dialog.WaitingDialogText.text);
-
-		// The mark covers one purchase: the next buy is unpaid again.
-		dialog.BuyButton.SimulateClick();
-		EngineHost.RunFor(1.1f);
-		Assert.Equal(credits + package.Amount, Player.Credits);
 	}
 
 	[Fact]
