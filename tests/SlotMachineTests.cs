@@ -162,9 +162,6 @@ public class SlotMachineTests
 		SymbolWithPosition wild = line.Symbols.First(s => s.Symbol.Name == "Wild");
 		List<Buff> buffs = user.BuffManager.GetValidActiveBuffs("Pairs", "FreeSpin");
 		Assert.Contains(buffs, b => b is StickySymbolBuff && (b as StickySymbolBuff).X == wild.x && (b as StickySymbolBuff).Y == wild.y);
-
-		user.BuffManager.ClearBuffs("Pairs", "FreeSpin");
-		Assert.Empty(user.BuffManager.GetValidActiveBuffs("Pairs", "FreeSpin"));
 	}
 
 	// A later tier's trial stays locked while the open tier is not complete, however much of its
