@@ -1,77 +1,29 @@
 // Start, loading, menu and session jobs through the host's scenes: the game started on a fresh
 // data folder, a machine opened from the lobby and driven by its buttons.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using Engine;
 using UnityEngine;
 using Xunit;
 
 public class JobsStartTests : IDisposable
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "slots-jobs-" + Guid.NewGuid().ToString("N"));
-	readonly List<string> output = new List<string>();
 	GameLogic game;
 
 	public JobsStartTests()
 	{
-		EngineHost.Reset();
-		EngineHost.PersistentDataPath = folder;
-		EngineHost.Output += output.Add;
-		typeof(AssetBundleManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		typeof(UserManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		Scenes.RegisterAll();
+		Game.Reset();
 	}
 
 	public void Dispose()
 	{
-		EngineHost.Output -= output.Add;
-		if (Directory.Exists(folder))
-			Directory.Delete(folder, true);
+		Game.Stop();
 	}
 
 	static User Player { get { return UserManager.Instance.User; } }
-
-	void StartToLobby()
-	{
-		Application.LoadLevel("PreLobby");
-		for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType(typeof(LobbyLogic)) == null; i++)
-			EngineHost.Step();
-		EngineHost.RunFor(0.5f);
-	}
-
-	// Opens the machine from the lobby and runs until its loading screen offers Continue.
-	void Open(string machine)
-	{
-		Click("Lobby/Map/Card_" + machine + "/PlayButton");
-		EngineHost.RunFor(5);
-		game = (GameLogic)UnityEngine.Object.FindObjectOfType(typeof(GameLogic));
-	}
-
-	// Opens Classic and closes its loading screen and help.
-	void PlayClassic()
-	{
-		StartToLobby();
-		Open("Classic");
-		Click("Loading/Content/ContinueButton");
-		Click("UI/HelpDialog/PlayButton");
-	}
-
-	static void Click(string path)
-	{
-		EngineHost.Find(path).GetComponent<tk2dUIItem>().SimulateClick();
-		EngineHost.Step();
-	}
-
-	static bool Shown(string path)
-	{
-		GameObject go = EngineHost.Find(path);
-		return go != null && go.activeInHierarchy;
-	}
 
 	[Fact]
 	public void RemoteConfigTakingOverFiveSecondsGivesWayToTheLocalCopy()
@@ -94,8 +46,8 @@ public class JobsStartTests : IDisposable
 			PlatformConstants.S3_BASE = contentServer;
 			server.Stop();
 		}
-		Assert.Contains(output, line => line.StartsWith("Stats: LoadFunnelLocalConfig"));
-		Assert.DoesNotContain(output, line => line.StartsWith("Stats: LoadFunnelRemoteConfig"));
+		Assert.Contains(Game.Output, line => line.StartsWith("Stats: LoadFunnelLocalConfig"));
+		Assert.DoesNotContain(Game.Output, line => line.StartsWith("Stats: LoadFunnelRemoteConfig"));
 		// The local copy's overrides are in force.
 		Assert.Equal(1, UserManager.Instance.GetExperiment("HighRoller"));
 	}
@@ -103,66 +55,66 @@ public class JobsStartTests : IDisposable
 	[Fact]
 	public void MachineLoadsBehindTheLoadingScreenAndContinueShowsTheBetReminder()
 	{
-		StartToLobby();
+		Game.StartToLobby();
 		Player.BetAmount = 10;
-		Click("Lobby/Map/Card_Classic/PlayButton");
-		Assert.False(Shown("Loading/Content/ContinueButton"));
+		Game.Click("Lobby/Map/Card_Classic/PlayButton");
+		Assert.False(Game.Shown("Loading/Content/ContinueButton"));
 
 		EngineHost.RunFor(5);
-		Assert.True(Shown("Loading/Content/ContinueButton"));
-		Assert.False(Shown("UI/BetReminderDialog"));
+		Assert.True(Game.Shown("Loading/Content/ContinueButton"));
+		Assert.False(Game.Shown("UI/BetReminderDialog"));
 
-		Click("Loading/Content/ContinueButton");
+		Game.Click("Loading/Content/ContinueButton");
 		Assert.Null(EngineHost.Find("Loading"));
-		Assert.True(Shown("UI/BetReminderDialog"));
+		Assert.True(Game.Shown("UI/BetReminderDialog"));
 	}
 
 	[Fact]
 	public void HelpShowsOnEnteringPlayClosesItAndTheMenuOpensItAgain()
 	{
-		StartToLobby();
-		Open("Classic");
-		Click("Loading/Content/ContinueButton");
-		Assert.True(Shown("UI/HelpDialog"));
+		Game.StartToLobby();
+		game = Game.Load("Classic");
+		Game.Click("Loading/Content/ContinueButton");
+		Assert.True(Game.Shown("UI/HelpDialog"));
 
-		Click("UI/HelpDialog/PlayButton");
-		Assert.False(Shown("UI/HelpDialog"));
+		Game.Click("UI/HelpDialog/PlayButton");
+		Assert.False(Game.Shown("UI/HelpDialog"));
 
-		Click("UI/HUD/MenuButton");
-		Click("UI/MenuDialog/HelpButton");
-		Assert.False(Shown("UI/MenuDialog"));
-		Assert.True(Shown("UI/HelpDialog"));
-		Click("UI/HelpDialog/PlayButton");
-		Assert.False(Shown("UI/HelpDialog"));
+		Game.Click("UI/HUD/MenuButton");
+		Game.Click("UI/MenuDialog/HelpButton");
+		Assert.False(Game.Shown("UI/MenuDialog"));
+		Assert.True(Game.Shown("UI/HelpDialog"));
+		Game.Click("UI/HelpDialog/PlayButton");
+		Assert.False(Game.Shown("UI/HelpDialog"));
 		Assert.Equal(ModalMode.Off, game.UI.Modal);
 	}
 
 	[Fact]
 	public void MenuClosesOpensPurchaseMailsSupportMutesAndGoesToTheLobby()
 	{
-		PlayClassic();
-		Click("UI/HUD/MenuButton");
+		game = Game.Open("Classic");
+		Game.Click("UI/HUD/MenuButton");
 		Assert.Equal(ModalMode.Dialog, game.UI.Modal);
-		Click("UI/MenuDialog/CloseButton");
-		Assert.False(Shown("UI/MenuDialog"));
+		Game.Click("UI/MenuDialog/CloseButton");
+		Assert.False(Game.Shown("UI/MenuDialog"));
 		Assert.Equal(ModalMode.Off, game.UI.Modal);
 
-		Click("UI/HUD/MenuButton");
-		Click("UI/MenuDialog/PurchaseButton");
-		Assert.True(Shown("UI/PurchaseDialog/Content"));
-		Click("UI/PurchaseDialog/Content/CloseButton");
+		Game.Click("UI/HUD/MenuButton");
+		Game.Click("UI/MenuDialog/PurchaseButton");
+		Assert.True(Game.Shown("UI/PurchaseDialog/Content"));
+		Game.Click("UI/PurchaseDialog/Content/CloseButton");
 
-		Click("UI/HUD/MenuButton");
-		Click("UI/MenuDialog/SupportButton");
-		Assert.Contains(output, line => line.StartsWith("OpenURL mailto:" + PlatformConstants.SUPPORT_EMAIL));
+		Game.Click("UI/HUD/MenuButton");
+		Game.Click("UI/MenuDialog/SupportButton");
+		Assert.Contains(Game.Output, line => line.StartsWith("OpenURL mailto:" + PlatformConstants.SUPPORT_EMAIL));
 
-		Click("UI/HUD/MenuButton");
-		Click("UI/MenuDialog/MuteSound");
-		Click("UI/MenuDialog/MuteMusic");
+		Game.Click("UI/HUD/MenuButton");
+		Game.Click("UI/MenuDialog/MuteSound");
+		Game.Click("UI/MenuDialog/MuteMusic");
 		Assert.True(Player.MuteSound);
 		Assert.True(Player.MuteMusic);
 
-		Click("UI/MenuDialog/MapButton");
+		Game.Click("UI/MenuDialog/MapButton");
 		EngineHost.RunFor(3);
 		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(GameLogic)));
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(LobbyLogic)));
@@ -171,33 +123,33 @@ public class JobsStartTests : IDisposable
 	[Fact]
 	public void OutOfCreditsCloseReturnsToPlayAndBuyOpensThePurchaseDialog()
 	{
-		PlayClassic();
+		game = Game.Open("Classic");
 		Player.Credits = 5;
-		Click("UI/HUD/SpinButton");
-		Assert.True(Shown("UI/OutOfCreditsDialog"));
+		Game.Click("UI/HUD/SpinButton");
+		Assert.True(Game.Shown("UI/OutOfCreditsDialog"));
 
-		Click("UI/OutOfCreditsDialog/CloseButton");
-		Assert.False(Shown("UI/OutOfCreditsDialog"));
+		Game.Click("UI/OutOfCreditsDialog/CloseButton");
+		Assert.False(Game.Shown("UI/OutOfCreditsDialog"));
 		Assert.Equal(ModalMode.Off, game.UI.Modal);
 
-		Click("UI/HUD/SpinButton");
-		Click("UI/OutOfCreditsDialog/BuyButton");
-		Assert.False(Shown("UI/OutOfCreditsDialog"));
-		Assert.True(Shown("UI/PurchaseDialog/Content"));
+		Game.Click("UI/HUD/SpinButton");
+		Game.Click("UI/OutOfCreditsDialog/BuyButton");
+		Assert.False(Game.Shown("UI/OutOfCreditsDialog"));
+		Assert.True(Game.Shown("UI/PurchaseDialog/Content"));
 		Assert.Equal(5, Player.Credits);
 	}
 
 	[Fact]
 	public void SocialDialogWithNobodySignedInGrantsNothing()
 	{
-		PlayClassic();
+		game = Game.Open("Classic");
 		double credits = Player.Credits;
-		Click("UI/HUD/FacebookButton");
-		Assert.True(Shown("UI/FBViralDialog/Content"));
+		Game.Click("UI/HUD/FacebookButton");
+		Assert.True(Game.Shown("UI/FBViralDialog/Content"));
 		Assert.Equal(Player.LastBundleConfig.GetGift("FBLoginReward").Count.CreditFormat(false, false, Util.DecimalFormat.NoDecimals), EngineHost.Find("UI/FBViralDialog/Content/LogInRewardAmount").GetComponent<tk2dTextMesh>().text);
 
-		Click("UI/FBViralDialog/Content/LogInButton");
-		Click("UI/FBViralDialog/Content/InviteButton");
+		Game.Click("UI/FBViralDialog/Content/LogInButton");
+		Game.Click("UI/FBViralDialog/Content/InviteButton");
 		// The like check runs again when the game comes back with the dialog open.
 		EngineHost.ApplicationPause(true);
 		EngineHost.ApplicationPause(false);
@@ -206,25 +158,25 @@ public class JobsStartTests : IDisposable
 		Assert.Equal(credits, Player.Credits);
 		Assert.Equal(0, Player.GetResource("FBLoginRewardGranted").Count);
 		Assert.Equal(0, Player.GetResource("LikeRewardGranted").Count);
-		Click("UI/FBViralDialog/Content/CloseButton");
-		Assert.False(Shown("UI/FBViralDialog/Content"));
+		Game.Click("UI/FBViralDialog/Content/CloseButton");
+		Assert.False(Game.Shown("UI/FBViralDialog/Content"));
 	}
 
 	[Fact]
 	public void BackKeySavesAndReturnsToTheLobby()
 	{
-		PlayClassic();
+		game = Game.Open("Classic");
 		Player.Credits += 1234;
 		EngineHost.PressKey(KeyCode.Escape);
 		EngineHost.RunFor(3);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(LobbyLogic)));
-		Assert.Contains("\"Credits\":" + Player.Credits + ",", File.ReadAllText(Path.Combine(folder, LocalFilePersistence.FILE_NAME)));
+		Assert.Contains("\"Credits\":" + Player.Credits + ",", File.ReadAllText(Path.Combine(Game.Data, LocalFilePersistence.FILE_NAME)));
 	}
 
 	[Fact]
 	public void DueIncentivesAreCollectedWhenTheGameResumes()
 	{
-		PlayClassic();
+		game = Game.Open("Classic");
 		double credits = Player.Credits;
 		Player.SetDate(IncentiveManager.DAILY_BONUS, DateTime.UtcNow.AddDays(-2));
 
