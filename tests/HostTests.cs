@@ -1,8 +1,6 @@
 // The start job through the host's own scenes: the game loads, the lobby opens with the player
 // saved, then Classic opens, spins once and goes back to the lobby.
-using System;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -11,23 +9,16 @@ public class HostTests
 	[Fact]
 	public void StartOpensLobbyThenClassicSpinsAndReturns()
 	{
-		string data = Path.Combine(Path.GetTempPath(), "slots-host-" + Guid.NewGuid().ToString("N"));
 		try
 		{
-			EngineHost.Reset();
-			EngineHost.PersistentDataPath = data;
-			Scenes.RegisterAll();
-			Application.LoadLevel("PreLobby");
-			EngineHost.RunFor(10);
+			Game.StartToLobby();
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(LobbyLogic)));
-			Assert.NotEmpty(Directory.GetFiles(data, "*", SearchOption.AllDirectories));
+			Assert.NotEmpty(Directory.GetFiles(Game.Data, "*", SearchOption.AllDirectories));
 
-			UnityEngine.Object.FindObjectsOfType<MapCard>().First(c => c.MachineName == "Classic").PlayButton.SimulateClick();
-			EngineHost.RunFor(5);
-			Click("Loading/Content/ContinueButton");
-			Click("UI/HelpDialog/PlayButton");
+			Game.Load("Classic");
+			Game.Enter();
 			double exp = UserManager.Instance.User.Exp;
-			Click("UI/HUD/SpinButton");
+			Game.Click("UI/HUD/SpinButton");
 			EngineHost.RunFor(10);
 			Assert.True(UserManager.Instance.User.Exp > exp);
 
@@ -39,14 +30,7 @@ public class HostTests
 		}
 		finally
 		{
-			if (Directory.Exists(data))
-				Directory.Delete(data, true);
+			Game.Stop();
 		}
-	}
-
-	static void Click(string path)
-	{
-		EngineHost.Find(path).GetComponent<tk2dUIItem>().SimulateClick();
-		EngineHost.Step();
 	}
 }

@@ -1,23 +1,18 @@
 using System;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-public class LobbyTests
+public class LobbyTests : IDisposable
 {
-	// Starts the game on a fresh data folder and runs it until the lobby is open.
-	static void StartToLobby()
+	public LobbyTests()
 	{
-		EngineHost.Reset();
-		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "lobbytests-" + Guid.NewGuid().ToString("N"));
-		typeof(AssetBundleManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		Scenes.RegisterAll();
-		Application.LoadLevel("PreLobby");
-		for (int i = 0; i < 600 && EngineHost.Find("Lobby") == null; i++)
-			EngineHost.Step();
-		Assert.NotNull(EngineHost.Find("Lobby"));
-		EngineHost.RunFor(0.5f);
+		Game.StartToLobby();
+	}
+
+	public void Dispose()
+	{
+		Game.Stop();
 	}
 
 	static void ClickPlay(string machine)
@@ -33,7 +28,6 @@ public class LobbyTests
 	[Fact]
 	public void CardAboveThePlayersLevelIsLockedAndShowsTheLevel()
 	{
-		StartToLobby();
 		GameObject locked = EngineHost.Find("Lobby/Map/Card_Pachinko/LockedLevel");
 		Assert.True(locked.activeSelf);
 		Assert.Equal("5", locked.GetComponent<tk2dTextMesh>().text);
@@ -47,7 +41,6 @@ public class LobbyTests
 	[Fact]
 	public void DownloadedBackgroundReloadsTheLobbyWhichShowsIt()
 	{
-		StartToLobby();
 		Assert.NotNull(EngineHost.Find("Lobby/Temple(Clone)"));
 		Assert.IsType<LobbyGameState>(GameStateMachine.Instance.CurrentState);
 	}
@@ -55,7 +48,6 @@ public class LobbyTests
 	[Fact]
 	public void MapPinTogglesItsActionButton()
 	{
-		StartToLobby();
 		EngineHost.Find("Lobby/Map/Pin_Offer").GetComponent<tk2dUIItem>().SimulateClick();
 		Assert.True(EngineHost.Find("Lobby/Map/Pin_Offer/Action").activeSelf);
 		Assert.False(EngineHost.Find("Lobby/Map/Pin_Classic/Action").activeSelf);
@@ -67,7 +59,6 @@ public class LobbyTests
 	[Fact]
 	public void PlayOnAnUnlockedCardLoadsSlotWithItsLoadTarget()
 	{
-		StartToLobby();
 		Assert.IsType<LobbyGameState>(GameStateMachine.Instance.CurrentState);
 		ClickPlay("Classic");
 		EngineHost.RunFor(0.5f);
@@ -83,7 +74,6 @@ public class LobbyTests
 	[Fact]
 	public void RemoteMachineShowsProgressAndIsLoadedBeforeTheSlot()
 	{
-		StartToLobby();
 		Assert.False(AssetBundleManager.Instance.IsMachineLoaded("Wheel"));
 		ClickPlay("Wheel");
 		Assert.True(EngineHost.Find("Lobby/Map/Card_Wheel/DownloadProgressBar").activeSelf);
@@ -98,7 +88,6 @@ public class LobbyTests
 	[Fact]
 	public void FailedDownloadStaysInTheLobbyAndPlayRetriesIt()
 	{
-		StartToLobby();
 		string contentBase = PlatformConstants.S3_BASE;
 		PlatformConstants.S3_BASE = "file://" + Path.Combine(Path.GetTempPath(), "no-content-" + Guid.NewGuid().ToString("N"));
 		try
@@ -123,7 +112,6 @@ public class LobbyTests
 	[Fact]
 	public void LobbyFromAMachineAndBackEntersPlayingAgain()
 	{
-		StartToLobby();
 		ClickPlay("Classic");
 		EngineHost.RunFor(2f);
 		Assert.IsType<PlayingGameState>(GameStateMachine.Instance.CurrentState);
