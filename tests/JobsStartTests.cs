@@ -2,7 +2,6 @@
 // data folder, a machine opened from the lobby and driven by its buttons.
 using System;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Engine;
