@@ -139,6 +139,25 @@ public class JobsStartTests : IDisposable
 	}
 
 	[Fact]
+	public void WatchToEarnPaysItsGiftAndTheRedeemedDialogShowsIt()
+	{
+		game = Game.Open("Classic");
+		double credits = Player.Credits;
+		double gift = Player.LastBundleConfig.GetGift("WatchToEarn").Count;
+		// Shown as after double-or-nothing.
+		game.ToggleWatchToEarn(true);
+		Game.Click("UI/WatchToEarnButton");
+		Assert.True(Game.Shown("UI/WatchToEarnDialog"));
+
+		Game.Click("UI/WatchToEarnDialog/OKButton");
+		Assert.False(Game.Shown("UI/WatchToEarnDialog"));
+		Assert.Equal(credits + gift, Player.Credits);
+		Assert.True(Game.Shown("UI/RedeemedCreditsDialog"));
+		Assert.Equal("You earned " + Util.CreditFormat(gift, false, false, Util.DecimalFormat.OptionalDecimals) + " Credits!", game.UI.RedeemedCreditsDialog.CreditText.text);
+		Assert.Equal(ModalMode.Dialog, game.UI.Modal);
+	}
+
+	[Fact]
 	public void SocialDialogWithNobodySignedInGrantsNothing()
 	{
 		game = Game.Open("Classic");

@@ -121,39 +121,4 @@ public class ServicesTests : IDisposable
 		Assert.Equal(credits + package.Amount, Player.Credits);
 		Assert.Equal("Purchase Successful! Press OK to continue.", dialog.WaitingDialogText.text);
 	}
-
-	[Fact]
-	public void WatchToEarnGrantsItsGiftAndTheRedeemedDialogShowsIt()
-	{
-		WatchToEarnDialog watch = Make<WatchToEarnDialog>("WatchToEarn", null);
-		watch.OKButton = Make<tk2dUIItem>("OK", watch);
-		watch.CloseButton = Make<tk2dUIItem>("Close", watch);
-		watch.EarnAmount = Make<tk2dTextMesh>("Amount", watch);
-		RedeemedCreditsDialog redeemed = Make<RedeemedCreditsDialog>("Redeemed", null);
-		redeemed.CloseButton = Make<tk2dUIItem>("Close", redeemed);
-		redeemed.CreditText = Make<tk2dTextMesh>("Text", redeemed);
-		redeemed.gameObject.SetActive(false);
-		// GameLogic's join: redeemed credits open the redeemed dialog.
-		Action<float> open = amount => redeemed.Open(amount);
-		AdManager.Instance.OnCreditsRedeemed += open;
-		try
-		{
-			double gift = Player.LastBundleConfig.GetGift("WatchToEarn").Count;
-			double credits = Player.Credits;
-			EngineHost.Step();
-			watch.Open("megabet", true);
-
-			watch.OKButton.SimulateClick();
-			EngineHost.Step();
-
-			Assert.False(watch.gameObject.activeSelf);
-			Assert.Equal(credits + gift, Player.Credits);
-			Assert.True(redeemed.gameObject.activeSelf);
-			Assert.Equal("You earned " + Util.CreditFormat(gift, false, false, Util.DecimalFormat.OptionalDecimals) + " Credits!", redeemed.CreditText.text);
-		}
-		finally
-		{
-			AdManager.Instance.OnCreditsRedeemed -= open;
-		}
-	}
 }
