@@ -1,81 +1,31 @@
+// Billing through the Slot scene: the purchase dialog opened from the menu of Classic.
 using System;
-using System.Collections.Generic;
-using System.IO;
 using Engine;
 using UnityEngine;
 using Xunit;
 
 public class ServicesTests : IDisposable
 {
+	GameLogic game = Game.Open("Classic");
+	PurchaseDialog dialog;
+
 	public ServicesTests()
 	{
-		EngineHost.Reset();
-		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "slots-services-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(EngineHost.PersistentDataPath);
-		if (!GameConfig.Instance.Loaded)
-		{
-			GameConfig.Instance.LoadConfig(new MemoryStream((Resources.Load("Game") as TextAsset).bytes));
-		}
-		UserManager.Instance.NewUser();
-		UserManager.Instance.InitExperiments();
-		UserManager.Instance.User.LastBundleConfig = new BundleConfig(new MemoryStream((Resources.Load("Bundles") as TextAsset).bytes));
+		Game.Click("UI/HUD/MenuButton");
+		Game.Click("UI/MenuDialog/PurchaseButton");
+		dialog = game.UI.PurchaseDialog;
 	}
 
 	public void Dispose()
 	{
-		Directory.Delete(EngineHost.PersistentDataPath, true);
+		Game.Stop();
 	}
 
 	static User Player { get { return UserManager.Instance.User; } }
 
-	static GameObject Child(string name, Component parent)
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
-		{
-			go.transform.parent = parent.transform;
-		}
-		return go;
-	}
-
-	static T Make<T>(string name, Component parent) where T : Component
-	{
-		return Child(name, parent).AddComponent<T>();
-	}
-
-	// The purchase dialog as its scene sets it up: three package buttons, buy and close, the waiting dialog.
-	static PurchaseDialog BuildPurchaseDialog()
-	{
-		PurchaseDialog dialog = Make<PurchaseDialog>("PurchaseDialog", null);
-		dialog.Content = Child("Content", dialog);
-		dialog.Buttons = new PurchaseButton[3];
-		for (int i = 0; i < dialog.Buttons.Length; i++)
-		{
-			PurchaseButton button = Make<PurchaseButton>("Package" + i, dialog.Content.transform);
-			button.gameObject.AddComponent<tk2dUIItem>();
-			button.Bar = Make<tk2dSprite>("Bar", button);
-			button.Checkbox = Make<tk2dSprite>("Checkbox", button);
-			button.Base = Make<tk2dTextMesh>("Base", button);
-			button.Percentage = Make<tk2dTextMesh>("Percentage", button);
-			button.Final = Make<tk2dTextMesh>("Final", button);
-			button.Cost = Make<tk2dTextMesh>("Cost", button);
-			dialog.Buttons[i] = button;
-		}
-		dialog.CloseButton = Make<tk2dUIItem>("Close", dialog.Content.transform);
-		dialog.BuyButton = Make<tk2dUIItem>("Buy", dialog.Content.transform);
-		dialog.WaitingDialog = Child("Waiting", dialog);
-		dialog.CloseWaitingDialogButton = Make<tk2dUIItem>("OK", dialog.WaitingDialog.transform);
-		dialog.CustomerSupportButton = Make<tk2dUIItem>("Support", dialog.WaitingDialog.transform);
-		dialog.WaitingDialogText = Make<tk2dTextMesh>("Text", dialog.WaitingDialog.transform);
-		EngineHost.Step();
-		dialog.Open("test");
-		return dialog;
-	}
-
 	[Fact]
 	public void UnpaidPurchaseGrantsNothingShowsTheFailureThenOffersSupportMail()
 	{
-		PurchaseDialog dialog = BuildPurchaseDialog();
 		double credits = Player.Credits;
 
 		dialog.BuyButton.SimulateClick();
@@ -92,24 +42,13 @@ public class ServicesTests : IDisposable
 		EngineHost.RunFor(1.1f);
 		Assert.Equal(credits, Player.Credits);
 		Assert.Equal(2, Player.GetResource("FailedPurchases").Count);
-		List<string> output = new List<string>();
-		Action<string> record = line => output.Add(line);
-		EngineHost.Output += record;
-		try
-		{
-			dialog.CustomerSupportButton.SimulateClick();
-		}
-		finally
-		{
-			EngineHost.Output -= record;
-		}
-		Assert.Contains(output, line => line.StartsWith("OpenURL mailto:") && line.Contains("PaymentFailure"));
+		dialog.CustomerSupportButton.SimulateClick();
+		Assert.Contains(Game.Output, line => line.StartsWith("OpenURL mailto:") && line.Contains("PaymentFailure"));
 	}
 
 	[Fact]
 	public void PurchaseATestMarksPaidGrantsThePackageCredits()
 	{
-		PurchaseDialog dialog = BuildPurchaseDialog();
 		string selected = dialog.Buttons[2].ID;
 		PurchasePackage package = PlatformConstants.PurchasePackages.Find(p => p.ProductName == selected);
 		double credits = Player.Credits;
