@@ -12,11 +12,6 @@ public class JobsStartTests : IDisposable
 {
 	GameLogic game;
 
-	public JobsStartTests()
-	{
-		Game.Reset();
-	}
-
 	public void Dispose()
 	{
 		Game.Stop();
@@ -27,6 +22,7 @@ public class JobsStartTests : IDisposable
 	[Fact]
 	public void RemoteConfigTakingOverFiveSecondsGivesWayToTheLocalCopy()
 	{
+		Game.Reset();
 		// A content server on 127.0.0.1 that takes connections and never answers.
 		TcpListener server = new TcpListener(IPAddress.Loopback, 0);
 		server.Start();

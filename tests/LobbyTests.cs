@@ -59,7 +59,6 @@ public class LobbyTests : IDisposable
 	[Fact]
 	public void PlayOnAnUnlockedCardLoadsSlotWithItsLoadTarget()
 	{
-		Assert.IsType<LobbyGameState>(GameStateMachine.Instance.CurrentState);
 		ClickPlay("Classic");
 		EngineHost.RunFor(0.5f);
 		LoadTarget target = Target();

@@ -112,7 +112,7 @@ public class SlotMachineTests
 		Play(machine, user);
 		double credits = user.Credits;
 		Spin loss = Play(machine, user);
-		Assert.Empty(loss.AllWinnings().Where(r => r.Name == "Credits"));
+		Assert.DoesNotContain(loss.AllWinnings(), r => r.Name == "Credits");
 		Assert.Equal(credits - 100, user.Credits);
 
 		// The free-spin slot takes one free spin and no credits.
