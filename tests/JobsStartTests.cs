@@ -154,6 +154,17 @@ public class JobsStartTests : IDisposable
 	}
 
 	[Fact]
+	public void MoreGamesButtonShowsForItsPlacementAndItsJewelHidesForFiveToEightDays()
+	{
+		game = Game.Open("Classic");
+		Assert.True(Game.Shown("UI/MoreGamesButton/Notif"));
+		DateTime clicked = DateTime.UtcNow;
+		Game.Click("UI/MoreGamesButton");
+		Assert.False(Game.Shown("UI/MoreGamesButton/Notif"));
+		Assert.InRange(Player.Dates["MoreGames"], clicked.AddDays(5), DateTime.UtcNow.AddDays(8));
+	}
+
+	[Fact]
 	public void SocialDialogWithNobodySignedInGrantsNothing()
 	{
 		game = Game.Open("Classic");
