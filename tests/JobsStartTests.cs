@@ -1,4 +1,4 @@
-// Start, loading, menu and session jobs through the host's scenes: the game started on a fresh
+// Start, loading, menu, ads and session jobs through the host's scenes: the game started on a fresh
 // data folder, a machine opened from the lobby and driven by its buttons.
 using System;
 using System.IO;
