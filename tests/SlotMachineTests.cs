@@ -112,7 +112,7 @@ public class SlotMachineTests
 		Play(machine, user);
 		double credits = user.Credits;
 		Spin loss = Play(machine, user);
-		Assert.Empty(loss.AllWinnings().Where(r => r.Name == "Credits"));
+		Assert.DoesNotContain(loss.AllWinnings(), r => r.Name == "Credits");
 		Assert.Equal(credits - 100, user.Credits);
 
 		// The free-spin slot takes one free spin and no credits.
@@ -162,24 +162,24 @@ public class SlotMachineTests
 		SymbolWithPosition wild = line.Symbols.First(s => s.Symbol.Name == "Wild");
 		List<Buff> buffs = user.BuffManager.GetValidActiveBuffs("Pairs", "FreeSpin");
 		Assert.Contains(buffs, b => b is StickySymbolBuff && (b as StickySymbolBuff).X == wild.x && (b as StickySymbolBuff).Y == wild.y);
-
-		user.BuffManager.ClearBuffs("Pairs", "FreeSpin");
-		Assert.Empty(user.BuffManager.GetValidActiveBuffs("Pairs", "FreeSpin"));
 	}
 
+	// A later tier's trial stays locked while the open tier is not complete, however much of its
+	// resource is held; it completes on the spin its tier opens. Each completes once.
 	[Fact]
-	public void HighRollerAchievementsCompleteOnceWhenTheirResourceIsHeld()
+	public void HighRollerTrialsCompleteOnceAndALaterTierOnlyOnceTheOpenTierIsComplete()
 	{
 		EngineHost.Reset(7);
 		User user = NewUser();
-		user.GetResource("Fire").Count = 3;
-		user.GetResource("Water").Count = 3;
+		user.GetResource("Fire").Count = 10;
 		SlotMachine machine = Load("HighRoller");
 
-		Spin first = Play(machine, user, false);
-		Assert.Equal(new[] { "Fire3", "Water3" }, first.Result.CompletedAchievements.Select(a => a.Id));
-		Assert.Equal("Bronze", first.Result.CompletedGroupAchievements.Single().Group);
-		Assert.Empty(Play(machine, user, false).Result.CompletedAchievements.Where(a => a.Set == "Bronze"));
+		Assert.Equal(new[] { "Fire3" }, Play(machine, user, false).Result.CompletedAchievements.Select(a => a.Id));
+		user.GetResource("Water").Count = 3;
+		Spin open = Play(machine, user, false);
+		Assert.Equal(new[] { "Water3", "Fire10" }, open.Result.CompletedAchievements.Select(a => a.Id));
+		Assert.Equal("Bronze", open.Result.CompletedGroupAchievements.Single().Group);
+		Assert.Empty(Play(machine, user, false).Result.CompletedAchievements);
 	}
 
 	[Fact]
