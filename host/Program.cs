@@ -1,4 +1,4 @@
-// The host: does Unity's part for the game's scripts. It registers the scenes, loads "PreLobby",
+// The host (stand-in for Unity itself): does Unity's part for the game's scripts. It registers the scenes, loads "PreLobby",
 // then runs the frame loop at a fixed step, driven by typed commands on standard input.
 using System;
 using System.Collections.Generic;

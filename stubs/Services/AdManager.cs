@@ -1,4 +1,4 @@
-// Stand-in for the ad networks behind AdManager: no ad network here, so hooks only go to the log, no more-games placement exists, and a watch-to-earn "video" completes the next frame.
+// Stand-in for the ad networks behind AdManager: no ad network here, so hooks only go to the log, every more-games placement exists (its page shows nothing), and a watch-to-earn "video" completes the next frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
