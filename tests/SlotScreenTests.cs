@@ -56,6 +56,17 @@ public class SlotScreenTests : IDisposable
 		Assert.Equal("Epic Win!", game.UI.BigWin.Title.text);
 		// The big win completes a quest, whose dialog holds the spin until it is collected.
 		Assert.True(quests > 0);
+
+		// A spin pressed while an ordinary win is shown is charged and spins.
+		Game.StopAt(main, 0, "Cherry", "Cherry", "Bell");
+		Game.Click("UI/HUD/SpinButton");
+		Game.Play(() => slot.CurrentState is PlayPostSpinAnimationGameState, 10);
+		credits = user.Credits;
+		Spin shown = slot.LastSpin;
+		Game.Click("UI/HUD/SpinButton");
+		Assert.IsType<SpinningGameState>(slot.CurrentState);
+		Assert.NotSame(shown, slot.LastSpin);
+		Assert.Equal(credits - bet + slot.LastSpin.AllWinnings().SumResource("Credits"), user.Credits);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -99,6 +110,13 @@ public class SlotScreenTests : IDisposable
 		Assert.Equal(bets[index - 1], game.Bet);
 		Game.Click("UI/HUD/BetAddButton");
 		Assert.Equal(bets[index], user.BetAmount);
+
+		// Quitting ends the scene, and the game saves the bet changed since the last save.
+		Game.Click("UI/HUD/BetSubtractButton");
+		EngineHost.ApplicationQuit();
+		User saved = null;
+		new LocalFilePersistence().LoadUser(u => saved = u);
+		Assert.Equal(bets[index - 1], saved.BetAmount);
 	}
 
 	[Fact]

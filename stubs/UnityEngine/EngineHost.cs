@@ -121,6 +121,11 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour mb in LiveBehaviours())
 				if (IsLive(mb)) CallMessage(mb, "OnApplicationQuit");
+			// Then the scene ends: every object, kept ones too, gets OnDisable and OnDestroy.
+			foreach (MonoBehaviour mb in LiveBehaviours())
+				if (mb.enabled && IsLive(mb)) CallMessage(mb, "OnDisable");
+			foreach (GameObject root in Roots())
+				DestroyNow(root);
 		}
 
 		public static List<GameObject> Roots() { return objects.FindAll(go => !go.destroyed && go.transform.parent is null); }
