@@ -176,9 +176,10 @@ public static class SlotScenes
 		ui.MoreGamesButton = Add<tk2dUIItem>(moreGames.gameObject);
 		moreGames.PlacementName = "more_games";
 		moreGames.Notif = Add<NotifJewel>(Child(moreGames.gameObject, "Notif"));
-		moreGames.Notif.DateTimeKey = "MoreGames";
+		moreGames.Notif.DateTimeKey = "MoreGamesNotif";
 
-		// Dialogs start hidden, except help, which a machine opens with.
+		// Dialogs start hidden, except help, which a machine opens with (a high-roller one opens
+		// with its achievements dialog).
 		ui.TransitionDialog = Child(root, "TransitionDialog");
 		Button(ui.TransitionDialog, "ConfirmButton", root, "UITransitionConfirm", null, null);
 		ui.FreeSpinSummaryDialog = Child(root, "FreeSpinSummaryDialog");
@@ -219,6 +220,8 @@ public static class SlotScenes
 			Fill(ui.AchievementInfoDialog);
 		}
 		Fill(ui);
+		// The menu's more-games item carries its own button, as the HUD's does.
+		Add<MoreGamesButton>(ui.MenuDialog.MoreGamesButton.gameObject).PlacementName = moreGames.PlacementName;
 		// These dialogs stay active and show or hide a panel that holds their buttons and texts.
 		Panel(ui.PurchaseDialog.WaitingDialog, ui.PurchaseDialog.CloseWaitingDialogButton, ui.PurchaseDialog.CustomerSupportButton, ui.PurchaseDialog.WaitingDialogText);
 		Panel(ui.PurchaseDialog.Content, Children(ui.PurchaseDialog.gameObject, ui.PurchaseDialog.Content, ui.PurchaseDialog.WaitingDialog));
@@ -230,6 +233,7 @@ public static class SlotScenes
 			"RedeemedCreditsDialog", "MFSDialog", "NetworkIssuesDialog", "UserModNotif", "ModalBG", "BoardWinDisplay",
 			"LargeNotifDisplay", "DoubleOrNothingButton", "WatchToEarnButton" })
 			Named(root, dialog).SetActive(false);
+		ui.HelpDialog.gameObject.SetActive(!highRoller);
 		foreach (string dialog in new string[] { "RateAppDialog", "RateAppRequest", "RateAppFeedback" })
 			Named(ui.RateAppFlow.gameObject, dialog).SetActive(false);
 		return ui;

@@ -39,7 +39,17 @@ public class JobsHighRollerTests : IDisposable
 		Assert.Equal(1, user.GetResource(config.GetUnlockKey()).Count);
 		Game.Click("UI/GenericTextDialog/ActionButton");
 		EngineHost.RunFor(5);
-		Enter();
+		// A high-roller load opens with its achievements dialog; its Rules shows help, whose Play returns there.
+		Game.Click("Loading/Content/ContinueButton");
+		Assert.False(Game.Shown("UI/HelpDialog"));
+		Game.Click("AchievementsDialog(Clone)/RulesButton");
+		Assert.False(Game.Shown("AchievementsDialog(Clone)"));
+		Game.Click("UI/HelpDialog/PlayButton");
+		Assert.True(Game.Shown("AchievementsDialog(Clone)"));
+		Game.Click("AchievementsDialog(Clone)/PlayButton");
+		Assert.False(Game.Shown("AchievementsDialog(Clone)"));
+		game = (GameLogic)UnityEngine.Object.FindObjectOfType(typeof(GameLogic));
+		slot = (SlotsStateMachine)game.MainSlot.GetStateMachine();
 		Assert.Equal(config.Id, game.CurrentSlotMachine.Config.Name);
 
 		// The achievements dialog lists the trials by tier; a locked one says so, an open one shows its info.

@@ -154,14 +154,19 @@ public class JobsStartTests : IDisposable
 	}
 
 	[Fact]
-	public void MoreGamesButtonShowsForItsPlacementAndItsJewelHidesForFiveToEightDays()
+	public void MoreGamesButtonsReachTheirPlacementAndTheJewelWaitsForItsDate()
 	{
 		game = Game.Open("Classic");
-		Assert.True(Game.Shown("UI/MoreGamesButton/Notif"));
+		// A new player's jewel waits one to three days; a click puts it off five to eight.
+		Assert.True(Game.Shown("UI/MoreGamesButton"));
+		Assert.False(Game.Shown("UI/MoreGamesButton/Notif"));
 		DateTime clicked = DateTime.UtcNow;
 		Game.Click("UI/MoreGamesButton");
-		Assert.False(Game.Shown("UI/MoreGamesButton/Notif"));
-		Assert.InRange(Player.Dates["MoreGames"], clicked.AddDays(5), DateTime.UtcNow.AddDays(8));
+		Assert.InRange(Player.Dates["MoreGamesNotif"], clicked.AddDays(5), DateTime.UtcNow.AddDays(8));
+		Game.Click("UI/HUD/MenuButton");
+		Game.Output.Clear();
+		Game.Click("UI/MenuDialog/MoreGamesButton");
+		Assert.Contains("Ads: more games more_games (nothing shown)", Game.Output);
 	}
 
 	[Fact]
