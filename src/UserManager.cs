@@ -311,8 +311,7 @@ public class UserManager {
 
     /// <summary>
     /// Deterministic bucket in the range 0 to variants - 1, seeded from a hash of UserID, name and
-    /// salt. The result depends on the runtime's string hash, so it is stable only while that hash
-    /// stays the same. Throws if variants is negative.
+    /// salt over their chars, the same on every run. Throws if variants is negative.
     /// </summary>
     public int CalculateVariant(string experimentName, int variants, string salt = "")
     {
@@ -320,11 +319,11 @@ public class UserManager {
 
         if (string.IsNullOrEmpty(salt))
         {
-            id = (User.UserID + experimentName).GetHashCode();
+            id = (User.UserID + experimentName).Aggregate(0, (hash, c) => hash * 31 + c);
         }
         else
         {
-            id = (User.UserID + experimentName + salt).GetHashCode();
+            id = (User.UserID + experimentName + salt).Aggregate(0, (hash, c) => hash * 31 + c);
         }
 
         // Negating int.MinValue leaves it negative. System.Random takes the absolute value of its

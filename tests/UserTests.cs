@@ -141,6 +141,20 @@ public class UserTests : IDisposable
 	}
 
 	[Fact]
+	public void SplitExperimentsBucketAKnownPlayerTheSameOnEveryStart()
+	{
+		User user = LoadPlayer();
+		UserManager.Instance.Save();
+		string file = Path.Combine(folder, LocalFilePersistence.FILE_NAME);
+		File.WriteAllText(file, File.ReadAllText(file).Replace(user.UserID, "known-player"));
+
+		Assert.Equal("known-player", LoadPlayer().UserID);
+		UserManager.Instance.SetExperimentOverrides(new List<Experiment>());
+		Assert.Equal(1, UserManager.Instance.GetExperiment("Ads"));
+		Assert.Equal(1, UserManager.Instance.GetExperiment("Sales"));
+	}
+
+	[Fact]
 	public void RemoteConfigComesFromTheContentServerElseFromTheLocalCopy()
 	{
 		MonoBehaviour runner = new GameObject("runner").AddComponent<UnityRunner>();
