@@ -48,6 +48,37 @@ public class JobsStartTests : IDisposable
 	}
 
 	[Fact]
+	public void EconomyGroupBFromTheRemoteConfigOpensOfferAndSpinsIt()
+	{
+		// A content server whose remote config puts the player in the economy's B group.
+		string content = Path.Combine(Path.GetTempPath(), "slots-content-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(content);
+		File.WriteAllText(Path.Combine(content, "RemoteConfig.json"), "{\"Experiments\": [{\"Name\": \"E3\", \"Type\": \"Value\", \"Value\": 1}]}");
+		string contentServer = PlatformConstants.S3_BASE;
+		PlatformConstants.S3_BASE = "file://" + content;
+		try
+		{
+			game = Game.Open("Offer");
+		}
+		finally
+		{
+			PlatformConstants.S3_BASE = contentServer;
+			Directory.Delete(content, true);
+		}
+		Assert.Equal(1, UserManager.Instance.GetExperiment("E3"));
+		SlotsStateMachine slot = (SlotsStateMachine)game.MainSlot.GetStateMachine();
+		double credits = Player.Credits;
+
+		Game.Click("UI/HUD/SpinButton");
+		Game.Play(() => slot.CurrentState is IdleGameState, 30);
+		Assert.IsType<IdleGameState>(slot.CurrentState);
+		Assert.Equal(credits - slot.LastSpin.BetAmount + slot.LastSpin.AllWinnings().SumResource("Credits"), Player.Credits);
+		Assert.NotNull(game.FreeSpinSlot.GetStateMachine());
+		Assert.NotNull(game.Bonus.GetStateMachine());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
 	public void MachineLoadsBehindTheLoadingScreenAndContinueShowsTheBetReminder()
 	{
 		Game.StartToLobby();
