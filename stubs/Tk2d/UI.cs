@@ -40,16 +40,8 @@ public class tk2dUIItem : MonoBehaviour
 
 public class tk2dUIToggleButton : MonoBehaviour
 {
-	bool isOn;
-	public bool IsOn { get { return isOn; } }
+	public bool IsOn { get; }
 	public event Action<tk2dUIToggleButton> OnToggle;
-
-	// Host-facing: flips the button as a click on it would.
-	public void Toggle()
-	{
-		isOn = !isOn;
-		if (OnToggle != null) EngineHost.Guard(() => OnToggle(this));
-	}
 }
 
 public class tk2dUIProgressBar : MonoBehaviour
