@@ -5,8 +5,8 @@ using UnityEngine;
 using Engine;
 
 /// <summary>
-/// Saves the player as a JSON file under Application.persistentDataPath. No file (or one that
-/// cannot be read) loads as no player, so a new one is made.
+/// Saves the player as a JSON file under Application.persistentDataPath. No file loads as no
+/// player, so a new one is made.
 /// </summary>
 public class LocalFilePersistence : IPersistence
 {
@@ -20,10 +20,7 @@ public class LocalFilePersistence : IPersistence
 	public void SaveUser(User user, Action onComplete)
 	{
 		Directory.CreateDirectory(Application.persistentDataPath);
-		// Written beside the save and moved over it, so a crash mid-write keeps the last save.
-		string temp = FilePath + ".tmp";
-		File.WriteAllText(temp, JsonSerializer.Serialize(user));
-		File.Move(temp, FilePath, true);
+		File.WriteAllText(FilePath, JsonSerializer.Serialize(user));
 
 		if (onComplete != null)
 		{
@@ -37,14 +34,7 @@ public class LocalFilePersistence : IPersistence
 
 		if (File.Exists(FilePath))
 		{
-			try
-			{
-				user = JsonSerializer.Deserialize<User>(File.ReadAllText(FilePath));
-			}
-			catch (JsonException e)
-			{
-				Debug.LogError("Saved user unreadable, starting a new one: " + e.Message);
-			}
+			user = JsonSerializer.Deserialize<User>(File.ReadAllText(FilePath));
 		}
 
 		onLoaded(user);
