@@ -349,7 +349,10 @@ public class UserManager {
     public void InitAchievements()
     {
         Achievements = new List<Achievement>();
-        foreach (var set in new[] { "Streak", "BigWin", "Classic" }) BuildAchievements(set);
+        foreach (var set in new[] { "Streak", "BigWin", "Classic" })
+        {
+            BuildAchievements(set);
+        }
 
         UpdateAchievements();
         CheckForCompleteQuests();
