@@ -47,10 +47,18 @@ static class Game
 		return (GameLogic)UnityEngine.Object.FindObjectOfType(typeof(GameLogic));
 	}
 
-	// Starts the game and enters the machine from the lobby.
-	public static GameLogic Open(string machine)
+	// Starts the game and enters the machine from the lobby, the player at the given level with its
+	// level-up granted (the lobby is loaded again to unlock the machine's card).
+	public static GameLogic Open(string machine, int level = 1)
 	{
 		StartToLobby();
+		if (level > 1)
+		{
+			UserManager.Instance.User.Exp = Engine.GameConfig.Instance.Levels[level - 1].RequiredExp;
+			UserManager.Instance.User.HighestGrantedLevel = level;
+			Application.LoadLevel("LobbyLoader");
+			EngineHost.RunFor(0.5f);
+		}
 		Load(machine);
 		return Enter();
 	}
@@ -103,6 +111,24 @@ static class Game
 			for (int i = 0; i < view.Config.Weights[x].Count; i++)
 				view.Config.Weights[x][i] = i == stop ? 1 : 0;
 		}
+	}
+
+	// On the machine entered: spins its main slot stopped with three BonusRound symbols on the top
+	// line (a managed machine plays its own results, up to the one that starts the bonus), confirms
+	// the bonus offered and runs until the bonus has begun; the credits before the confirmation.
+	public static double StartBonus(GameLogic game)
+	{
+		SlotMachineView main = (SlotMachineView)game.MainSlot;
+		StopAt(main, 0, "BonusRound", "BonusRound", "BonusRound", "Bar");
+		for (int spins = 0; spins < 3 && !game.UI.TransitionDialog.activeSelf; spins++)
+		{
+			Click("UI/HUD/SpinButton");
+			Play(() => game.UI.TransitionDialog.activeSelf || main.GetStateMachine().CurrentState is IdleGameState, 30);
+		}
+		double credits = UserManager.Instance.User.Credits;
+		Click("UI/TransitionDialog/ConfirmButton");
+		Play(() => GameStateMachine.Instance.CurrentState is BonusGameState, 10);
+		return credits;
 	}
 
 	public static void RunUntil(Func<bool> done, float seconds)
