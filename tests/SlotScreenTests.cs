@@ -138,12 +138,14 @@ public class SlotScreenTests : IDisposable
 		Assert.Equal("Welcome back! Here are 5,000 free credits.", game.UI.UserModNotif.Text.text);
 	}
 
+	// Heart (the suit) until a loss or the session's fifth bet; a loss takes back only the spin's win.
 	[Fact]
-	public void DoubleOrNothingRedAndHeartResolveTheirRounds()
+	public void DoubleOrNothingHeartRoundsEndOnALossThatTakesBackOnlyTheSpinsWin()
 	{
 		Game.StopAt(main, 0, "Seven");
 		Game.Click("UI/HUD/SpinButton");
 		Game.Play(() => slot.CurrentState is IdleGameState, 30);
+		double won = slot.LastSpin.AllWinnings().SumResource("Credits");
 		double credits = user.Credits;
 		int drawn = user.DoubleOrNothingData.History.Count;
 		DoubleOrNothingView view = (DoubleOrNothingView)game.DoubleOrNothing;
@@ -151,19 +153,19 @@ public class SlotScreenTests : IDisposable
 		Game.Click("UI/DoubleOrNothingButton");
 		Game.Play(() => game.CurrentScreen == view, 10);
 		int rounds = 0;
-		// Red (colour) first, then Heart (suit), until a loss or the session's last bet.
 		for (; game.CurrentScreen == view && rounds < 5; rounds++)
 		{
 			Game.Play(() => view.StateMachine.CurrentState is DoubleOrNothingChoiceState, 5);
-			(rounds == 0 ? view.RedButton : view.HeartButton).SimulateClick();
+			view.HeartButton.SimulateClick();
 			Game.Play(() => !(view.StateMachine.CurrentState is DoubleOrNothingResultState) || game.CurrentScreen != view, 10);
 		}
 		Game.Play(() => game.CurrentScreen == main && slot.CurrentState is IdleGameState, 20);
 
-		Assert.True(rounds >= 2);
 		Assert.Equal(drawn + rounds, user.DoubleOrNothingData.History.Count);
 		Assert.IsType<IdleGameState>(slot.CurrentState);
-		Assert.Equal(credits + slot.LastSpin.Result.Winnings.OfType<BonusWinning>().Single().Payout.Amount, user.Credits);
+		double result = slot.LastSpin.Result.Winnings.OfType<BonusWinning>().Single().Payout.Amount;
+		Assert.Equal(user.DoubleOrNothingData.History.Last() == DoubleOrNothingCard.Heart ? won * Math.Pow(4, rounds) - won : -won, result);
+		Assert.Equal(credits + result, user.Credits);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
