@@ -48,6 +48,26 @@ public class JobsStartTests : IDisposable
 	}
 
 	[Fact]
+	public void RemoteConfigThatFailsToDownloadGivesWayToTheLocalCopy()
+	{
+		Game.Reset();
+		string contentServer = PlatformConstants.S3_BASE;
+		PlatformConstants.S3_BASE = "file://" + Path.Combine(Game.Data, "no-content");
+		try
+		{
+			Application.LoadLevel("PreLobby");
+			EngineHost.RunFor(1);
+		}
+		finally
+		{
+			PlatformConstants.S3_BASE = contentServer;
+		}
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(LobbyLogic)));
+		Assert.Contains(Game.Output, line => line.StartsWith("Stats: LoadFunnelLocalConfig"));
+		Assert.Equal(1, UserManager.Instance.GetExperiment("HighRoller"));
+	}
+
+	[Fact]
 	public void MachineLoadsBehindTheLoadingScreenAndContinueShowsTheBetReminder()
 	{
 		Game.StartToLobby();

@@ -141,35 +141,6 @@ public class UserTests : IDisposable
 	}
 
 	[Fact]
-	public void RemoteConfigComesFromTheContentServerElseFromTheLocalCopy()
-	{
-		MonoBehaviour runner = new GameObject("runner").AddComponent<UnityRunner>();
-		RemoteConfig remote = new RemoteConfig();
-		runner.StartCoroutine(remote.LoadFromWeb());
-		EngineHost.RunFor(1);
-		Assert.True(remote.Loaded);
-		Assert.Equal(1, remote.ExperimentOverrides.Find(e => e.Name == "HighRoller").Value);
-
-		string contentServer = PlatformConstants.S3_BASE;
-		PlatformConstants.S3_BASE = "file://" + Path.Combine(folder, "nothing-here");
-		try
-		{
-			RemoteConfig failed = new RemoteConfig();
-			runner.StartCoroutine(failed.LoadFromWeb());
-			EngineHost.RunFor(1);
-			Assert.False(failed.Loaded);
-
-			failed.LoadFromDisk();
-			Assert.True(failed.Loaded);
-			Assert.Equal(1, failed.ExperimentOverrides.Find(e => e.Name == "HighRoller").Value);
-		}
-		finally
-		{
-			PlatformConstants.S3_BASE = contentServer;
-		}
-	}
-
-	[Fact]
 	public void RewardFileFromTheContentServerChangesThePlayerOnce()
 	{
 		User user = LoadPlayer();
