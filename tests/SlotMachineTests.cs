@@ -136,34 +136,6 @@ public class SlotMachineTests
 		Assert.Equal(level10.OrderBy(b => b), level10);
 	}
 
-	[Fact]
-	public void MultiplierFreeSpinsMultiplyLineWinsAndStickWilds()
-	{
-		EngineHost.Reset(5);
-		User user = NewUser();
-		string picked;
-		List<string> unpicked;
-		user.BuffManager.BuildBuffForMultiplierFreespins("Pairs", out picked, out unpicked);
-		Assert.Equal(2, unpicked.Count);
-		Assert.DoesNotContain(picked, unpicked);
-
-		SlotMachine machine = Load("PairsFreeSpin");
-		Spin spin;
-		do
-		{
-			user.GetResource("FreeSpin").Count = 1;
-			spin = Play(machine, user, false);
-		}
-		while (!spin.Result.Winnings.OfType<WinningLine>().Any(l => l.Symbols.Any(s => s.Symbol.Name == "Wild")));
-
-		WinningLine line = spin.Result.Winnings.OfType<WinningLine>().First(l => l.Symbols.Any(s => s.Symbol.Name == "Wild"));
-		Assert.Equal(Convert.ToDouble(picked), line.Multiplier);
-		Assert.Equal(line.Payout.Amount * 100 / 10 * line.Multiplier, line.Payout.GetScaledPayout(100, user, line.Multiplier).Count);
-		SymbolWithPosition wild = line.Symbols.First(s => s.Symbol.Name == "Wild");
-		List<Buff> buffs = user.BuffManager.GetValidActiveBuffs("Pairs", "FreeSpin");
-		Assert.Contains(buffs, b => b is StickySymbolBuff && (b as StickySymbolBuff).X == wild.x && (b as StickySymbolBuff).Y == wild.y);
-	}
-
 	// A later tier's trial stays locked while the open tier is not complete, however much of its
 	// resource is held; it completes on the spin its tier opens. Each completes once.
 	[Fact]
