@@ -77,6 +77,7 @@ static class Game
 	{
 		typeof(AssetBundleManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(UserManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(GameStateMachine).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	public static void Stop()
