@@ -121,6 +121,7 @@ public class JobsHighRollerTests : IDisposable
 		Assert.Equal(5, top.Payout.Count);
 		double multiplier = user.BuffManager.ActiveBuffs.OfType<MultiplierBuff>().Single().Multiplier;
 		Assert.Equal(multiplier, top.Multiplier);
+		Assert.Equal(freeSlot.LastSpin.Result.Winnings.OfType<WinningLine>().Sum(l => l.Payout.Amount * freeSlot.LastSpin.BetAmount / l.Payout.LineCount * multiplier), freeSlot.LastSpin.AllWinnings().SumResource("Credits"));
 		FieldInfo overlays = typeof(ReelView).GetField("stickySymbolViews", BindingFlags.NonPublic | BindingFlags.Instance);
 		Assert.Single((System.Collections.IList)overlays.GetValue(free.Reels[2]));
 
