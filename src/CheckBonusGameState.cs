@@ -69,15 +69,12 @@ public class CheckBonusGameState : SlotsGameState
 		TradeSource trade = LastSpin.Result.Winnings.Find(w => w is TradeSource) as TradeSource;
 		TradeResult tradeResult = LastSpin.Result.Winnings.Find(w => w is TradeResult) as TradeResult;
 	
-		// When both a trade source and a trade result exist, only a free-spin result moves on. Any
-		// other result leaves the state waiting with no transition.
-		if (trade != null && tradeResult != null)
+		// A trade that paid free spins starts them with its trade dialog; any other trade result
+		// goes on as the bonus or free spins the player holds.
+		if (trade != null && tradeResult != null && tradeResult.Payout.RewardType == "FreeSpin")
 		{
-			if (tradeResult.Payout.RewardType == "FreeSpin")
-			{
-				(StateMachine as SlotsStateMachine).View.RaiseFreeSpin(trade.Payout.RewardType);
-				StateMachine.TransitionTo(new WaitGameState(new AwardWinningsGameState()));
-			}
+			(StateMachine as SlotsStateMachine).View.RaiseFreeSpin(trade.Payout.RewardType);
+			StateMachine.TransitionTo(new WaitGameState(new AwardWinningsGameState()));
 		}
 		else if(User.GetResource("Bonus").Count > 0)
 		{
