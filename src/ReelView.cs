@@ -734,7 +734,7 @@ public class ReelView : MonoBehaviour {
 	public void StickySymbols(List<StickySymbolBuff> symbols, float delay) {
 		List<SymbolView> toRemove = new List<SymbolView>();
 		foreach (SymbolView currentSticky in stickySymbolViews) {
-			if (symbols.Find(s => s.Y == currentSticky.CurrentStickyPos) == null) {
+			if (symbols.Find(s => s.Y == currentSticky.CurrentStickyPos && s.StuckSymbol == currentSticky.Symbol) == null) {
 				toRemove.Add(currentSticky);
 			}
 		}
