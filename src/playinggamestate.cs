@@ -66,7 +66,7 @@ public class PlayingGameState : GameState
     {
         Debug.Log("TRANSITION COMPLETE TO DOUBLE");
         // Unsubscribing from lobby navigation here keeps the next state from being taken over by a
-        // stale handler. OnDirectSlotJump stays subscribed.
+        // stale handler; ExitState drops both navigation handlers.
         Game.OnGotoLobby -= Game_OnGotoLobby;
 
         Game.TransitionComplete -= Double_TransitionComplete;
@@ -176,6 +176,8 @@ public class PlayingGameState : GameState
 
     public override void ExitState()
     {
+        Game.OnGotoLobby -= Game_OnGotoLobby;
+        Game.OnDirectSlotJump -= Game_OnDirectSlotJump;
         Game.UI.UIAdjustmentsAllowed = false;
         base.ExitState();
     }

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Engine;
 using UnityEngine;
 using Xunit;
@@ -184,6 +185,8 @@ public class SlotScreenTests : IDisposable
 		double result = slot.LastSpin.Result.Winnings.OfType<BonusWinning>().Single().Payout.Amount;
 		Assert.Equal(user.DoubleOrNothingData.History.Last() == DoubleOrNothingCard.Heart ? won * Math.Pow(4, rounds) - won : -won, result);
 		Assert.Equal(credits + result, user.Credits);
+		// The playing state left for the double took its direct-jump handler with it.
+		Assert.Single(((Delegate)typeof(GameLogic).GetField("OnDirectSlotJump", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game)).GetInvocationList());
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
