@@ -279,6 +279,7 @@ public class SlotMachineView : ScreenBehavior {
 				// dragDelta accumulates the total reel movement of this drag, so a weak release
 				// can snap the reels back by exactly that amount.
 				dragDelta = 0f;
+				dragVelocity.Clear();
 
 				RaiseClearAnimations();
 			}
