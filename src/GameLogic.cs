@@ -607,6 +607,7 @@ public class GameLogic : MonoBehaviour {
             Destroy(flipNext);
             ToggleVisibility(screen, true);
             CurrentScreen = screen;
+            UI.Camera.transform.position = Vector3.zero;
             // Drag mode was switched off on both screens at the start of the flip and is restored
             // only on the screen now shown.
             CurrentScreen.GetComponent<SlotMachineView>().DragModeEnabled = true;
@@ -801,6 +802,7 @@ public class GameLogic : MonoBehaviour {
         }
 
         FadeAlpha = 0f;
+        Destroy(Fade);
         Fade = null;
 
         // FlashWhiteFast passes 2 here, which delays the completion event by 2 s after the fade

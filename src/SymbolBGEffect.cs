@@ -36,6 +36,10 @@ public class SymbolBGEffect : MonoBehaviour
 
         sprite.color = new Color(1, 1, 1, 0);
 
+        if (Seq != null)
+        {
+            Seq.Kill();
+        }
         Seq = new Sequence();
         Seq.Append(HOTween.To(sprite, timeToFadeInOut, new TweenParms().Prop("color", new Color(1, 1, 1, 1))));
         // The hold is the total length minus both fades, so length 1 gives a 0.6 s hold; a length

@@ -498,6 +498,7 @@ public class SymbolView : MonoBehaviour, ISymbolView
                 {
                     // A null symbol shows the "Black" sprite from NullSet instead of art.
                     sprite.SetSprite(NullSet, "Black");
+                    ShouldShowText = false;
                 }
                 else
                 {
