@@ -837,6 +837,10 @@ public class ReelView : MonoBehaviour {
 				}
 			} else {
 				if (endOfSpin) {
+					if (existing != null) {
+						stickySymbolViews.Remove(existing);
+						SymbolViewPool.Instance.ReleaseSymbolView(existing);
+					}
 					SymbolView overlappingView = GetSymbolAtRelative(buff.Y);
 
 
