@@ -91,9 +91,8 @@ public class UserManager {
     {
         if (!string.IsNullOrEmpty(PlatformConstants.FACEBOOK_APP_ID))
         {
-            // Starts false, so the wait loop below never spins and the init callback may fire
-            // after loading has moved on.
-            bool waitingForFBAuth = false;
+            // Starts true, so the wait loop below holds loading until the init callback clears it.
+            bool waitingForFBAuth = true;
 
             FB.Init(() =>
             {
