@@ -105,6 +105,7 @@ public class UILogic : MonoBehaviour {
 	private Tweener CreditTween;
 	private Sequence WinTween;
 	private Sequence BoardWinTween;
+	private Tweener BoardWinCountTween;
 	private Sequence BigWinTween;
 
 	private double credits;
@@ -345,6 +346,8 @@ public class UILogic : MonoBehaviour {
 		UserManager.Instance.OnRewardLink -= Instance_OnRewardLink;
 		if(BoardWinTween != null)
 			BoardWinTween.Kill();
+		if(BoardWinCountTween != null)
+			BoardWinCountTween.Kill();
 	}
 
 	void BigWin_OnMusicPlayed (float obj)
@@ -533,9 +536,12 @@ public class UILogic : MonoBehaviour {
 	public void ShowBoardWin(double value, float time, bool delta, bool scrolling, bool bigwinmode)
 	{
 		// A running board tween is completed, not killed, so its final callback still runs. That
-		// callback hands its value on to UpdateWin before the next display starts.
+		// callback hands its value on to UpdateWin before the next display starts. A running
+		// count-up is killed, so it stops writing into the display.
 		if(BoardWinTween != null)
 			BoardWinTween.Complete();
+		if(BoardWinCountTween != null)
+			BoardWinCountTween.Kill();
 
 		float startTime = .5f;
 		if(scrolling)
@@ -549,8 +555,8 @@ public class UILogic : MonoBehaviour {
 		{
 			BoardWin = 0;
 			// While scrolling, the number counts up from zero across the hold time. This tween is
-			// not stored, so Complete and OnDestroy do not stop it.
-			HOTween.To(this, displayTime, new TweenParms().Prop("BoardWin", new PlugDouble(value)).Delay(startTime));
+			// kept, so the next board display and OnDestroy stop it.
+			BoardWinCountTween = HOTween.To(this, displayTime, new TweenParms().Prop("BoardWin", new PlugDouble(value)).Delay(startTime));
 		}
 		else
 		{
@@ -626,6 +632,8 @@ public class UILogic : MonoBehaviour {
 	{
 		if(BoardWinTween != null)
 			BoardWinTween.Complete();
+		if(BoardWinCountTween != null)
+			BoardWinCountTween.Kill();
 		
 		BoardWinDisplay.text = text;
 		BoardWinDisplay.Commit();

@@ -70,6 +70,19 @@ public class SlotScreenTests : IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// The paylines text, asked for while a big win still counts up, is not overwritten by the count.
+	[Fact]
+	public void PaylinesShownDuringABigWinsCountUpStayShown()
+	{
+		Game.StopAt(main, 0, "Seven");
+		Game.Click("UI/HUD/SpinButton");
+		Game.Play(() => game.UI.BoardWinDisplay.gameObject.activeSelf, 30);
+		EngineHost.RunFor(1);
+		game.ShowAllPaylines();
+		EngineHost.RunFor(0.5f);
+		Assert.Equal("Paylines", game.UI.BoardWinDisplay.text);
+	}
+
 	[Fact]
 	public void SpinWhileSpinningStopsEveryReelAtOnce()
 	{
