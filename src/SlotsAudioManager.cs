@@ -130,7 +130,7 @@ public class SlotsAudioManager : MonoBehaviour {
     }
 
     AudioSource BuildNewAudioSource() {
-        // The source object is never destroyed, only stopped.
+        // The source object is stopped and destroyed when its sound ends (KillAudioSource).
         return new GameObject("LoopingAudioSource").AddComponent<AudioSource>().GetComponent<AudioSource>();
     }
 
@@ -140,6 +140,7 @@ public class SlotsAudioManager : MonoBehaviour {
                 playingSources.Remove(src);
             }
             src.Stop();
+            Destroy(src.gameObject);
         }
     }
 
