@@ -72,7 +72,8 @@ public class SlotsAudioManager : MonoBehaviour {
                 newSource.clip = clip;
                 newSource.time = offset;
                 newSource.Play();
-                StartCoroutine(LoopEnd(newSource, length, vol));
+                // The default length of -1 plays to the clip's end.
+                StartCoroutine(LoopEnd(newSource, length == -1 ? clip.length - offset : length, vol));
                 // E.g. a 3s clip from offset 1 returns 2.
                 return clip.length - offset;
             }
