@@ -185,9 +185,9 @@ public class UILogic : MonoBehaviour {
 
 	public void ToggleWatchToEarn(bool visible)
 	{
-		// When no full-screen ad is ready, the button is left as it is, even if the call asks to
-		// show it.
-		if(AdManager.Instance.HasFullScreenAdReady)
+		// A hide always hides the button. When no full-screen ad is ready, a call to show it leaves
+		// it as it is.
+		if(!visible || AdManager.Instance.HasFullScreenAdReady)
 			WatchToEarnButton.gameObject.SetActive(visible);
 	}
 
