@@ -177,6 +177,10 @@ public static class SlotScenes
 		moreGames.PlacementName = "more_games";
 		moreGames.Notif = Add<NotifJewel>(Child(moreGames.gameObject, "Notif"));
 		moreGames.Notif.DateTimeKey = "MoreGamesNotif";
+		MoreGamesButtonArtCycle art = Add<MoreGamesButtonArtCycle>(moreGames.gameObject);
+		art.Sprites = new tk2dSprite[3];
+		for (int i = 0; i < art.Sprites.Length; i++)
+			art.Sprites[i] = Add<tk2dSprite>(Child(moreGames.gameObject, "Art" + (i + 1)));
 
 		// Dialogs start hidden, except help, which a machine opens with (a high-roller one opens
 		// with its achievements dialog).
