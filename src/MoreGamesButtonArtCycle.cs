@@ -16,9 +16,9 @@ public class MoreGamesButtonArtCycle : MonoBehaviour {
         }
         Sprites[0].gameObject.SetActive(true);
 
-        cycle = new Sequence(new SequenceParms());
+        cycle = new Sequence(new SequenceParms().Loops(-1));
         // Sprite 0 shows for 3s, sprite 1 for 1s, then sprite 2 for 1s, after which sprite 0
-        // returns at 5s. AppendInterval extends the sequence to 10s.
+        // returns at 5s. AppendInterval extends the sequence to 10s, and it loops forever.
         cycle.InsertCallback(3, delegate() {
             Sprites[1].gameObject.SetActive(true);
             Sprites[0].gameObject.SetActive(false);

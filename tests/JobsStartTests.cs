@@ -221,6 +221,17 @@ public class JobsStartTests : IDisposable
 	}
 
 	[Fact]
+	public void MoreGamesButtonArtKeepsCyclingAfterItsFirstPass()
+	{
+		game = Game.Open("Classic");
+		GameObject second = EngineHost.Find("UI/MoreGamesButton/Art2");
+		Game.RunUntil(() => second.activeSelf, 10);
+		Game.RunUntil(() => !second.activeSelf, 2);
+		Game.RunUntil(() => second.activeSelf, 11);
+		Assert.True(second.activeSelf);
+	}
+
+	[Fact]
 	public void SocialDialogWithNobodySignedInGrantsNothing()
 	{
 		game = Game.Open("Classic");
