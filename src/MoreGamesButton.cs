@@ -13,8 +13,8 @@ public class MoreGamesButton : MonoBehaviour {
         ShouldShow = false;
         AdManager.Instance.DoesMoreGamesExist(PlacementName, delegate() {
             // The callback may arrive after this object is destroyed. Unity's overloaded null
-            // check catches that.
-            if(gameObject != null) {
+            // check on this component catches that.
+            if(this != null) {
                 ShouldShow = true;
                 gameObject.SetActive(true);
             }
