@@ -348,6 +348,10 @@ public class UILogic : MonoBehaviour {
 			BoardWinTween.Kill();
 		if(BoardWinCountTween != null)
 			BoardWinCountTween.Kill();
+		if(CreditTween != null)
+			CreditTween.Kill();
+		if(WinTween != null)
+			WinTween.Kill();
 	}
 
 	void BigWin_OnMusicPlayed (float obj)
