@@ -644,6 +644,12 @@ public class UILogic : MonoBehaviour {
 
 		BoardWinDisplay.transform.localPosition = new Vector3(0, 280f, 0);
 		BoardWinDisplay.transform.localScale = new Vector3(3, 3, 3);
+
+		BoardWinDisplay.font = NormalWinFont;
+		BoardWinDisplay.useGradient = true;
+		BoardWinDisplay.color = new Color(.99607843f, .6392157f, .105882354f);
+		BoardWinDisplay.color2 = new Color(.81960785f, .78039217f, .011764706f);
+		BoardWinDisplay.renderer.material.shader = NormalShader;
 		
 		BoardWinTween = new Sequence();
 		
