@@ -50,6 +50,7 @@ namespace UnityEngine
 		public bool loop { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public float time { get; set; }
+		public float volume { get; set; } = 1;
 		public void Play() { }
 		public void Pause() { }
 		public void Stop() { time = 0; }
