@@ -70,6 +70,7 @@ public class SlotsAudioManager : MonoBehaviour {
                 AudioSource newSource = BuildNewAudioSource();
                 playingSources.Add(newSource);
                 newSource.clip = clip;
+                newSource.volume = vol;
                 newSource.time = offset;
                 newSource.Play();
                 // The default length of -1 plays to the clip's end.
