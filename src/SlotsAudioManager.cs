@@ -106,6 +106,7 @@ public class SlotsAudioManager : MonoBehaviour {
             AudioSource source = BuildNewAudioSource();
             playingSources.Add(source);
             source.clip = clip;
+            source.volume = vol;
             source.loop = true;
             source.time = startOffset;
             source.Play();
