@@ -236,6 +236,7 @@ namespace UnityEngine
 
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
+		public void DetachChildren() { foreach (Transform child in children.ToArray()) child.parent = null; }
 
 		// A name, or a path of names separated by '/'.
 		public Transform FindChild(string name)
