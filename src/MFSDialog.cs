@@ -118,6 +118,9 @@ public class MFSDialog : MonoBehaviour
 		{
 			Destroy(ScrollArea.contentContainer.transform.GetChild(i).gameObject);
 		}
+		// Destroy waits for the end of the frame; detached now, the old cells are not measured
+		// with the new ones.
+		ScrollArea.contentContainer.transform.DetachChildren();
 		
 		if (FriendCells != null)
 		{
