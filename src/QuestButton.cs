@@ -39,6 +39,8 @@ public class QuestButton : MonoBehaviour
         {
             Doinker.SetSprite("boinker_progress_side");
         }
+        // A bob still running is killed, so only this one moves the indicator and hides it.
+        HOTween.Kill(Doinker.transform);
         Doinker.transform.localPosition = new Vector3(78.50485f, -2.028732f, 0);
         var myTween = HOTween.To(Doinker.transform, 0.5f, new TweenParms().Prop("localPosition", new Vector3(113.2014f, -2.028732f, 0f)).Loops(8).OnComplete(() => { Doinker.gameObject.SetActive(false); }));
         myTween.loopType = LoopType.Yoyo;
