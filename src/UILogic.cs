@@ -799,15 +799,14 @@ public class UILogic : MonoBehaviour {
 
 	public GenericTextDialog ShowGenericTextDialog(string text, Action actionCallback = null)
 	{
-		// These handlers are added on every call and never removed, so they stack up on the shared
-		// dialog. Each one only sets Modal to Off, so running it more than once gives the same
-		// result.
+		// The dialog clears OnClose on each dismissal but keeps OnAction, so OnAction is set, not
+		// added to, and does not stack up on the shared dialog.
 		GenericTextDialog.OnClose += ()=>
 		{
 			Modal = ModalMode.Off;
 		};
 
-		GenericTextDialog.OnAction += ()=>
+		GenericTextDialog.OnAction = ()=>
 		{
 			Modal = ModalMode.Off;
 		};
