@@ -221,8 +221,8 @@ public class PreLobbyLogic : MonoBehaviour {
             LobbyLogic.LobbyCardData = diskLobbyCards.GetComponent<tk2dSpriteCollectionData>();
             Debug.Log("Lobby cards loaded locally");
         }
-        Progress += 0.2f;
         reportDeltaTime("LobbyCards");
+        Progress += 0.2f;
         yield return null;
     }
 
