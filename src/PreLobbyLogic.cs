@@ -387,7 +387,7 @@ public class PreLobbyLogic : MonoBehaviour {
         {
             if (++receiveIAPFailureCounter % 60 == 0)
             {
-                Debug.LogError("ReceiveIAPFail X {0}");
+                Debug.LogError(string.Format("ReceiveIAPFail X {0}", receiveIAPFailureCounter));
             }
 
             // Retries once a second, with no limit, until products arrive.
