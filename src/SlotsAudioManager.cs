@@ -83,11 +83,11 @@ public class SlotsAudioManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// The vol and offset arguments are not passed on.
+    /// Plays one sound of the set, picked at random, at the given volume and offset.
     /// </summary>
     public float PlayFromSet(List<string> soundNames, float vol = 1, float offset = 0) {
         string sound = soundNames[UnityEngine.Random.Range(0, soundNames.Count)];
-        return Instance.Play(Resources.Load("Audio/" + sound) as AudioClip);
+        return Instance.Play(Resources.Load("Audio/" + sound) as AudioClip, vol, offset);
     }
 
     public void Stop() {
