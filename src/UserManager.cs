@@ -842,7 +842,7 @@ public class UserManager {
                 }
             }
         }
-        catch (UriFormatException)
+        catch (Exception)
         {
         }
     }
