@@ -221,8 +221,8 @@ public class PreLobbyLogic : MonoBehaviour {
             LobbyLogic.LobbyCardData = diskLobbyCards.GetComponent<tk2dSpriteCollectionData>();
             Debug.Log("Lobby cards loaded locally");
         }
-        Progress += 0.2f;
         reportDeltaTime("LobbyCards");
+        Progress += 0.2f;
         yield return null;
     }
 
@@ -387,7 +387,7 @@ public class PreLobbyLogic : MonoBehaviour {
         {
             if (++receiveIAPFailureCounter % 60 == 0)
             {
-                Debug.LogError("ReceiveIAPFail X {0}");
+                Debug.LogError(string.Format("ReceiveIAPFail X {0}", receiveIAPFailureCounter));
             }
 
             // Retries once a second, with no limit, until products arrive.

@@ -70,9 +70,11 @@ public class SlotsAudioManager : MonoBehaviour {
                 AudioSource newSource = BuildNewAudioSource();
                 playingSources.Add(newSource);
                 newSource.clip = clip;
+                newSource.volume = vol;
                 newSource.time = offset;
                 newSource.Play();
-                StartCoroutine(LoopEnd(newSource, length, vol));
+                // The default length of -1 plays to the clip's end.
+                StartCoroutine(LoopEnd(newSource, length == -1 ? clip.length - offset : length, vol));
                 // E.g. a 3s clip from offset 1 returns 2.
                 return clip.length - offset;
             }
@@ -81,11 +83,11 @@ public class SlotsAudioManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// The vol and offset arguments are not passed on.
+    /// Plays one sound of the set, picked at random, at the given volume and offset.
     /// </summary>
     public float PlayFromSet(List<string> soundNames, float vol = 1, float offset = 0) {
         string sound = soundNames[UnityEngine.Random.Range(0, soundNames.Count)];
-        return Instance.Play(Resources.Load("Audio/" + sound) as AudioClip);
+        return Instance.Play(Resources.Load("Audio/" + sound) as AudioClip, vol, offset);
     }
 
     public void Stop() {
@@ -104,6 +106,7 @@ public class SlotsAudioManager : MonoBehaviour {
             AudioSource source = BuildNewAudioSource();
             playingSources.Add(source);
             source.clip = clip;
+            source.volume = vol;
             source.loop = true;
             source.time = startOffset;
             source.Play();
@@ -130,7 +133,7 @@ public class SlotsAudioManager : MonoBehaviour {
     }
 
     AudioSource BuildNewAudioSource() {
-        // The source object is never destroyed, only stopped.
+        // The source object is stopped and destroyed when its sound ends (KillAudioSource).
         return new GameObject("LoopingAudioSource").AddComponent<AudioSource>().GetComponent<AudioSource>();
     }
 
@@ -140,6 +143,7 @@ public class SlotsAudioManager : MonoBehaviour {
                 playingSources.Remove(src);
             }
             src.Stop();
+            Destroy(src.gameObject);
         }
     }
 

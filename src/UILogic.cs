@@ -105,6 +105,7 @@ public class UILogic : MonoBehaviour {
 	private Tweener CreditTween;
 	private Sequence WinTween;
 	private Sequence BoardWinTween;
+	private Tweener BoardWinCountTween;
 	private Sequence BigWinTween;
 
 	private double credits;
@@ -184,9 +185,9 @@ public class UILogic : MonoBehaviour {
 
 	public void ToggleWatchToEarn(bool visible)
 	{
-		// When no full-screen ad is ready, the button is left as it is, even if the call asks to
-		// show it.
-		if(AdManager.Instance.HasFullScreenAdReady)
+		// A hide always hides the button. When no full-screen ad is ready, a call to show it leaves
+		// it as it is.
+		if(!visible || AdManager.Instance.HasFullScreenAdReady)
 			WatchToEarnButton.gameObject.SetActive(visible);
 	}
 
@@ -345,6 +346,12 @@ public class UILogic : MonoBehaviour {
 		UserManager.Instance.OnRewardLink -= Instance_OnRewardLink;
 		if(BoardWinTween != null)
 			BoardWinTween.Kill();
+		if(BoardWinCountTween != null)
+			BoardWinCountTween.Kill();
+		if(CreditTween != null)
+			CreditTween.Kill();
+		if(WinTween != null)
+			WinTween.Kill();
 	}
 
 	void BigWin_OnMusicPlayed (float obj)
@@ -533,9 +540,12 @@ public class UILogic : MonoBehaviour {
 	public void ShowBoardWin(double value, float time, bool delta, bool scrolling, bool bigwinmode)
 	{
 		// A running board tween is completed, not killed, so its final callback still runs. That
-		// callback hands its value on to UpdateWin before the next display starts.
+		// callback hands its value on to UpdateWin before the next display starts. A running
+		// count-up is killed, so it stops writing into the display.
 		if(BoardWinTween != null)
 			BoardWinTween.Complete();
+		if(BoardWinCountTween != null)
+			BoardWinCountTween.Kill();
 
 		float startTime = .5f;
 		if(scrolling)
@@ -549,8 +559,8 @@ public class UILogic : MonoBehaviour {
 		{
 			BoardWin = 0;
 			// While scrolling, the number counts up from zero across the hold time. This tween is
-			// not stored, so Complete and OnDestroy do not stop it.
-			HOTween.To(this, displayTime, new TweenParms().Prop("BoardWin", new PlugDouble(value)).Delay(startTime));
+			// kept, so the next board display and OnDestroy stop it.
+			BoardWinCountTween = HOTween.To(this, displayTime, new TweenParms().Prop("BoardWin", new PlugDouble(value)).Delay(startTime));
 		}
 		else
 		{
@@ -626,12 +636,20 @@ public class UILogic : MonoBehaviour {
 	{
 		if(BoardWinTween != null)
 			BoardWinTween.Complete();
+		if(BoardWinCountTween != null)
+			BoardWinCountTween.Kill();
 		
 		BoardWinDisplay.text = text;
 		BoardWinDisplay.Commit();
 
 		BoardWinDisplay.transform.localPosition = new Vector3(0, 280f, 0);
 		BoardWinDisplay.transform.localScale = new Vector3(3, 3, 3);
+
+		BoardWinDisplay.font = NormalWinFont;
+		BoardWinDisplay.useGradient = true;
+		BoardWinDisplay.color = new Color(.99607843f, .6392157f, .105882354f);
+		BoardWinDisplay.color2 = new Color(.81960785f, .78039217f, .011764706f);
+		BoardWinDisplay.renderer.material.shader = NormalShader;
 		
 		BoardWinTween = new Sequence();
 		
@@ -781,15 +799,14 @@ public class UILogic : MonoBehaviour {
 
 	public GenericTextDialog ShowGenericTextDialog(string text, Action actionCallback = null)
 	{
-		// These handlers are added on every call and never removed, so they stack up on the shared
-		// dialog. Each one only sets Modal to Off, so running it more than once gives the same
-		// result.
+		// The dialog clears OnClose on each dismissal but keeps OnAction, so OnAction is set, not
+		// added to, and does not stack up on the shared dialog.
 		GenericTextDialog.OnClose += ()=>
 		{
 			Modal = ModalMode.Off;
 		};
 
-		GenericTextDialog.OnAction += ()=>
+		GenericTextDialog.OnAction = ()=>
 		{
 			Modal = ModalMode.Off;
 		};
