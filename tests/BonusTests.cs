@@ -4,7 +4,7 @@ using Engine;
 using UnityEngine;
 using Xunit;
 
-// The rules of the bonus machines, on their own (the bonus jobs run in JobsBonusTests).
+// The rules of the bonus machines, on their own (the bonus games are played in BonusGameTests).
 public class BonusTests
 {
 	public BonusTests()

@@ -1,5 +1,5 @@
-// The start job through the host's own scenes: the game loads and the lobby opens with the player
-// saved. (A machine's spin and the back key have their own tests: SlotScreenTests, JobsStartTests.)
+// The game's start through the host's own scenes: the game loads and the lobby opens with the player
+// saved. (A machine's spin and the back key have their own tests: SlotScreenTests, StartTests.)
 using System.IO;
 using UnityEngine;
 using Xunit;

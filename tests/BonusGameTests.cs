@@ -1,4 +1,4 @@
-// Bonus jobs through the host's scenes: a spin on each machine starts its bonus (or, on Classic,
+// Bonus games through the host's scenes: a spin on each machine starts its bonus (or, on Classic,
 // double-or-nothing), played through the view's buttons, and play returns to the main slot with
 // the result on that spin.
 using System;
@@ -7,7 +7,7 @@ using Engine;
 using UnityEngine;
 using Xunit;
 
-public class JobsBonusTests : IDisposable
+public class BonusGameTests : IDisposable
 {
 	GameLogic game;
 	SlotMachineView main;

@@ -1,4 +1,4 @@
-// Start, loading, menu, ads and session jobs through the host's scenes: the game started on a fresh
+// Start, loading, menu, ads and session tests through the host's scenes: the game started on a fresh
 // data folder, a machine opened from the lobby and driven by its buttons.
 using System;
 using System.IO;
@@ -8,7 +8,7 @@ using Engine;
 using UnityEngine;
 using Xunit;
 
-public class JobsStartTests : IDisposable
+public class StartTests : IDisposable
 {
 	GameLogic game;
 

@@ -8,7 +8,7 @@ using Engine;
 using UnityEngine;
 using Xunit;
 
-public class JobsHighRollerTests : IDisposable
+public class HighRollerTests : IDisposable
 {
 	GameLogic game = Game.Open("Classic");
 	User user = UserManager.Instance.User;

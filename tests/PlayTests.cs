@@ -1,4 +1,4 @@
-// Play jobs through the host's scenes: level up, quest completion and the rate-the-app flow, each
+// Play through the host's scenes: level up, quest completion and the rate-the-app flow, each
 // from a spin on Classic opened from the lobby.
 using System;
 using System.Linq;
@@ -6,7 +6,7 @@ using Engine;
 using UnityEngine;
 using Xunit;
 
-public class JobsPlayTests : IDisposable
+public class PlayTests : IDisposable
 {
 	GameLogic game;
 	SlotMachineView main;
