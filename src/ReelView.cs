@@ -150,14 +150,14 @@ public class ReelView : MonoBehaviour {
 		if(first < 0)
 			first += Symbols.Count;
 
-		string a = "Pos:" + reelPosition + " Expected symbols: ";
+		string expectedLog = "Pos:" + reelPosition + " Expected symbols: ";
 		List<int> expected = new List<int>();
 		for (int i = first; i < first + VisibleSymbols + 2; i++) {
 			expected.Add(i % Symbols.Count);
-			a += (i % Symbols.Count) + ",";
+			expectedLog += (i % Symbols.Count) + ",";
 		}
 		if (DebugOutput)
-			Debug.Log(a);
+			Debug.Log(expectedLog);
 		
 		//remove all wrong symbols
 		List<SymbolView> toRemove = new List<SymbolView>();
@@ -179,8 +179,8 @@ public class ReelView : MonoBehaviour {
 				SymbolView view = SymbolViewPool.Instance.GetSymbolView(SymbolPrefab.GetComponent<SymbolView>());
 				view.ArtSet = ArtSet;
 				view.CurrentReelIndex = index;
-				view.SetParts(((WeightedSymbol)symbols[index]).SubPiecePosition, ((WeightedSymbol)symbols[index]).TotalPieces);
-				view.Symbol = HideSymbolIfNecessary(((WeightedSymbol)Symbols[index]).Symbol);
+				view.SetParts(symbols[index].SubPiecePosition, symbols[index].TotalPieces);
+				view.Symbol = HideSymbolIfNecessary(Symbols[index].Symbol);
 				// A new view takes its override in priority order: a sticky swap keyed by Source,
 				// then a normal swap keyed by Target, then the resource icon for its own index.
 				var swap			= Swaps.Find(s => s.Target == index);
@@ -189,8 +189,8 @@ public class ReelView : MonoBehaviour {
 				if (stickySwap != null) {
 					view.SwappedSymbol = stickySwap.SwappedSymbol;
 				} else if(swap != null) {
-					view.SetSwappedParts(((WeightedSymbol)symbols[swap.Source]).SubPiecePosition, ((WeightedSymbol)symbols[swap.Source]).TotalPieces);
-					view.SwappedSymbol = 		HideSymbolIfNecessary(((WeightedSymbol)symbols[swap.Source]).Symbol);
+					view.SetSwappedParts(symbols[swap.Source].SubPiecePosition, symbols[swap.Source].TotalPieces);
+					view.SwappedSymbol = 		HideSymbolIfNecessary(symbols[swap.Source].Symbol);
 					if (ResourceGrantSymbols != null && ResourceGrantSymbols.Count > swap.Source) {		
 						view.ResourceGrantIcon = 		ResourceGrantSymbols[swap.Source];
 					}
@@ -219,8 +219,7 @@ public class ReelView : MonoBehaviour {
 			if (buff != null) {
 				return buff.StackedSymbol;
 			} else {
-				Symbol stacked = SlotConfig.Symbols[UnityEngine.Random.Range(0, SlotConfig.Symbols.Count)];
-				return stacked;
+				return SlotConfig.Symbols[UnityEngine.Random.Range(0, SlotConfig.Symbols.Count)];
 			}
 		}
 		return symbol;
@@ -339,8 +338,8 @@ public class ReelView : MonoBehaviour {
 	}
 
 	public void ClearSwappedSymbols() {
-		foreach (ISymbolView view in symbolViews) {
-			(view as SymbolView).MarkSwappedSymbolForClear();
+		foreach (SymbolView view in symbolViews) {
+			view.MarkSwappedSymbolForClear();
 		}
 		Swaps.Clear();
 	}
@@ -350,10 +349,10 @@ public class ReelView : MonoBehaviour {
 	/// views go back to the plain symbol before they scroll into view.
 	/// </summary>
 	public void ClearNonVisibleSwappedSymbols() {
-		int ends = Convert.ToInt32(Math.Round(reelPosition));
+		int topIndex = Convert.ToInt32(Math.Round(reelPosition));
 		List<int> visibleIndex = new List<int>();
 		for (int i = 0; i < VisibleSymbols; i++) {
-			visibleIndex.Add((ends + i) % symbols.Count);
+			visibleIndex.Add((topIndex + i) % symbols.Count);
 		}
 
 		List<SwappedIndex> clearList = new List<SwappedIndex>();
@@ -392,8 +391,8 @@ public class ReelView : MonoBehaviour {
 		SymbolView view = symbolViews.Find(s => s.CurrentReelIndex == swapTarget);
 
 		if (view != null) {
-			view.SetSwappedParts(((WeightedSymbol)symbols[source]).SubPiecePosition, ((WeightedSymbol)symbols[source]).TotalPieces);
-			view.SwappedSymbol = HideSymbolIfNecessary(((WeightedSymbol)symbols[source]).Symbol);
+			view.SetSwappedParts(symbols[source].SubPiecePosition, symbols[source].TotalPieces);
+			view.SwappedSymbol = HideSymbolIfNecessary(symbols[source].Symbol);
 			if (ResourceGrantSymbols != null && ResourceGrantSymbols.Count > si.Source) {	
 				view.ResourceGrantIcon = 		ResourceGrantSymbols[si.Source];
 			}
@@ -599,8 +598,7 @@ public class ReelView : MonoBehaviour {
 	/// (200 - 3) % 20 = 17.
 	/// </summary>
 	public int PosAt(int i) {
-		int pos = (Symbols.Count * 10 + i) % Symbols.Count;
-		return pos;
+		return (Symbols.Count * 10 + i) % Symbols.Count;
 	}
 	
 	/// <summary>
@@ -682,8 +680,9 @@ public class ReelView : MonoBehaviour {
 	/// Looks up where each result symbol was swapped to. The first one not found stops the whole
 	/// list rather than skipping it.
 	/// </summary>
-	public void DisplayAnticipatingSymbols(int stopPos, List<int> antSymbols) {
-		foreach (int p in antSymbols) {
+	public void DisplayAnticipatingSymbols(int stopPos, List<int> anticipationSymbols) {
+		foreach (int p in anticipationSymbols) {
+
 			int reelIndex = stopPos + p;
 			reelIndex = reelIndex % symbols.Count;
 			SwappedIndex swapped = Swaps.Find(s=> s.Source == reelIndex);
@@ -731,14 +730,14 @@ public class ReelView : MonoBehaviour {
 	/// not changed is left alone; stale rows are released only after the new ones exist. The
 	/// underlying reel image is hidden while the overlay drops in.
 	/// </summary>
-	public void StickySymbols(List<StickySymbolBuff> symbols, float delay) {
+	public void StickySymbols(List<StickySymbolBuff> stickyBuffs, float delay) {
 		List<SymbolView> toRemove = new List<SymbolView>();
 		foreach (SymbolView currentSticky in stickySymbolViews) {
-			if (symbols.Find(s => s.Y == currentSticky.CurrentStickyPos && s.StuckSymbol == currentSticky.Symbol) == null) {
+			if (stickyBuffs.Find(s => s.Y == currentSticky.CurrentStickyPos && s.StuckSymbol == currentSticky.Symbol) == null) {
 				toRemove.Add(currentSticky);
 			}
 		}
-		foreach (StickySymbolBuff buff in symbols) {
+		foreach (StickySymbolBuff buff in stickyBuffs) {
 			SymbolView existing = stickySymbolViews.Find(s => s.CurrentStickyPos == buff.Y);
 			if (existing != null && existing.Symbol == buff.StuckSymbol) {
 				continue;
@@ -798,12 +797,12 @@ public class ReelView : MonoBehaviour {
 	/// the reel view under it through a sticky swap. Every item must be a MeltingStickySymbolBuff,
 	/// or the cast yields null.
 	/// </summary>
-	public void MeltingStickySymbols(List<StickySymbolBuff> symbols, float delay, List<Symbol> meltingStates, bool endOfSpin) {
+	public void MeltingStickySymbols(List<StickySymbolBuff> stickyBuffs, float delay, List<Symbol> meltingStates, bool endOfSpin) {
 		bool didFlash = false;
 		bool spawnedMelting = false;
 
-		foreach (StickySymbolBuff symb in symbols) {
-			MeltingStickySymbolBuff buff = symb as MeltingStickySymbolBuff;
+		foreach (StickySymbolBuff stickyBuff in stickyBuffs) {
+			MeltingStickySymbolBuff buff = stickyBuff as MeltingStickySymbolBuff;
 			bool reachedNewState = ((endOfSpin && buff.TurnsRemaining == buff.TotalTurns - 1) || (!endOfSpin && !(buff.TurnsRemaining == buff.TotalTurns - 1)));
 			SymbolView existing = stickySymbolViews.Find(s => s.CurrentStickyPos == buff.Y);
 
@@ -889,9 +888,9 @@ public class ReelView : MonoBehaviour {
 
 			Vector3 pos = overlappingView.transform.localPosition;
 			pos.z -= 0.2f;
-			GameObject obj = UnityEngine.Object.Instantiate(SyncHiddenPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-			obj.transform.parent = transform;
-			obj.transform.localPosition = pos;
+			GameObject syncHiddenEffect = UnityEngine.Object.Instantiate(SyncHiddenPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			syncHiddenEffect.transform.parent = transform;
+			syncHiddenEffect.transform.localPosition = pos;
 			
 			overlappingView.Symbol = buff.StuckSymbol;
 			overlappingView.SwappedSymbol = buff.StuckSymbol;
@@ -917,8 +916,8 @@ public class ReelView : MonoBehaviour {
 		s.AppendInterval(delay);
 		s.AppendCallback(delegate {
 			if (SwapAnimationDoober != null) {
-				SwapAnimationDoober doot = UnityEngine.Object.Instantiate(SwapAnimationDoober) as SwapAnimationDoober;
-				doot.SetTarget(symbol.transform.position + new Vector3(symbol.Size.x/2f, -symbol.Size.y/2f, 0));
+				SwapAnimationDoober doober = UnityEngine.Object.Instantiate(SwapAnimationDoober) as SwapAnimationDoober;
+				doober.SetTarget(symbol.transform.position + new Vector3(symbol.Size.x/2f, -symbol.Size.y/2f, 0));
 			}
 
 		});
@@ -936,16 +935,15 @@ public class ReelView : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Steps the reel one row at a time, by |i| steps in the sign's direction, with pauses between
-	/// them. CompletePosition is updated only after the last step.
+	/// Steps the reel one row at a time, by |steps| rows in the sign's direction, with pauses
+	/// between them. CompletePosition is updated only after the last step.
 	/// </summary>
-	public void Shift(int i, bool audio) {
-		int targetPos = Convert.ToInt32(Math.Round(ReelPosition));
+	public void Shift(int steps, bool audio) {
 		int direction = 1;
-		if (i < 0) {
+		if (steps < 0) {
 			direction = -1;
 		}
-		int count = System.Math.Abs(i);
+		int count = System.Math.Abs(steps);
 
 		Sequence seq = new Sequence();
 		for (int p = 0; p < (count); p++) {
@@ -962,7 +960,7 @@ public class ReelView : MonoBehaviour {
 
 		}
 		seq.AppendCallback(delegate {
-			CompletePosition += i;
+			CompletePosition += steps;
 			
 		});
 		seq.Play();
