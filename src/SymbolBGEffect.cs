@@ -46,7 +46,7 @@ public class SymbolBGEffect : MonoBehaviour
         // under 0.4 makes the interval negative.
         Seq.AppendInterval(length - timeToFadeInOut * 2);
         Seq.Append(HOTween.To(sprite, timeToFadeInOut, new TweenParms().Prop("color", new Color(1, 1, 1, 0))
-            .OnComplete((TweenDelegate.TweenCallback)delegate { gameObject.SetActive(false); })));
+            .OnComplete(delegate { gameObject.SetActive(false); })));
         
         Seq.Play();
     }
@@ -61,6 +61,6 @@ public class SymbolBGEffect : MonoBehaviour
         // Fades the animator's own sprite, which need not be the child sprite Display faded, then
         // deactivates the object.
         HOTween.To(Animation.GetComponent<tk2dSprite>(), 0.1f, new TweenParms().Prop("color", new Color(1, 1, 1, 0))
-                    .OnComplete((TweenDelegate.TweenCallback)delegate { gameObject.SetActive(false); }));
+                    .OnComplete(delegate { gameObject.SetActive(false); }));
     }
 }

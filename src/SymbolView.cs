@@ -181,9 +181,6 @@ public class SymbolView : MonoBehaviour, ISymbolView
 
         HOTween.To(this, .5f, new TweenParms().Prop("BGShaderAmount", .3f, false));
 
-        Vector3 orig = SymbolImage.transform.localPosition;
-        Vector3 diff = SymbolImage.transform.localPosition;
-        diff.x += 10;
 
         seq = new Sequence();
 
@@ -247,13 +244,13 @@ public class SymbolView : MonoBehaviour, ISymbolView
 
         Holoville.HOTween.Sequence flairSeq = new Sequence();
 
-        flairSeq.AppendCallback((TweenDelegate.TweenCallback)delegate
+        flairSeq.AppendCallback(delegate
         {
             SymbolFlair.SetActive(true);
         });
         flairSeq.Append(HOTween.To(SymbolFlair.transform, .2f, new TweenParms().Prop("rotation", Quaternion.Euler(0, 0, 90), true).Prop("localScale", new Vector3(2, 2, 2)).Ease(EaseType.Linear)));
         flairSeq.Append(HOTween.To(SymbolFlair.transform, .3f, new TweenParms().Prop("rotation", Quaternion.Euler(0, 0, 90), true).Prop("localScale", new Vector3(1, 1, 1)).Ease(EaseType.Linear)));
-        flairSeq.AppendCallback((TweenDelegate.TweenCallback)delegate
+        flairSeq.AppendCallback(delegate
         {
             SymbolFlair.SetActive(false);
         });
@@ -289,13 +286,13 @@ public class SymbolView : MonoBehaviour, ISymbolView
     public void Flash()
     {
         HOTween.To(this, .2f, new TweenParms().Prop("BGShaderAmount", 2).Prop("ShaderAmount", 2)
-            .OnComplete((TweenDelegate.TweenCallback)delegate { HOTween.To(this, .5f, new TweenParms().Prop("BGShaderAmount", 1).Prop("ShaderAmount", 1)); }));
+            .OnComplete(delegate { HOTween.To(this, .5f, new TweenParms().Prop("BGShaderAmount", 1).Prop("ShaderAmount", 1)); }));
     }
 
     public void FlashAction( System.Action action )
     {
         HOTween.To(this, .2f, new TweenParms().Prop("BGShaderAmount", 2).Prop("ShaderAmount", 2f)
-            .OnComplete((TweenDelegate.TweenCallback)delegate
+            .OnComplete(delegate
                         {
                             action();
                             SetShader(SymbolShader.Flash, true);
@@ -322,16 +319,16 @@ public class SymbolView : MonoBehaviour, ISymbolView
 
         // Touching renderer.material may give a new per-object copy; the previous copy is
         // destroyed so it is not leaked.
-        Material boom = SymbolImage.renderer.material;
+        Material mat = SymbolImage.renderer.material;
         if (currentSymbolMat != null)
         {
-            if (currentSymbolMat != boom)
+            if (currentSymbolMat != mat)
             {
                 GameObject.Destroy(currentSymbolMat);
                 currentSymbolMat = null;
             }
         }
-        currentSymbolMat = boom;
+        currentSymbolMat = mat;
 
 
         HOTween.To(this, .5f, new TweenParms().Prop("BGShaderAmount", .3f, false));
@@ -431,9 +428,9 @@ public class SymbolView : MonoBehaviour, ISymbolView
 
             // theta is the angle between the horizontal direction from the image to the world
             // origin and +x, so the flip starts edge-on to that view.
-            Vector3 k = -SymbolImage.transform.position;
-            k.y = 0;
-            float theta = Vector3.Angle(k, new Vector3(1, 0, 0));
+            Vector3 toOrigin = -SymbolImage.transform.position;
+            toOrigin.y = 0;
+            float theta = Vector3.Angle(toOrigin, new Vector3(1, 0, 0));
 
             // Each phase lasts its share of a full turn: theta/360, then 180/360, then
             // (180-theta)/360 of duration.
@@ -443,7 +440,7 @@ public class SymbolView : MonoBehaviour, ISymbolView
             );
             // At edge-on the back face is shown only when the collection has a "symbol_back"
             // sprite.
-            seq.AppendCallback((TweenDelegate.TweenCallback)delegate
+            seq.AppendCallback(delegate
                 {
                     if (SymbolImage.GetComponent<tk2dClippedSprite>().Collection.GetSpriteIdByName("symbol_back", -1) != -1)
                     {
@@ -454,7 +451,7 @@ public class SymbolView : MonoBehaviour, ISymbolView
                 HOTween.To(SymbolImage.transform, .5f * duration, new TweenParms()
                 .Prop("localRotation", new Vector3(0, 180, 0), true).Ease(EaseType.Linear))
             );
-            seq.AppendCallback((TweenDelegate.TweenCallback)delegate
+            seq.AppendCallback(delegate
                 {
                     // At the second edge-on point the swapped symbol's art is applied, so the flip
                     // lands on the new face.
@@ -766,8 +763,8 @@ public class SymbolView : MonoBehaviour, ISymbolView
             // and subOffset 2/3.
             if (localTotalParts != 0 && localSubPart != 0)
             {
-                multiplier = 1.0f / (float)localTotalParts;
-                subOffset = (1f - multiplier * (float)localSubPart);
+                multiplier = 1.0f / localTotalParts;
+                subOffset = (1f - multiplier * localSubPart);
 
                 //I know this is awful but somehow thats how what works
                 SymbolImage.transform.localPosition = new Vector3(size.x / 2f, size.y * (localTotalParts / 2f - 1) - size.y * (localTotalParts - localSubPart), 0f);
@@ -795,8 +792,9 @@ public class SymbolView : MonoBehaviour, ISymbolView
                  *  It needs to clip on the bottom, so we push
                  *  it up the amount we've clipped in the top
                  */
-                float p = -((transform.localPosition.y - (-ReelSize.y + Size.y)) / (Size.y));
-                rect = new Rect(0, subOffset + (p * multiplier), 1, (1 - p) * multiplier);
+                float bottomClip = -((transform.localPosition.y - (-ReelSize.y + Size.y)) / (Size.y));
+                rect = new Rect(0, subOffset + (bottomClip * multiplier), 1, (1 - bottomClip) * multiplier);
+
                 rectBG = new Rect(0, -((transform.localPosition.y - (-ReelSize.y + Size.y)) / (Size.y)), 1, 1f);
                 isClipped = true;
             }
