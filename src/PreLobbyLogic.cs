@@ -51,7 +51,7 @@ public class PreLobbyLogic : MonoBehaviour {
     private bool remoteLoadCanceled;
 
     private DateTime startTime;
-    private DateTime curTime;
+    private DateTime lastStepTime;
 
     private List<LoadTiming> LoadTimings = new List<LoadTiming>();
 	
@@ -82,7 +82,7 @@ public class PreLobbyLogic : MonoBehaviour {
         }
 
         // Not awaited; the game config loads alongside the user.
-        StartCoroutine(LoadGameConfg());
+        StartCoroutine(LoadGameConfigStep());
 		
 		InitalizePlugins();
 
@@ -118,7 +118,7 @@ public class PreLobbyLogic : MonoBehaviour {
         Progress += 0.2f;
     }
 
-    private IEnumerator LoadGameConfg()
+    private IEnumerator LoadGameConfigStep()
     {
         yield return StartCoroutine(LoadGameConfig());
         reportDeltaTime("GameConfig");
@@ -332,9 +332,9 @@ public class PreLobbyLogic : MonoBehaviour {
         LoadTiming loadingTime = new LoadTiming();
         loadingTime.Name = label;
         loadingTime.SecondsFromStart = (time - startTime).TotalSeconds;
-        loadingTime.Seconds = (time - curTime).TotalSeconds;
+        loadingTime.Seconds = (time - lastStepTime).TotalSeconds;
         LoadTimings.Add(loadingTime);
-        curTime = time;
+        lastStepTime = time;
     }
 
     /// <summary>
@@ -360,7 +360,7 @@ public class PreLobbyLogic : MonoBehaviour {
 	/// </summary>
 	private void Awake() {
         startTime = DateTime.Now;
-        curTime = DateTime.Now;
+        lastStepTime = DateTime.Now;
         StatsManager.Instance.Init(true);
 		DontDestroyOnLoad(this);
         string[] IAPSkus = PlatformConstants.GetPackageNames();
