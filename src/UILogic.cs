@@ -229,14 +229,14 @@ public class UILogic : MonoBehaviour {
 		return false;
 	}
 
-	void Instance_QuestComplete (Achievement obj)
+	void Instance_QuestComplete (Achievement achievement)
 	{
 		Debug.Log("QUEsT COMPLETE");
 
 		// A quest that is already queued is not added again. One that is currently on screen has
 		// left the queue, so it can be queued a second time.
-		if(!QuestCompletionDialogQueue.Contains(obj))
-			QuestCompletionDialogQueue.Add(obj);
+		if(!QuestCompletionDialogQueue.Contains(achievement))
+			QuestCompletionDialogQueue.Add(achievement);
 
 		PumpQuestCompletionDialogQueue();
 	}
@@ -293,14 +293,13 @@ public class UILogic : MonoBehaviour {
 		// The reward file is fetched by its ID. On a download error nothing happens and nothing is
 		// reported. If the mod runs, credits are refreshed, its notice shows its message and the
 		// message is passed to listeners.
-		WWW usermodwww = new WWW(PlatformConstants.S3_BASE + "/Rewards/" + rewardID + ".bytes");
+		WWW rewardDownload = new WWW(PlatformConstants.S3_BASE + "/Rewards/" + rewardID + ".bytes");
 
-		yield return usermodwww;
+		yield return rewardDownload;
 
-		if(String.IsNullOrEmpty(usermodwww.error))
+		if(String.IsNullOrEmpty(rewardDownload.error))
 		{
-			var s = new System.IO.MemoryStream(usermodwww.bytes);
-			var userMod = new Engine.UserMod(s);
+			var userMod = new Engine.UserMod(new System.IO.MemoryStream(rewardDownload.bytes));
 
 			if(userMod.TryExecuteMod(UserManager.Instance.User))
 			{
@@ -354,10 +353,10 @@ public class UILogic : MonoBehaviour {
 			WinTween.Kill();
 	}
 
-	void BigWin_OnMusicPlayed (float obj)
+	void BigWin_OnMusicPlayed (float length)
 	{
 		if(OnMusicPlayed != null)
-			OnMusicPlayed(obj);
+			OnMusicPlayed(length);
 	}
 
 	public void BigWinShake()
@@ -490,16 +489,16 @@ public class UILogic : MonoBehaviour {
 
 		// The tween is speed based, so this number is a rate in credits per second, not a
 		// duration. It starts at the bet amount and is lowered when the gap to cover is large.
-		// Example: bet 50, rising 1000 to 3000, diff 2000 gives 40 per second, which is over 10,
-		// so the rate becomes 2000/10 = 200 per second and the roll-up takes 10 seconds. A bet of
-		// zero divides by zero here.
-		double time = UserManager.Instance.User.BetAmount;
+		// Example: bet 50, rising 1000 to 3000, diff 2000 takes 40 seconds at 50 per second, which
+		// is over 10, so the rate becomes 2000/10 = 200 per second and the roll-up takes 10
+		// seconds. A bet of zero divides by zero here.
+		double speed = UserManager.Instance.User.BetAmount;
 		var diff = value - this.Credits;
-		double creditsPerSec = diff / time;
+		double rollUpSeconds = diff / speed;
 		// For an increase, diff/10 is always above zero, so the speed-based tween cannot get a
 		// rate of zero from this branch.
-		if(creditsPerSec > 10)
-			time = diff / 10;
+		if(rollUpSeconds > 10)
+			speed = diff / 10;
 
 		if(value < this.Credits || instant)
 		{
@@ -507,7 +506,7 @@ public class UILogic : MonoBehaviour {
 		}
 		else
 		{
-			CreditTween = HOTween.To(this, (float)time, new TweenParms().Prop("Credits", new PlugDouble(value)).SpeedBased());
+			CreditTween = HOTween.To(this, (float)speed, new TweenParms().Prop("Credits", new PlugDouble(value)).SpeedBased());
 		}
 	}
 
@@ -772,14 +771,14 @@ public class UILogic : MonoBehaviour {
 	{
 		set
 		{
-			var result = Util.CreditFormat(value, true, true, Util.DecimalFormat.OptionalDecimals);
-			BetDisplay.text = result;
+			var betText = Util.CreditFormat(value, true, true, Util.DecimalFormat.OptionalDecimals);
+			BetDisplay.text = betText;
 
 			// The bet is sized by the length of the formatted string, not by its numeric value, so
 			// any text longer than five characters is shown at scale 5.
-			if(result.Length > 5 && BetDisplay.scale.x > 5)
+			if(betText.Length > 5 && BetDisplay.scale.x > 5)
 				BetDisplay.scale = new Vector3(5, 5, 5);
-			else if(result.Length <= 5 && BetDisplay.scale.x < 6)
+			else if(betText.Length <= 5 && BetDisplay.scale.x < 6)
 				BetDisplay.scale = new Vector3(6, 6, 6);
 
 			BetDisplay.Commit();
@@ -844,12 +843,10 @@ public class UILogic : MonoBehaviour {
 
 		if(bundle != null)
 		{
-			var bundleName = bundle.Name;
-			var bundleLoadType = bundle.LoadType;
-			var restartBGM = false;
+			var isHighRoller = false;
 
 			if(OnJumpToMachine != null)
-				OnJumpToMachine(bundleName, bundleLoadType, restartBGM);
+				OnJumpToMachine(bundle.Name, bundle.LoadType, isHighRoller);
 		}
 		else
 		{
@@ -946,9 +943,8 @@ public class UILogic : MonoBehaviour {
 
 	public void SpinExp(int count)
 	{
-		var pos = new Vector3(-60, 60, 0);
-
 		StartCoroutine(DelayedDooberSpray(count));
+
 	}
 
 	IEnumerator DelayedDooberSpray(int count)
