@@ -92,11 +92,11 @@ public class UserManager {
         if (!string.IsNullOrEmpty(PlatformConstants.FACEBOOK_APP_ID))
         {
             // Starts true, so the wait loop below holds loading until the init callback clears it.
-            bool waitingForFBAuth = true;
+            bool waitingForFBInit = true;
 
             FB.Init(() =>
             {
-                waitingForFBAuth = false;
+                waitingForFBInit = false;
                 FB.GetDeepLink(CheckDeepLink);
 
                 if (OnFBInitialized != null)
@@ -118,7 +118,7 @@ public class UserManager {
 
             Debug.Log("Waiting for FB app");
 
-            while (waitingForFBAuth)
+            while (waitingForFBInit)
             {
                 yield return null;
             }
@@ -314,29 +314,27 @@ public class UserManager {
     /// </summary>
     public int CalculateVariant(string experimentName, int variants, string salt = "")
     {
-        int id;
+        int seed;
 
         if (string.IsNullOrEmpty(salt))
         {
-            id = (User.UserID + experimentName).Aggregate(0, (hash, c) => hash * 31 + c);
+            seed = (User.UserID + experimentName).Aggregate(0, (hash, c) => hash * 31 + c);
         }
         else
         {
-            id = (User.UserID + experimentName + salt).Aggregate(0, (hash, c) => hash * 31 + c);
+            seed = (User.UserID + experimentName + salt).Aggregate(0, (hash, c) => hash * 31 + c);
         }
 
         // Negating int.MinValue leaves it negative. System.Random takes the absolute value of its
         // seed itself.
-        if (id < 0)
+        if (seed < 0)
         {
-            id = -id;
+            seed = -seed;
         }
 
-        var rand = new System.Random(id);
+        var rand = new System.Random(seed);
 
-        var choice = rand.Next(variants);
-
-        return choice;
+        return rand.Next(variants);
     }
     
     #region Achievements
@@ -667,15 +665,15 @@ public class UserManager {
         {
             bodyPart += "%20CalreTro_Purchase_Support_DO_NOT_DELETE%20%0D%0A";
         }
-        var email = "mailto:" + PlatformConstants.SUPPORT_EMAIL + "?" + subjectPart + bodyPart + Instance.User.UserID + "%0D%0A" + Instance.GenerateDataHash(purchaseData) + "%0D%0A%0D%0A";
+        var email = "mailto:" + PlatformConstants.SUPPORT_EMAIL + "?" + subjectPart + bodyPart + Instance.User.UserID + "%0D%0A" + Instance.EncodeSupportData(purchaseData) + "%0D%0A%0D%0A";
         Application.OpenURL(email);
     }
 
     /// <summary>
-    /// Not a hash: the diagnostics string is only Base64-encoded, so support can decode it. Fields
+    /// The diagnostics string is only Base64-encoded, not hashed, so support can decode it. Fields
     /// are separated by "----".
     /// </summary>
-    public string GenerateDataHash(PurchaseFailedPayload paymentData)
+    public string EncodeSupportData(PurchaseFailedPayload paymentData)
     {        
         string data = string.Empty;
 
@@ -707,9 +705,8 @@ public class UserManager {
             }
         }
         var bytes = Encoding.UTF8.GetBytes(data);
-        var hash = Convert.ToBase64String(bytes);
     
-        return hash;
+        return Convert.ToBase64String(bytes);
     }
 
     /// <summary>
@@ -860,11 +857,11 @@ public class UserManager {
                     object data;
                     if (jsonData.TryGetValue("data", out data))
                     {
-                        var friendsList = (List<object>) data;
+                        var requestsList = (List<object>) data;
 
-                        foreach (var item in friendsList)
+                        foreach (var request in requestsList)
                         {
-                            Debug.Log("REQUEST: " + ((Dictionary<string, object>)item)["id"]);
+                            Debug.Log("REQUEST: " + ((Dictionary<string, object>)request)["id"]);
                         }
                     }
                 }
@@ -976,9 +973,9 @@ public class UserManager {
     {
         var friendList = new List<FBFriend>();
 
-        foreach (var item in User.FBFriends.Keys)
+        foreach (var friendId in User.FBFriends.Keys)
         {
-            var friend = User.FBFriends[item];
+            var friend = User.FBFriends[friendId];
             if (friend.CollectedInviteBounty || friend.CollectedInstallBounty || friend.Installed)
             {
                 continue;
@@ -1041,9 +1038,10 @@ public class UserManager {
 
         if (User != null)
         {
-            var exp = GetExperiment("ExpSpeed");
+            var variant = GetExperiment("ExpSpeed");
 
-            switch (exp)
+            switch (variant)
+
             {
                 case 1:
                     multiplier = User.Level.ExpMultiplier1;
