@@ -164,8 +164,8 @@ public class GameLogic : MonoBehaviour {
 
         // When the bet list for the level plus 10 has exactly one entry, there is nothing to step
         // through, so both bet buttons are hidden.
-        List<Engine.Bet> b = CurrentSlotMachine.GetBetsForLevel(UserManager.Instance.User.Level.LevelNum + 10);
-        if (b.Count == 1)
+        List<Engine.Bet> bets = CurrentSlotMachine.GetBetsForLevel(UserManager.Instance.User.Level.LevelNum + 10);
+        if (bets.Count == 1)
         {
             UI.BetAddButton.gameObject.SetActive(false);
             UI.BetSubtractButton.gameObject.SetActive(false);
@@ -270,9 +270,9 @@ public class GameLogic : MonoBehaviour {
         UI.PurchaseDialog.Purchase(id);
     }
 
-    void Instance_OnCreditsRedeemed(float obj)
+    void Instance_OnCreditsRedeemed(float amount)
     {
-        UI.RedeemedCreditsDialog.Open(obj);
+        UI.RedeemedCreditsDialog.Open(amount);
         UI.Modal = ModalMode.Dialog;
     }
 
@@ -438,8 +438,7 @@ public class GameLogic : MonoBehaviour {
         if (!GameConfig.Instance.Loaded) {
 
             TextAsset json = Resources.Load("Game") as TextAsset;
-            System.IO.Stream stream = new System.IO.MemoryStream(json.bytes);
-            GameConfig.Instance.LoadConfig(stream);
+            GameConfig.Instance.LoadConfig(new System.IO.MemoryStream(json.bytes));
 
         }
 
@@ -686,10 +685,10 @@ public class GameLogic : MonoBehaviour {
                 switch (target)
                 {
                     case TransitionTarget.Bonus:
-                        Background.SendMessage("ShowBonusTransition", (object)dialog, SendMessageOptions.DontRequireReceiver);
+                        Background.SendMessage("ShowBonusTransition", dialog, SendMessageOptions.DontRequireReceiver);
                         break;
                     case TransitionTarget.FreeSpinSlot:
-                        Background.SendMessage("ShowFreeSpinTransition", (object)dialog, SendMessageOptions.DontRequireReceiver);
+                        Background.SendMessage("ShowFreeSpinTransition", dialog, SendMessageOptions.DontRequireReceiver);
                         break;
                 }
                 UI.Modal = ModalMode.Dialog;
@@ -704,10 +703,10 @@ public class GameLogic : MonoBehaviour {
                 switch (target)
                 {
                     case TransitionTarget.Bonus:
-                        Background.SendMessage("ShowBonusTransition", (object)dialog, SendMessageOptions.DontRequireReceiver);
+                        Background.SendMessage("ShowBonusTransition", dialog, SendMessageOptions.DontRequireReceiver);
                         break;
                     case TransitionTarget.FreeSpinSlot:
-                        Background.SendMessage("ShowFreeSpinTransition", (object)dialog, SendMessageOptions.DontRequireReceiver);
+                        Background.SendMessage("ShowFreeSpinTransition", dialog, SendMessageOptions.DontRequireReceiver);
                         break;
                 }
                 UI.Modal = ModalMode.Dialog;
@@ -1055,7 +1054,7 @@ public class GameLogic : MonoBehaviour {
 
     public void DuckBGAudio(float time)
     {
-        Background.SendMessage("DuckBGAudio", (object)time, SendMessageOptions.DontRequireReceiver);
+        Background.SendMessage("DuckBGAudio", time, SendMessageOptions.DontRequireReceiver);
     }
 
     void UI_OnShakeScreen()
@@ -1063,9 +1062,10 @@ public class GameLogic : MonoBehaviour {
         CurrentScreen.Shake(0);
     }
 
-    void UI_OnMusicPlayed(float obj)
+    void UI_OnMusicPlayed(float length)
     {
-        DuckBGAudio(obj);
+        DuckBGAudio(length);
+
     }
 
     public void CheckIncentives()
