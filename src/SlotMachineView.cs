@@ -79,15 +79,15 @@ public class SlotMachineView : ScreenBehavior {
 		// Economy experiment value: 1 or 3 selects the "_b" config and results assets, any other
 		// value the plain ones. A per-machine "<MachineName>EconOverride" experiment, when
 		// present, replaces the global one.
-		int speedEnabled = UserManager.Instance.GetExperiment("E3");
+		int economyVariant = UserManager.Instance.GetExperiment("E3");
 		if(UserManager.Instance.HasExperiment(MachineName + "EconOverride"))
 		{
-			speedEnabled = UserManager.Instance.GetExperiment(MachineName + "EconOverride");
+			economyVariant = UserManager.Instance.GetExperiment(MachineName + "EconOverride");
 		}
 
 		// The config and its managed results must come from the same variant, so the results
 		// branch below repeats this same test.
-		if((speedEnabled == 1) || (speedEnabled == 3))
+		if((economyVariant == 1) || (economyVariant == 3))
 		{
 			// A loaded asset bundle takes precedence over built-in Resources; the same precedence
 			// is used for the results asset.
@@ -123,7 +123,7 @@ public class SlotMachineView : ScreenBehavior {
 		if(Config.IsManaged())
 		{
 			TextAsset managedResults;
-			if((speedEnabled == 1) || (speedEnabled == 3))
+			if((economyVariant == 1) || (economyVariant == 3))
 			{
 				if(SlotLoader.LatestLoader != null)
 				{
@@ -261,20 +261,20 @@ public class SlotMachineView : ScreenBehavior {
 			if(down)
 			{
 				Ray ray = tk2dCamera.Instance.camera.ScreenPointToRay(clickPosition);
-				RaycastHit hinfo;
+				RaycastHit hit;
 				// A drag only begins on a collider in layer 8; a press anywhere else is ignored
 				// for the whole frame.
-				if(!Physics.Raycast(ray, out hinfo, float.PositiveInfinity))
+				if(!Physics.Raycast(ray, out hit, float.PositiveInfinity))
 				{
 					return;
 				}
 
-				if(hinfo.collider.gameObject.layer != 8)
+				if(hit.collider.gameObject.layer != 8)
 				{
 					return;
 				}
 
-				lastWorldTouch = hinfo.point;
+				lastWorldTouch = hit.point;
 				dragging = true;
 				// dragDelta accumulates the total reel movement of this drag, so a weak release
 				// can snap the reels back by exactly that amount.
@@ -331,17 +331,17 @@ public class SlotMachineView : ScreenBehavior {
 			if(dragging)
 			{
 				Ray ray = tk2dCamera.Instance.camera.ScreenPointToRay(clickPosition);
-				RaycastHit hinfo;
-				if(!Physics.Raycast(ray, out hinfo, float.PositiveInfinity))
+				RaycastHit hit;
+				if(!Physics.Raycast(ray, out hit, float.PositiveInfinity))
 				{
 					return;
 				}
 
 				// Screen movement is converted to a fraction of the reel height (ReelRect.w).
 				// RollReel then scales it to symbols.
-				float delta = -(lastWorldTouch - hinfo.point).y / ReelRect.w;
+				float delta = -(lastWorldTouch - hit.point).y / ReelRect.w;
 				
-				dragVelocity.Add((lastWorldTouch - hinfo.point).y / ReelRect.w / Time.deltaTime);
+				dragVelocity.Add((lastWorldTouch - hit.point).y / ReelRect.w / Time.deltaTime);
 				// Only the 10 most recent samples are kept for the release average.
 				if(dragVelocity.Count > 10)
 				{
@@ -353,12 +353,12 @@ public class SlotMachineView : ScreenBehavior {
 				// The ray is cast again after rolling, so the next frame's delta is measured from
 				// a fresh hit point. If there is no hit, the old touch point is kept.
 				ray = tk2dCamera.Instance.camera.ScreenPointToRay(clickPosition);
-				if(!Physics.Raycast(ray, out hinfo, float.PositiveInfinity))
+				if(!Physics.Raycast(ray, out hit, float.PositiveInfinity))
 				{
 					return;
 				}
 				
-				lastWorldTouch = hinfo.point;
+				lastWorldTouch = hit.point;
 			}
 		}
 	}
@@ -456,7 +456,7 @@ public class SlotMachineView : ScreenBehavior {
 				spawner.transform.parent = Content.transform;
 				// Placed at the centre of cell (i, j), then pushed 800 units along the direction
 				// toward the world origin.
-				spawner.transform.localPosition =  new Vector3(ReelRect.x + ((float)i + 0.5f) * (ReelRect.z / Config.ReelCount), ReelRect.y - ((float)j + 0.5f) * (ReelRect.w / Config.VisibleSymbolsPerReel), -0.5f);
+				spawner.transform.localPosition =  new Vector3(ReelRect.x + (i + 0.5f) * (ReelRect.z / Config.ReelCount), ReelRect.y - (j + 0.5f) * (ReelRect.w / Config.VisibleSymbolsPerReel), -0.5f);
 				Vector3 delta = Vector3.zero - spawner.transform.position;
 				delta.Normalize();
 				delta *= 800f;
@@ -477,7 +477,7 @@ public class SlotMachineView : ScreenBehavior {
 				{
 					bgeffect = (SymbolBGEffect)GameObject.Instantiate(SymbolBGEffectPrefab, Vector3.zero, Quaternion.identity);
 					bgeffect.transform.parent = Content.transform;
-					bgeffect.transform.localPosition =  new Vector3(ReelRect.x + ((float)i + 0.5f) * (ReelRect.z / Config.ReelCount), ReelRect.y - ((float)j + 0.5f) * (ReelRect.w / Config.VisibleSymbolsPerReel), -0.05f);
+					bgeffect.transform.localPosition =  new Vector3(ReelRect.x + (i + 0.5f) * (ReelRect.z / Config.ReelCount), ReelRect.y - (j + 0.5f) * (ReelRect.w / Config.VisibleSymbolsPerReel), -0.05f);
 					bgeffect.gameObject.SetActive(false);
 				}
 				
@@ -494,17 +494,17 @@ public class SlotMachineView : ScreenBehavior {
 
 	public Highlight BuildHighlight(float x, float y, float z, float width, float height)
 	{
-		GameObject hinstance = (GameObject)GameObject.Instantiate(HighlightEffect, Vector3.zero, Quaternion.identity);
-		hinstance.transform.parent = Content.transform;
-		hinstance.transform.localRotation = Quaternion.identity;
+		GameObject highlightObject = (GameObject)GameObject.Instantiate(HighlightEffect, Vector3.zero, Quaternion.identity);
+		highlightObject.transform.parent = Content.transform;
+		highlightObject.transform.localRotation = Quaternion.identity;
 
-		Highlight hightlightInstance = hinstance.GetComponent<Highlight>();
-		hightlightInstance.Origin = new Vector3(x, y, z);
-		hightlightInstance.Box = new Vector2(width, height);
+		Highlight highlight = highlightObject.GetComponent<Highlight>();
+		highlight.Origin = new Vector3(x, y, z);
+		highlight.Box = new Vector2(width, height);
 		
-		hinstance.SetActive(false);
+		highlightObject.SetActive(false);
 		
-		return hightlightInstance;
+		return highlight;
 	}
 
 	public void ShowSymbolHighlight(int x, int y)
@@ -521,9 +521,9 @@ public class SlotMachineView : ScreenBehavior {
 
 	public void HideAllHighlights()
 	{
-		foreach(List<Highlight> row in SymbolHighlights)
+		foreach(List<Highlight> reelHighlights in SymbolHighlights)
 		{
-			foreach(Highlight highlight in row)
+			foreach(Highlight highlight in reelHighlights)
 			{
 				highlight.Stop();
 				highlight.gameObject.SetActive(false);
@@ -842,9 +842,7 @@ public class SlotMachineView : ScreenBehavior {
 		}
 		else if (anim is ShowFreeSpinSummaryDialogAnimation)
 		{
-			ShowFreeSpinSummaryDialogAnimation animation = anim as ShowFreeSpinSummaryDialogAnimation;
-			
-			GameLogic.DisplayFreeSpinDialog(animation.TotalWinnings);
+			GameLogic.DisplayFreeSpinDialog((anim as ShowFreeSpinSummaryDialogAnimation).TotalWinnings);
 		}
 		else if (anim is ExpGrantAnimation)
 		{		
@@ -900,9 +898,9 @@ public class SlotMachineView : ScreenBehavior {
 		}
 		else if(anim is ShowAchievementTierCompletedAnimation)
 		{
-			Engine.Config.AchievementGroupReward aag = (anim as ShowAchievementTierCompletedAnimation).AchievementReward;
+			Engine.Config.AchievementGroupReward reward = (anim as ShowAchievementTierCompletedAnimation).AchievementReward;
 			StopAnimations();
-			GenericTextDialog dialog = GameLogic.UI.ShowGenericTextDialog(aag.RewardText);
+			GenericTextDialog dialog = GameLogic.UI.ShowGenericTextDialog(reward.RewardText);
 			
 			dialog.OnClose += () => {
 			RaiseAnimationComplete();
@@ -931,7 +929,7 @@ public class SlotMachineView : ScreenBehavior {
 			for(int i = 0; i < swapper.Targets.Count; i++)
 			{
 				// Each swap starts 0.2 s after the previous one, so targets animate in order.
-				PlaySwapAnimation(swapper.Targets[i].x, swapper.Targets[i].y, swapper.Targets[i].Symbol, "Lotus", (((float)i) * 0.2f) );
+				PlaySwapAnimation(swapper.Targets[i].x, swapper.Targets[i].y, swapper.Targets[i].Symbol, "Lotus", (i * 0.2f) );
 			}
 			
 			if(swapper.Targets.Count > 0)
@@ -968,14 +966,13 @@ public class SlotMachineView : ScreenBehavior {
 				if(shiftList[i] != 0)
 				{
 					Reels[i].Shift(shiftList[i], i == maxIndex);
-					List<SymbolBGEffect> highlights = BGEffects[i];
-					foreach(SymbolBGEffect highlight in highlights)
+					foreach(SymbolBGEffect effect in BGEffects[i])
 					{
-						if(highlight != null)
+						if(effect != null)
 						{ 
 							// Background effects get the shift size and direction: a positive
 							// shift passes true.
-							highlight.Display(Math.Abs(shiftList[i]), shiftList[i] > 0, GameLogic.Background.ShiftingBGAnimation);
+							effect.Display(Math.Abs(shiftList[i]), shiftList[i] > 0, GameLogic.Background.ShiftingBGAnimation);
 						}
 					}
 				}
@@ -994,16 +991,16 @@ public class SlotMachineView : ScreenBehavior {
 		}
 		else if (anim is ResouceGrantAnimation)
 		{
-			ResouceGrantAnimation ra = anim as ResouceGrantAnimation;
+			ResouceGrantAnimation grant = anim as ResouceGrantAnimation;
 			
 			// The doober starts from the emitter at the granted cell. When it dies, the resource
 			// counters are refreshed.
-			Doober dd = Instantiate(ResourceGrantDoober, DooberSpawners[ra.ReelIndex][ra.ReelPos].transform.position, Quaternion.identity) as Doober;
+			Doober doober = Instantiate(ResourceGrantDoober, DooberSpawners[grant.ReelIndex][grant.ReelPos].transform.position, Quaternion.identity) as Doober;
 			
-			dd.GetComponent<tk2dSprite>().SetSprite(ra.Resource.Name);
-			dd.UseTarget(DooberTarget, new Rect());
-			dd.transform.localScale = Vector3.one;
-			dd.OnDie += () => {
+			doober.GetComponent<tk2dSprite>().SetSprite(grant.Resource.Name);
+			doober.UseTarget(DooberTarget, new Rect());
+			doober.transform.localScale = Vector3.one;
+			doober.OnDie += () => {
 				UpdateAchievementResources();
 			};
 			
@@ -1012,7 +1009,7 @@ public class SlotMachineView : ScreenBehavior {
 			{
 				// The first effect whose name contains the resource name is used. When none
 				// matches, no effect is spawned.
-				if(fx.name.Contains(ra.Resource.Name))
+				if(fx.name.Contains(grant.Resource.Name))
 				{
 					effect = fx;
 					break;
@@ -1021,7 +1018,7 @@ public class SlotMachineView : ScreenBehavior {
 			
 			if(effect != null)
 			{
-				Instantiate(effect, DooberSpawners[ra.ReelIndex][ra.ReelPos].transform.position, Quaternion.identity);
+				Instantiate(effect, DooberSpawners[grant.ReelIndex][grant.ReelPos].transform.position, Quaternion.identity);
 			}
 			
 			foreach(ReelView view in Reels)
@@ -1046,9 +1043,9 @@ public class SlotMachineView : ScreenBehavior {
 	/// </summary>
 	private void InstantiatePrefabs(GameObject[] prefabs, Vector3? pos = null)
 	{
-		foreach(GameObject go in prefabs)
+		foreach(GameObject prefab in prefabs)
 		{	
-			GameObject instance = GameObject.Instantiate(go) as GameObject;
+			GameObject instance = GameObject.Instantiate(prefab) as GameObject;
 			instance.transform.parent = this.Content.transform;
 			instance.transform.localPosition = Vector3.zero;
 			if(pos != null)
@@ -1064,9 +1061,9 @@ public class SlotMachineView : ScreenBehavior {
 		// Does nothing before BuildEffects has run, or when no animation name is given.
 		if(BGEffects != null && !String.IsNullOrEmpty(animation))
 		{
-			foreach(List<SymbolBGEffect> fx in BGEffects)
+			foreach(List<SymbolBGEffect> reelEffects in BGEffects)
 			{
-				foreach(SymbolBGEffect effect in fx)
+				foreach(SymbolBGEffect effect in reelEffects)
 				{
 					if(effect != null)
 					{ 
@@ -1081,9 +1078,9 @@ public class SlotMachineView : ScreenBehavior {
 	{
 		if(BGEffects != null)
 		{
-			foreach(List<SymbolBGEffect> fx in BGEffects)
+			foreach(List<SymbolBGEffect> reelEffects in BGEffects)
 			{
-				foreach(SymbolBGEffect effect in fx)
+				foreach(SymbolBGEffect effect in reelEffects)
 				{
 					if(effect != null)
 					{ 
@@ -1177,7 +1174,7 @@ public class SlotMachineView : ScreenBehavior {
 		{
 			points[i+1] = new Trail.Point(Content.transform.position + ConvertMaskToGlobalPosition(line.Payline.Mask[i], i, 1), Quaternion.identity);
 			// The payout label sits on the middle reel. For example, with 5 reels, floor(2.5) = 2.
-			if(i == System.Math.Floor((double)(Config.ReelCount / 2f)))
+			if(i == System.Math.Floor(Config.ReelCount / 2f))
 			{
 				PaylineWinDisplay.gameObject.SetActive(true);
 				PaylineWinDisplay.text = line.Payout.GetScaledPayout(User.BetAmount, User, line.Multiplier).Count.ToString();
@@ -1212,7 +1209,7 @@ public class SlotMachineView : ScreenBehavior {
 
 					// The border travels around the cell's four corners at 0.2 s per side, waits 1
 					// s, then destroys itself.
-					Sequence mySeq = new Sequence();
+					Sequence borderSeq = new Sequence();
 					
 					Rect rectPos = ConvertMaskIndexToGlobalRect(mask[i], i, j);
 					lineObject.transform.localRotation = Quaternion.identity;
@@ -1220,17 +1217,17 @@ public class SlotMachineView : ScreenBehavior {
 					Vector3 s2 = new Vector3(rectPos.x + rectPos.width, (rectPos.y), 0.1f);
 					Vector3 s3 = new Vector3(rectPos.x + rectPos.width, (rectPos.y + rectPos.height), 0.1f);
 					Vector3 s4 = new Vector3(rectPos.x, (rectPos.y + rectPos.height), 0.1f);
-					mySeq.Append(HOTween.To(lineObject.transform, 0.2f / speedScale, new TweenParms().Prop("localPosition", s1)));
-					mySeq.Append(HOTween.To(lineObject.transform, 0.2f / speedScale, new TweenParms().Prop("localPosition", s4)));
-					mySeq.Append(HOTween.To(lineObject.transform, 0.2f / speedScale, new TweenParms().Prop("localPosition", s3)));
-					mySeq.Append(HOTween.To(lineObject.transform, 0.2f / speedScale, new TweenParms().Prop("localPosition", s2)));
+					borderSeq.Append(HOTween.To(lineObject.transform, 0.2f / speedScale, new TweenParms().Prop("localPosition", s1)));
+					borderSeq.Append(HOTween.To(lineObject.transform, 0.2f / speedScale, new TweenParms().Prop("localPosition", s4)));
+					borderSeq.Append(HOTween.To(lineObject.transform, 0.2f / speedScale, new TweenParms().Prop("localPosition", s3)));
+					borderSeq.Append(HOTween.To(lineObject.transform, 0.2f / speedScale, new TweenParms().Prop("localPosition", s2)));
 					
-					mySeq.AppendInterval(1.0f);
-					mySeq.AppendCallback(() => {Destroy(lineObject.gameObject);});
+					borderSeq.AppendInterval(1.0f);
+					borderSeq.AppendCallback(() => {Destroy(lineObject.gameObject);});
 					
 					lineObject.transform.localPosition = s2;
 					
-					if(displayWinning && i == System.Math.Floor((double)(Config.ReelCount / 2f)))
+					if(displayWinning && i == System.Math.Floor(Config.ReelCount / 2f))
 					{
 						PaylineWinDisplay.gameObject.SetActive(true);
 						PaylineWinDisplay.text = line.Payout.GetScaledPayout(User.BetAmount, User, line.Multiplier).Count.ToString();
@@ -1241,8 +1238,8 @@ public class SlotMachineView : ScreenBehavior {
 					}
 					
 					RenderedLines.Add(lineObject);
-					TrailSequences.Add(mySeq);
-					mySeq.Play();
+					TrailSequences.Add(borderSeq);
+					borderSeq.Play();
 				}
 			}
 		}
@@ -1268,7 +1265,7 @@ public class SlotMachineView : ScreenBehavior {
 			points[i] = new Trail.Point(Content.transform.position + pos, Quaternion.identity);
 			trailSeq.Append(HOTween.To(lineObject.transform, i == 0 ? 0.05f / speedScale : 0.1f / speedScale, new TweenParms().Prop("localPosition", pos, false).Ease(EaseType.Linear)));
 			
-			if(displayWinning && i == System.Math.Floor((double)(Config.ReelCount / 2f)))
+			if(displayWinning && i == System.Math.Floor(Config.ReelCount / 2f))
 			{
 				PaylineWinDisplay.gameObject.SetActive(true);
 				PaylineWinDisplay.text = line.Payout.GetScaledPayout(User.BetAmount, User, line.Multiplier).Count.ToString();
@@ -1368,8 +1365,8 @@ public class SlotMachineView : ScreenBehavior {
 		{
 			if(lineMask[i])
 			{
-				Vector3 pos = new Vector3(ReelRect.x + (symbolWidth * (float)reelNumber) + (edgeOffset * (symbolWidth / 2.0f)), ReelRect.y - (i * (symbolHeight)) - (symbolHeight / 2.0f), -0.15f);
-				return pos;
+				return new Vector3(ReelRect.x + (symbolWidth * reelNumber) + (edgeOffset * (symbolWidth / 2.0f)), ReelRect.y - (i * (symbolHeight)) - (symbolHeight / 2.0f), -0.15f);
+
 			}
 		}
 
@@ -1381,7 +1378,7 @@ public class SlotMachineView : ScreenBehavior {
 		float symbolWidth = ReelRect.z / Config.ReelCount;
 		float symbolHeight = ReelRect.w / Config.VisibleSymbolsPerReel;
 
-		float xPos = ReelRect.x + (symbolWidth * (float)reelNumber);
+		float xPos = ReelRect.x + (symbolWidth * reelNumber);
 		float yPos = 0.0f;
 		
 		for(int i = 0; i < lineMask.Count; i++)
@@ -1402,7 +1399,7 @@ public class SlotMachineView : ScreenBehavior {
 		float symbolWidth = ReelRect.z / Config.ReelCount;
 		float symbolHeight = ReelRect.w / Config.VisibleSymbolsPerReel;
 
-		float xPos = ReelRect.x + (symbolWidth * (float)reelNumber);
+		float xPos = ReelRect.x + (symbolWidth * reelNumber);
 		float yPos = 0.0f;
 		
 		if(lineMask[index])
@@ -1589,7 +1586,7 @@ public class SlotMachineView : ScreenBehavior {
 			return;
 		}
 		
-		bool playedSound = false;
+		bool playRevealSound = false;
 		
 		if(stickies[0] is MeltingStickySymbolBuff && dimmable)
 		{
@@ -1624,12 +1621,12 @@ public class SlotMachineView : ScreenBehavior {
 				}
 				
 				// Each reel starts 0.05 s after the previous one.
-				reels[i].MeltingStickySymbols(stickySymbols, (float)i * 0.05f, stickyWildSymbols, endOfSpin);
+				reels[i].MeltingStickySymbols(stickySymbols, i * 0.05f, stickyWildSymbols, endOfSpin);
 			}
 			else if (stickies[0] is SyncHiddenSymbolBuff)
 			{
-				playedSound = true;
-				reels[i].ShowSyncHiddenSymbols(stickySymbols, (float)i * 0.05f);
+				playRevealSound = true;
+				reels[i].ShowSyncHiddenSymbols(stickySymbols, i * 0.05f);
 			}
 			else if(stickies[0] is SuperStackSymbolBuff)
 			{
@@ -1638,11 +1635,11 @@ public class SlotMachineView : ScreenBehavior {
 			}
 			else if (stickies[0] is StickySymbolBuff)
 			{
-				reels[i].StickySymbols(stickySymbols, (float)i * 0.05f);
+				reels[i].StickySymbols(stickySymbols, i * 0.05f);
 			}
 		}
 		
-		if(playedSound)
+		if(playRevealSound)
 		{
 			SlotsAudioManager.Instance.PlaySound("CloudReveal", MachineName, 0.25f);
 		}
