@@ -163,16 +163,16 @@ public class AwardWinningsGameState : SlotsGameState
             List<Engine.Config.Achievement> completedAchievements = LastSpin.Result.CompletedAchievements;
             if (completedAchievements != null && completedAchievements.Count > 0)
             {
-                foreach (Engine.Config.Achievement achieve in completedAchievements)
+                foreach (Engine.Config.Achievement achievement in completedAchievements)
                 {
-                    postAnimations.Add(new ShowAchievementCompletedAnimation() { Achievement = achieve });
+                    postAnimations.Add(new ShowAchievementCompletedAnimation() { Achievement = achievement });
 
                     // This cast requires the tier start date to be set once achievements can
                     // complete.
                     TimeSpan timeSinceAvailable = DateTime.UtcNow - (DateTime)User.Stats.HighRollerTierStartDate;
                     Dictionary<string, object> eventProps = new Dictionary<string, object>()
                     {
-                        { "achievementName", achieve.Id },
+                        { "achievementName", achievement.Id },
                         { "spinsTotal", User.Stats.HighRollerTotalSpins },
                         { "spinsSinceAvailable", User.Stats.HighRollerTierSpins },
                         { "hoursTotalSinceAvailable", timeSinceAvailable.TotalHours }
@@ -184,13 +184,13 @@ public class AwardWinningsGameState : SlotsGameState
             List<Engine.Config.AchievementGroupReward> completedTierAchievements = LastSpin.Result.CompletedGroupAchievements;
             if (completedTierAchievements != null && completedTierAchievements.Count > 0)
             {
-                foreach (Engine.Config.AchievementGroupReward achieve in completedTierAchievements)
+                foreach (Engine.Config.AchievementGroupReward tierReward in completedTierAchievements)
                 {
-                    postAnimations.Add(new ShowAchievementTierCompletedAnimation() { AchievementReward = achieve });
+                    postAnimations.Add(new ShowAchievementTierCompletedAnimation() { AchievementReward = tierReward });
 
                     Dictionary<string, object> eventProps = new Dictionary<string, object>()
                     {
-                        { "tier", achieve.Group },
+                        { "tier", tierReward.Group },
                         { "spinsTotal", User.Stats.HighRollerTotalSpins },
                         { "spinsSinceAvailable", User.Stats.HighRollerTierSpins }
                     };
@@ -262,8 +262,8 @@ public class AwardWinningsGameState : SlotsGameState
 
         // Only credit lines and scatters are kept, so the sort only ever compares equal reward
         // types and orders by amount, highest first.
-        List<Winning> winningLines = LastSpin.Result.Winnings.FindAll(w => (w is WinningLine || w is WinningScatter) && w.Payout.RewardType == "Credits");
-        winningLines.Sort(delegate(Winning a, Winning b)
+        List<Winning> creditWins = LastSpin.Result.Winnings.FindAll(w => (w is WinningLine || w is WinningScatter) && w.Payout.RewardType == "Credits");
+        creditWins.Sort(delegate(Winning a, Winning b)
         {
             if (a.Payout.RewardType == b.Payout.RewardType)
             {
@@ -280,7 +280,7 @@ public class AwardWinningsGameState : SlotsGameState
         List<WinningScatter> winScatters = new List<WinningScatter>();
         bool fiveOfAKind = false;
 
-        foreach (Winning win in winningLines)
+        foreach (Winning win in creditWins)
         {
             if (win is WinningLine)
             {
@@ -364,9 +364,9 @@ public class AwardWinningsGameState : SlotsGameState
             postAnimations.Add(new AllWinningLinesAnimations(winLines, winScatters, LastSpin.AllWinnings().SumResource("Credits"), autoSpin, bigWinType, sound));
 
             // Stored as a multiple of the bet: 1500 won on a bet of 100 gives 15.
-            double winAmount = billboardPayout / LastSpin.BetAmount;
-            UserManager.Instance.SetQuestResource("Single_Spin_Multiplier", winAmount, false);
-            GameLogic.TryRateAppFlow(winAmount);
+            double winMultiplier = billboardPayout / LastSpin.BetAmount;
+            UserManager.Instance.SetQuestResource("Single_Spin_Multiplier", winMultiplier, false);
+            GameLogic.TryRateAppFlow(winMultiplier);
             UserManager.Instance.SetQuestResource("Single_Spin_Absolute", billboardPayout, false);
 
             // This stores per-game, total won
@@ -383,7 +383,8 @@ public class AwardWinningsGameState : SlotsGameState
         // Per-line animations are skipped while autospinning.
         if (!Autospinning)
         {
-            foreach (Winning win in winningLines)
+            foreach (Winning win in creditWins)
+
             {
                 if (win is WinningLine)
                 {

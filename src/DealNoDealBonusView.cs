@@ -50,34 +50,34 @@ public class DealNoDealBonusView : ScreenBehavior, IBonusView, IDealOrNoDealBonu
 		// Experiment groups 1 and 3 load the config asset with the "_b" suffix; every other value
 		// loads the plain name. The loaded bundle wins over Resources when present.
 		int e3 = UserManager.Instance.GetExperiment("E3");
-		TextAsset a;
+		TextAsset configAsset;
 
 		if(e3 == 1 || e3 == 3)
 		{
 			if (SlotLoader.LatestLoader != null)
 			{
-				a = SlotLoader.LatestLoader.Bundle.Load(this.ConfigName+ "_b") as TextAsset;
+				configAsset = SlotLoader.LatestLoader.Bundle.Load(this.ConfigName+ "_b") as TextAsset;
 			}
 			else
 			{
-				a = Resources.Load(this.ConfigName+ "_b") as TextAsset;
+				configAsset = Resources.Load(this.ConfigName+ "_b") as TextAsset;
 			}
 		}
 		else
 		{
 			if (SlotLoader.LatestLoader != null)
 			{
-				a = SlotLoader.LatestLoader.Bundle.Load(this.ConfigName) as TextAsset;
+				configAsset = SlotLoader.LatestLoader.Bundle.Load(this.ConfigName) as TextAsset;
 			}
 			else
 			{
-				a = Resources.Load(this.ConfigName) as TextAsset;
+				configAsset = Resources.Load(this.ConfigName) as TextAsset;
 			}
 		}
 
-		// The asset must exist under the chosen name, or a.bytes throws here and no state machine
-		// is created.
-		Stream stream = new MemoryStream(a.bytes);
+		// The asset must exist under the chosen name, or configAsset.bytes throws here and no
+		// state machine is created.
+		Stream stream = new MemoryStream(configAsset.bytes);
 
 		Config = new DealNoDealConfig(stream);
 		Machine = new DealNoDealBonusMachine(Config);
@@ -217,8 +217,8 @@ public class DealNoDealBonusView : ScreenBehavior, IBonusView, IDealOrNoDealBonu
 
 	public IEnumerator CompletionAnimation(double amount)
 	{	
-		StatsManager sm = StatsManager.Instance;
-		sm.LogEvent("Bonus_" + Config.Name + "_DND_Complete", new Dictionary<string, object>() {
+		StatsManager.Instance.LogEvent(
+"Bonus_" + Config.Name + "_DND_Complete", new Dictionary<string, object>() {
             { "TriesRemaining", Tries.ToString() },
         });
 

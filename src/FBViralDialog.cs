@@ -85,11 +85,11 @@ public class FBViralDialog : MonoBehaviour {
 	}
 
 	private void GrantLoginReward() {
-		double ret = UserManager.Instance.GrantLoginReward();
-		if(ret > 0) {
+		double reward = UserManager.Instance.GrantLoginReward();
+		if(reward > 0) {
 		    FlyupText flyup = Instantiate(FlyupTextPrefab, Vector3.zero, Quaternion.identity) as FlyupText;
 		    flyup.SmallMode = true;
-		    flyup.Fire("+" + ret + " Credits", LogInButton.transform.position + new Vector3(0,0,-1));
+		    flyup.Fire("+" + reward + " Credits", LogInButton.transform.position + new Vector3(0,0,-1));
   	  		SlotsAudioManager.Instance.Play(Resources.Load("Audio/CreditsRollUp") as AudioClip, 1f, 0.0f, -1f);
 		    if(OnCreditGrant != null) OnCreditGrant();
 		}

@@ -39,7 +39,7 @@ public class FindPairBonusView : ScreenBehavior, IBonusView
 	void Start()
 	{
 		int e3 = UserManager.Instance.GetExperiment("E3");
-		TextAsset a;
+		TextAsset configAsset;
 
 		// Same experiment-based config choice as the offer bonus: groups 1 and 3 use the "_b"
 		// asset.
@@ -47,26 +47,26 @@ public class FindPairBonusView : ScreenBehavior, IBonusView
 		{
 			if (SlotLoader.LatestLoader != null)
 			{
-				a = SlotLoader.LatestLoader.Bundle.Load(this.ConfigName+ "_b") as TextAsset;
+				configAsset = SlotLoader.LatestLoader.Bundle.Load(this.ConfigName+ "_b") as TextAsset;
 			}
 			else
 			{
-				a = Resources.Load(this.ConfigName+ "_b") as TextAsset;
+				configAsset = Resources.Load(this.ConfigName+ "_b") as TextAsset;
 			}
 		}
 		else
 		{
 			if (SlotLoader.LatestLoader != null)
 			{
-				a = SlotLoader.LatestLoader.Bundle.Load(this.ConfigName) as TextAsset;
+				configAsset = SlotLoader.LatestLoader.Bundle.Load(this.ConfigName) as TextAsset;
 			}
 			else
 			{
-				a = Resources.Load(this.ConfigName) as TextAsset;
+				configAsset = Resources.Load(this.ConfigName) as TextAsset;
 			}
 		}
 
-		Stream stream = new MemoryStream(a.bytes);
+		Stream stream = new MemoryStream(configAsset.bytes);
 
 		Config = new FindPairConfig(stream);
 		Machine = new FindPairBonusMachine(Config);
@@ -111,7 +111,7 @@ public class FindPairBonusView : ScreenBehavior, IBonusView
 
 		// Prizes come out in queue order, not by tile, so which tile is picked does not change the
 		// outcome.
-		GraphicAndResource res = _winnings.Dequeue();
+		GraphicAndResource prize = _winnings.Dequeue();
 
 		var result = Instantiate(ResultPrefab, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity) as GameObject;
 
@@ -123,10 +123,10 @@ public class FindPairBonusView : ScreenBehavior, IBonusView
 
 		// Only "Credits" prizes get their count and sprite set; any other prize shows the prefab
 		// as it is.
-		if (res.Name == "Credits")
+		if (prize.Name == "Credits")
 		{
-			result.GetComponentInChildren<tk2dTextMesh>().text = res.Count.ToString();
-			result.GetComponentInChildren<tk2dSprite>().SetSprite(res.Graphic);
+			result.GetComponentInChildren<tk2dTextMesh>().text = prize.Count.ToString();
+			result.GetComponentInChildren<tk2dSprite>().SetSprite(prize.Graphic);
 			SlotsAudioManager.Instance.PlaySound("GetCoin", MachineName, 1f, 0f);
 		}
 
@@ -154,24 +154,24 @@ public class FindPairBonusView : ScreenBehavior, IBonusView
 		// The last queued prize completes the pair, and only its count is added to the winnings.
 		if (_winnings.Count == 0)
 		{
-			WinSoFar += res.Count;
+			WinSoFar += prize.Count;
 			WinningText.text = Util.CreditFormat(WinSoFar, false, false, Util.DecimalFormat.OptionalDecimals);
 			WinningText.Commit();
 			if(Config.Name == "ChineseGarden")
 			{
-				if(res.Graphic == "koi_1")
+				if(prize.Graphic == "koi_1")
 					UserManager.Instance.SetQuestResource("ChineseGarden_Bonus_Gold", 1, true);
 				
-				if(res.Graphic == "koi_4")
+				if(prize.Graphic == "koi_4")
 					UserManager.Instance.SetQuestResource("ChineseGarden_Bonus_Spotted", 1, true);
 				
-				if(res.Graphic == "koi_5")
+				if(prize.Graphic == "koi_5")
 					UserManager.Instance.SetQuestResource("ChineseGarden_Bonus_Red", 1, true);
 			}
 			StartCoroutine(CompletionAnimation(firstMatch, result));
 
 		}
-		else if(_winnings.ToArray()[_winnings.Count - 1].Count == res.Count)
+		else if(_winnings.ToArray()[_winnings.Count - 1].Count == prize.Count)
 		{
 			firstMatch = result;
 		}
@@ -216,20 +216,20 @@ public class FindPairBonusView : ScreenBehavior, IBonusView
 				// prize.
 				if(_nonWinnings.Count > 0)
 				{
-					var result = _nonWinnings.Dequeue();
+					var prize = _nonWinnings.Dequeue();
 
-					var r = Instantiate(ResultPrefab, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity) as GameObject;
+					var result = Instantiate(ResultPrefab, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity) as GameObject;
 					
-					r.transform.parent = item.transform.parent;
+					result.transform.parent = item.transform.parent;
 					
-					r.transform.localPosition = new UnityEngine.Vector3(item.transform.localPosition.x, item.transform.localPosition.y, item.transform.localPosition.z + 1); 
+					result.transform.localPosition = new UnityEngine.Vector3(item.transform.localPosition.x, item.transform.localPosition.y, item.transform.localPosition.z + 1); 
 
-					tempAssets.Add(r);
+					tempAssets.Add(result);
 					
-					r.GetComponentInChildren<tk2dTextMesh>().text = result.Count.ToString();
-					r.GetComponentInChildren<tk2dSprite>().SetSprite(result.Graphic);
-					r.GetComponentInChildren<tk2dSprite>().color = new UnityEngine.Color(1, 1, 1, 0.5f);
-					r.GetComponentInChildren<tk2dTextMesh>().Commit();
+					result.GetComponentInChildren<tk2dTextMesh>().text = prize.Count.ToString();
+					result.GetComponentInChildren<tk2dSprite>().SetSprite(prize.Graphic);
+					result.GetComponentInChildren<tk2dSprite>().color = new UnityEngine.Color(1, 1, 1, 0.5f);
+					result.GetComponentInChildren<tk2dTextMesh>().Commit();
 
 				}
 			}

@@ -63,13 +63,13 @@ public class HelpDialog : MonoBehaviour {
 						displaySprite = up[0];
 						index = Convert.ToInt32(up[1]);
 						of = Convert.ToInt32(up[2]);
-						percentTile = 1f / (float)of;
+						percentTile = 1f / of;
 						bottomPos = 1-(percentTile*index);
 						txt.Sprite.SetSprite(spriteSource, displaySprite);
 						// Shifts the sprite so the chosen tile is centred where the whole sprite
 						// was centred.
 						txt.Sprite.transform.localPosition = new Vector3(txt.Sprite.transform.localPosition.x,
-						                                                 txt.Sprite.transform.localPosition.y-(txt.Sprite.GetBounds().size.y/2f)+((txt.Sprite.GetBounds().size.y/of)*((float)index-0.5f)),
+						                                                 txt.Sprite.transform.localPosition.y-(txt.Sprite.GetBounds().size.y/2f)+((txt.Sprite.GetBounds().size.y/of)*(index-0.5f)),
 						                                                 txt.Sprite.transform.localPosition.z
 						);
 					}
@@ -102,11 +102,11 @@ public class HelpDialog : MonoBehaviour {
 						displaySprite = up[0];
 						index = Convert.ToInt32(up[1]);
 						of = Convert.ToInt32(up[2]);
-						percentTile = 1f / (float)of;
+						percentTile = 1f / of;
 						bottomPos = 1-(percentTile*index);
 						sym.Sprite.SetSprite(spriteSource, displaySprite);
 						sym.Sprite.transform.localPosition = new Vector3(sym.Sprite.transform.localPosition.x,
-						                                                 sym.Sprite.transform.localPosition.y-(sym.Sprite.GetBounds().size.y/2f)+((sym.Sprite.GetBounds().size.y/of)*((float)index-0.5f)),
+						                                                 sym.Sprite.transform.localPosition.y-(sym.Sprite.GetBounds().size.y/2f)+((sym.Sprite.GetBounds().size.y/of)*(index-0.5f)),
 						                                                 sym.Sprite.transform.localPosition.z
 						);
 					}

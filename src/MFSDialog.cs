@@ -187,9 +187,9 @@ public class MFSDialog : MonoBehaviour
 			userCell.transform.parent = ScrollArea.contentContainer.transform;
 			// Two columns 265 apart, rows 60 down from y = -30. For example, index 5 lands at
 			// (265, -180).
-			var xPos = i % 2;
-			var yPos = i / 2;
-			userCell.transform.localPosition = new Vector3(xPos * 265, yPos * -60 - 30);
+			var column = i % 2;
+			var row = i / 2;
+			userCell.transform.localPosition = new Vector3(column * 265, row * -60 - 30);
 			
 			if (userCell.Checkbox != null)
 			{
@@ -203,12 +203,13 @@ public class MFSDialog : MonoBehaviour
 		ScrollArea.ContentLength = ScrollArea.MeasureContentLength() - 60;
 	}
 
-	private void Checkbox_OnToggle (tk2dUIToggleButton obj)
+	private void Checkbox_OnToggle (tk2dUIToggleButton checkbox)
 	{
-		var cell = FriendCells.FirstOrDefault(c => c.Checkbox == obj);
+		var cell = FriendCells.FirstOrDefault(c => c.Checkbox == checkbox);
 		if (cell == null) return;
 		
-		if (obj.IsOn)
+		if (checkbox.IsOn)
+
 		{
 			SelectedFriends.Add(cell.User);
 		}

@@ -109,8 +109,8 @@ public class MapCard : MonoBehaviour {
 	void Update() {
 		if(loader == null || loader.m_WWW == null) { return; }
 		if(DownloadProgressBar == null) { return; }
-		float newValue = loader.m_WWW.progress;
-		DownloadProgressBar.Value = newValue;
+		DownloadProgressBar.Value = loader.m_WWW.progress;
+
 	}
 
 
