@@ -384,7 +384,6 @@ public class AwardWinningsGameState : SlotsGameState
         if (!Autospinning)
         {
             foreach (Winning win in creditWins)
-
             {
                 if (win is WinningLine)
                 {

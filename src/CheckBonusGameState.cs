@@ -27,8 +27,7 @@ public class CheckBonusGameState : SlotsGameState
 		}
 		else if (!(StateMachine is AutoSpinSlotsStateMachine) && User.GetResource("FreeSpin").Count > 0)
 		{
-			TradeResult tradeResult = LastSpin
-.Result.Winnings.Find(w => w is TradeResult) as TradeResult;
+			TradeResult tradeResult = LastSpin.Result.Winnings.Find(w => w is TradeResult) as TradeResult;
 
 			// A trade that paid free spins skips the trigger animation and goes straight to the
 			// completion step.

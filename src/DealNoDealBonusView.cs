@@ -217,8 +217,7 @@ public class DealNoDealBonusView : ScreenBehavior, IBonusView, IDealOrNoDealBonu
 
 	public IEnumerator CompletionAnimation(double amount)
 	{	
-		StatsManager.Instance.LogEvent(
-"Bonus_" + Config.Name + "_DND_Complete", new Dictionary<string, object>() {
+		StatsManager.Instance.LogEvent("Bonus_" + Config.Name + "_DND_Complete", new Dictionary<string, object>() {
             { "TriesRemaining", Tries.ToString() },
         });
 

@@ -1065,7 +1065,6 @@ public class GameLogic : MonoBehaviour {
     void UI_OnMusicPlayed(float length)
     {
         DuckBGAudio(length);
-
     }
 
     public void CheckIncentives()

@@ -209,7 +209,6 @@ public class MFSDialog : MonoBehaviour
 		if (cell == null) return;
 		
 		if (checkbox.IsOn)
-
 		{
 			SelectedFriends.Add(cell.User);
 		}

@@ -110,7 +110,6 @@ public class MapCard : MonoBehaviour {
 		if(loader == null || loader.m_WWW == null) { return; }
 		if(DownloadProgressBar == null) { return; }
 		DownloadProgressBar.Value = loader.m_WWW.progress;
-
 	}
 
 

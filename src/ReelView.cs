@@ -682,7 +682,6 @@ public class ReelView : MonoBehaviour {
 	/// </summary>
 	public void DisplayAnticipatingSymbols(int stopPos, List<int> anticipationSymbols) {
 		foreach (int p in anticipationSymbols) {
-
 			int reelIndex = stopPos + p;
 			reelIndex = reelIndex % symbols.Count;
 			SwappedIndex swapped = Swaps.Find(s=> s.Source == reelIndex);

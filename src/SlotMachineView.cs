@@ -1366,7 +1366,6 @@ public class SlotMachineView : ScreenBehavior {
 			if(lineMask[i])
 			{
 				return new Vector3(ReelRect.x + (symbolWidth * reelNumber) + (edgeOffset * (symbolWidth / 2.0f)), ReelRect.y - (i * (symbolHeight)) - (symbolHeight / 2.0f), -0.15f);
-
 			}
 		}
 

@@ -794,7 +794,6 @@ public class SymbolView : MonoBehaviour, ISymbolView
                  */
                 float bottomClip = -((transform.localPosition.y - (-ReelSize.y + Size.y)) / (Size.y));
                 rect = new Rect(0, subOffset + (bottomClip * multiplier), 1, (1 - bottomClip) * multiplier);
-
                 rectBG = new Rect(0, -((transform.localPosition.y - (-ReelSize.y + Size.y)) / (Size.y)), 1, 1f);
                 isClipped = true;
             }

@@ -944,7 +944,6 @@ public class UILogic : MonoBehaviour {
 	public void SpinExp(int count)
 	{
 		StartCoroutine(DelayedDooberSpray(count));
-
 	}
 
 	IEnumerator DelayedDooberSpray(int count)

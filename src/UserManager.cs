@@ -1041,7 +1041,6 @@ public class UserManager {
             var variant = GetExperiment("ExpSpeed");
 
             switch (variant)
-
             {
                 case 1:
                     multiplier = User.Level.ExpMultiplier1;
