@@ -5,7 +5,7 @@ using Engine;
 /// </summary>
 public class AutoSpinSlotsStateMachine : SlotsStateMachine
 {
-    public AutoSpinSlotsStateMachine(SlotMachine machine, User user, SlotMachineView view, GameLogic ui) : base(machine, user, view, ui)
+    public AutoSpinSlotsStateMachine(SlotMachine machine, User user, SlotMachineView view, GameLogic gameLogic) : base(machine, user, view, gameLogic)
     {
         this.TotalWinnings = 0;
     }

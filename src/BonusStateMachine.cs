@@ -6,7 +6,7 @@ using Engine;
 /// </summary>
 public class BonusStateMachine : ScreenStateMachine
 {
-    public BonusStateMachine(BonusMachine machine, User user, IBonusView view, GameLogic ui) : base(user, ui)
+    public BonusStateMachine(BonusMachine machine, User user, IBonusView view, GameLogic gameLogic) : base(user, gameLogic)
     {
         this.View = view;
         this.TotalWinnings = 0;

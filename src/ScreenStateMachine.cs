@@ -5,12 +5,12 @@ using Engine;
 /// </summary>
 public class ScreenStateMachine : BaseStateMachine
 {
-    public ScreenStateMachine(User user, GameLogic ui)
+    public ScreenStateMachine(User user, GameLogic gameLogic)
     {
         this.User = user;
-        this.UI = ui;
+        this.GameLogic = gameLogic;
     }
 
     public User User { get; set; }
-    public GameLogic UI { get; set; }
+    public GameLogic GameLogic { get; set; }
 }

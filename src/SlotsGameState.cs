@@ -16,7 +16,7 @@ public class SlotsGameState : BaseState
     public SlotMachineView View { get { return (this.StateMachine as SlotsStateMachine).View; } }
     public Spin LastSpin { get { return (this.StateMachine as SlotsStateMachine).LastSpin; } set { (this.StateMachine as SlotsStateMachine).LastSpin = value; } }
     public User User { get { return (this.StateMachine as SlotsStateMachine).User; } }
-    public GameLogic GameLogic { get { return (this.StateMachine as SlotsStateMachine).UI; } }
+    public GameLogic GameLogic { get { return (this.StateMachine as SlotsStateMachine).GameLogic; } }
     public Boolean Autospinning { get { return (this.StateMachine as SlotsStateMachine).Autospinning; } }
 
     public void AttemptSpin()

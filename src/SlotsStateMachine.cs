@@ -6,8 +6,8 @@ using Engine;
 /// </summary>
 public class SlotsStateMachine : ScreenStateMachine
 {
-    public SlotsStateMachine(SlotMachine machine, User user, SlotMachineView view, GameLogic ui)
-        : base(user, ui)
+    public SlotsStateMachine(SlotMachine machine, User user, SlotMachineView view, GameLogic gameLogic)
+        : base(user, gameLogic)
     {
         this.SlotMachine = machine;
         this.View = view;
