@@ -15,7 +15,7 @@ public class MayanLoad : MonoBehaviour {
 
     private AsyncOperation Async;
 
-    private bool registered;
+    private bool dismissed;
     
     IEnumerator Start()
     {
@@ -37,17 +37,17 @@ public class MayanLoad : MonoBehaviour {
     {
         Debug.Log("Destroying!");
 
-        GameLogic l = (GameLogic)FindObjectOfType(typeof(GameLogic));
-        l.UI.Modal = ModalMode.Off;
+        GameLogic gameLogic = (GameLogic)FindObjectOfType(typeof(GameLogic));
+        gameLogic.UI.Modal = ModalMode.Off;
 
 
         // Only the first click destroys this object and runs the bet reminder. Destroy takes
         // effect at the end of the frame, so Content below is still hidden.
-        if (!registered)
+        if (!dismissed)
         {
             Destroy(gameObject);
-            registered = true;
-            l.LoadingBetReminder();
+            dismissed = true;
+            gameLogic.LoadingBetReminder();
         }
 
         Content.SetActive(false);

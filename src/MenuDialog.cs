@@ -65,8 +65,6 @@ public class MenuDialog: MonoBehaviour
     {
         UserManager.Instance.User.MuteMusic = !UserManager.Instance.User.MuteMusic;
 
-        AudioSource[] sources = GameObject.FindObjectsOfType<AudioSource>();
-        
         if (OnSoundSettingsChanged != null)
         {
             OnSoundSettingsChanged();

@@ -17,7 +17,7 @@ public class QuestButton : MonoBehaviour
         Doinker.gameObject.SetActive(false);
 	}
 
-    void Instance_QuestProgress(Achievement obj)
+    void Instance_QuestProgress(Achievement achievement)
     {
         ShowDoinker(false);
     }
@@ -27,11 +27,11 @@ public class QuestButton : MonoBehaviour
         ShowDoinker(true);
     }
 
-    private void ShowDoinker(bool NewAchievement)
+    private void ShowDoinker(bool newAchievement)
     {
         Doinker.gameObject.SetActive(true);
 
-        if (NewAchievement)
+        if (newAchievement)
         {
             Doinker.SetSprite("boinker_newachievement_side");
         }

@@ -24,7 +24,7 @@ public class QuestCompleteDialog : MonoBehaviour {
 
     public bool IsOpen;
 
-    Quest cur;
+    Quest curQuest;
     double resourceTarget;
     Achievement curAchievement;
 
@@ -41,8 +41,8 @@ public class QuestCompleteDialog : MonoBehaviour {
         gameObject.SetActive(false);
 
         // Read before Collect, since Collect may move the achievement on to its next quest.
-        double credits = cur.RewardCredits;
-        double expReward = cur.GetExpReward(UserManager.Instance.User);
+        double credits = curQuest.RewardCredits;
+        double expReward = curQuest.GetExpReward(UserManager.Instance.User);
         SlotsAudioManager.Instance.Play(Resources.Load("Audio/CreditsRollUp") as AudioClip);
 
         if(OnReward != null) {
@@ -51,11 +51,11 @@ public class QuestCompleteDialog : MonoBehaviour {
 
         // The amount that Collect returns is what gets tracked and logged, not the credits value
         // read above.
-        double reward = cur.Collect(UserManager.Instance.User);
+        double reward = curQuest.Collect(UserManager.Instance.User);
         UserManager.Instance.User.Stats.TrackInflow("achievements", reward);
 
         StatsManager.Instance.LogEvent("achievement_credit_grant", new Dictionary<string, object> {
-            { "name", cur.Name },
+            { "name", curQuest.Name },
             { "amount", reward.ToString() }
         });
 
@@ -80,24 +80,24 @@ public class QuestCompleteDialog : MonoBehaviour {
     }
 
     /// <summary>
-    /// The precondition is that ach has a current quest for the user; cur and resourceTarget are
-    /// set here and used later by Collect and ProgVal.
+    /// The precondition is that ach has a current quest for the user; curQuest and resourceTarget
+    /// are set here and used later by Collect and ProgVal.
     /// </summary>
     public void Open(Achievement ach) {
         curAchievement = ach;
-        cur = ach.CurrentQuest(UserManager.Instance.User);
+        curQuest = ach.CurrentQuest(UserManager.Instance.User);
 
         // Cached before any ProgVal write, because the ProgVal setter scales by this value.
-        resourceTarget = cur.ResourceTarget;
+        resourceTarget = curQuest.ResourceTarget;
 
-        Title.text = cur.Title;
+        Title.text = curQuest.Title;
         Title.Commit();
 
-        DescriptionText.text = cur.Description;
+        DescriptionText.text = curQuest.Description;
         DescriptionText.Commit();
 
-        RewardCredits.text = Util.CreditFormat(cur.RewardCredits, false, false, Util.DecimalFormat.NoDecimals);
-        RewardExp.text = Util.CreditFormat(cur.GetExpReward(UserManager.Instance.User), true, true, Util.DecimalFormat.NoDecimals);
+        RewardCredits.text = Util.CreditFormat(curQuest.RewardCredits, false, false, Util.DecimalFormat.NoDecimals);
+        RewardExp.text = Util.CreditFormat(curQuest.GetExpReward(UserManager.Instance.User), true, true, Util.DecimalFormat.NoDecimals);
 
         RewardCredits.Commit();
         RewardExp.Commit();
@@ -113,7 +113,7 @@ public class QuestCompleteDialog : MonoBehaviour {
         IsOpen = true;
 
         StatsManager.Instance.LogEvent("achievementComplete", new Dictionary<string, object> {
-            { "achievementName", cur.Name },
+            { "achievementName", curQuest.Name },
             { "playerLevel", UserManager.Instance.User.Level.LevelNum.ToString() },
             { "payerStatus", UserManager.Instance.User.Stats.PayerStatus.ToString() }
         });
@@ -141,16 +141,16 @@ public class QuestCompleteDialog : MonoBehaviour {
         // The quest's index among the sub-quests picks the star count: index 0 gives one star,
         // index 1 gives two, index 2 or more gives three. If the quest isn't in the list, IndexOf
         // returns -1 and still one star shows.
-        int pos = ach.SubQuests.IndexOf(cur);
+        int questIndex = ach.SubQuests.IndexOf(curQuest);
         // The bar fills from 0 to 1 over 2s. Then everything flashes white and fades back over 1s
         // before the Collect button appears.
         HOTween.To(this, 2f, new TweenParms().Prop("ProgVal", 1).Ease(EaseType.Linear).OnComplete(delegate() {
             Flash = 1f;
             star1.gameObject.SetActive(true);
-            if(pos >= 1) {
+            if(questIndex >= 1) {
                 star2.gameObject.SetActive(true);
             }
-            if(pos >= 2) {
+            if(questIndex >= 2) {
                 star3.gameObject.SetActive(true);
             }
             RewardExp.gameObject.SetActive(true);

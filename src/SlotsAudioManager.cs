@@ -134,7 +134,7 @@ public class SlotsAudioManager : MonoBehaviour {
 
     AudioSource BuildNewAudioSource() {
         // The source object is stopped and destroyed when its sound ends (KillAudioSource).
-        return new GameObject("LoopingAudioSource").AddComponent<AudioSource>().GetComponent<AudioSource>();
+        return new GameObject("LoopingAudioSource").AddComponent<AudioSource>();
     }
 
     void KillAudioSource(AudioSource src) {

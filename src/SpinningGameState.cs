@@ -42,16 +42,13 @@ public class SpinningGameState : SlotsGameState
         
         //Determine if we need to attempt bad logic on this spin
         int badLogicAttempts = 0;
-        string badLogicSymbol = null;
 
         // Only on the last free spin of a run that has won nothing is the bad-logic value set to
         // 30.
         if (StateMachine is AutoSpinSlotsStateMachine && this.User.GetResource("FreeSpin").Count == 1 && (StateMachine as AutoSpinSlotsStateMachine).TotalWinnings == 0)
             badLogicAttempts = 30;
 
-        bool bForceManaged = false;
-
-            bForceManaged = SlotMachine.Config.IsManaged();
+        bool forceManaged = SlotMachine.Config.IsManaged();
         
         this.LastSpin = this.SlotMachine.Spin(
             this.User.BetAmount, 
@@ -60,7 +57,7 @@ public class SpinningGameState : SlotsGameState
             badLogicAttempts, 
             UserManager.Instance.GetExpMultiplier(),
             false,
-            bForceManaged
+            forceManaged
         );
         StatsManager.Instance.FTUESpin();
         StatsManager.Instance.FTUECredits();

@@ -66,8 +66,6 @@ public class StopSpinningGameState : SlotsGameState
 			}
 		}
 
-		List<Winning> grantWinnings = LastSpin.Result.Winnings.FindAll(w => w is ResourceGrant);
-
 		for (int i=0;i<SlotMachine.Config.ReelCount;i++)
 		{
 			// Copied so each timer closure keeps its own reel index rather than the loop
@@ -108,35 +106,35 @@ public class StopSpinningGameState : SlotsGameState
 				if (i != 0) totalTime += SlotMachine.Config.SpinTimeBetweenEachStop;
 			}
 
-			bool anticipateReel = false;
+			bool endsAnticipation = false;
 			// Only the last reel in a run of anticipating reels stops the buildup sound, so it
 			// keeps playing across the run.
 			if (LastSpin.Result.AnticipationReels.Contains(i) && !LastSpin.Result.AnticipationReels.Contains(i+1))
 			{
-				anticipateReel = true;
+				endsAnticipation = true;
 			}
 
 			List<Point2> anticipatingSymbols = LastSpin.Result.AnticipatingSymbols.FindAll(v => v.x == i);
-			List<int> antSymbols = new List<int>();
+			List<int> anticipatingRows = new List<int>();
 
 			foreach (Point2 pt in anticipatingSymbols)
 			{
-				if (!antSymbols.Contains(Convert.ToInt32(pt.y)))
+				if (!anticipatingRows.Contains(Convert.ToInt32(pt.y)))
 				{
-					antSymbols.Add(Convert.ToInt32(pt.y));
+					anticipatingRows.Add(Convert.ToInt32(pt.y));
 				}
 			}
 
 			// Instant-stop reels get a zero delay whatever the running total is.
 			StopTimers.Add(View.AddTimerEntry(InstantStops.Contains(curIndex) ? 0f : totalTime, () =>	
 			{
-				if (anticipateReel)
+				if (endsAnticipation)
 				{
 					// Have to stop the buildup sound that's playing
 					View.StopSounds();
 				}
 
-				View.StopSpinning(curIndex, false, antSymbols);
+				View.StopSpinning(curIndex, false, anticipatingRows);
 				View.HideAllHighlights();
 
 			}));

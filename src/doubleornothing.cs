@@ -31,9 +31,9 @@ public class DoubleOrNothingChoiceState : BonusState
         }
     }
 
-    private void DoubleOrNothingChoiceState_OnAction(DoubleOrNothingAction obj)
+    private void DoubleOrNothingChoiceState_OnAction(DoubleOrNothingAction action)
     {
-        StateMachine.TransitionTo(new DoubleOrNothingResultState(obj, currentWinnings, startingWinnings, betNumber));
+        StateMachine.TransitionTo(new DoubleOrNothingResultState(action, currentWinnings, startingWinnings, betNumber));
     }
 
     public override void ExitState()
@@ -69,22 +69,22 @@ public class DoubleOrNothingResultState : BonusState
         }
         else
         {
-            DoubleOrNothingCard retData;
+            DoubleOrNothingCard card;
             double winnings = 0;
             (View as DoubleOrNothingView).OnDisplayCompleted += DoubleOrNothingResultState_OnDisplayCompleted;
             if (userAction.DoubleSelection != DoubleOrNothingColor.None)
             {
                 // The first-bet flag and the "DON" experiment go to the machine. The winnings out
                 // parameter replaces the current amount, and 0 means a loss.
-                retData = (Machine as DoubleOrNothingMachine).Double(User.DoubleOrNothingData, userAction.DoubleSelection, currentWinnings, User.BetAmount, betNumber == 0, UserManager.Instance.GetExperiment("DON"), out winnings);
+                card = (Machine as DoubleOrNothingMachine).Double(User.DoubleOrNothingData, userAction.DoubleSelection, currentWinnings, User.BetAmount, betNumber == 0, UserManager.Instance.GetExperiment("DON"), out winnings);
                 currentWinnings = winnings;
-                (View as DoubleOrNothingView).DisplayValue(retData, currentWinnings == 0);
+                (View as DoubleOrNothingView).DisplayValue(card, currentWinnings == 0);
             }
             else if (userAction.QuadSelection != DoubleOrNothingCard.None)
             {
-                retData = (Machine as DoubleOrNothingMachine).Quad(User.DoubleOrNothingData, userAction.QuadSelection, currentWinnings, User.BetAmount, betNumber == 0, UserManager.Instance.GetExperiment("DON"), out winnings);
+                card = (Machine as DoubleOrNothingMachine).Quad(User.DoubleOrNothingData, userAction.QuadSelection, currentWinnings, User.BetAmount, betNumber == 0, UserManager.Instance.GetExperiment("DON"), out winnings);
                 currentWinnings = winnings;
-                (View as DoubleOrNothingView).DisplayValue(retData, currentWinnings == 0);
+                (View as DoubleOrNothingView).DisplayValue(card, currentWinnings == 0);
             }
         }
     }

@@ -110,15 +110,15 @@ public class ResultHiLoState : BonusState {
             (View as HiLoBonusView).UpdateRewards(StepCount + 1);
             StateMachine.TransitionTo(new ChoicesHiLoState(CurValue, StepCount + 1, TotalSteps));
         } else {
-            double rew = (Machine as HiLoBonusMachine).GetReward(StepCount, User.BetAmount);
-            User.UpdateResource(new Resource() { Name = "Credits", Count = rew });
+            double reward = (Machine as HiLoBonusMachine).GetReward(StepCount, User.BetAmount);
+            User.UpdateResource(new Resource() { Name = "Credits", Count = reward });
             
             // The quest resource is passed 1 with the flag true, unlike the false flag used for
             // the deal result.
             UserManager.Instance.SetQuestResource((Machine as HiLoBonusMachine).Config.Name + "_Hilo_Consecutive_Wins", 1, true);
 
-            (StateMachine as BonusStateMachine).TotalWinnings = rew;
-            (View as HiLoBonusView).GameOver(rew);
+            (StateMachine as BonusStateMachine).TotalWinnings = reward;
+            (View as HiLoBonusView).GameOver(reward);
         }
     }
 

@@ -144,14 +144,14 @@ public class PlayingGameState : GameState
             Game.Transition(TransitionTarget.FreeSpinSlot, TransitionType.FlashWhite, new TouchToBeginTransitionDialog());
         }
         Game.TransitionComplete += FreeSpin_TransitionComplete;
-        Game.TransitionMidway += Game_TransitionMidway2;
+        Game.TransitionMidway += FreeSpin_TransitionMidway;
 
         StatsManager.Instance.FTUEFreeSpin();
     }
 
-    void Game_TransitionMidway2(object sender, EventArgs e)
+    void FreeSpin_TransitionMidway(object sender, EventArgs e)
     {
-        Game.TransitionMidway -= Game_TransitionMidway2;
+        Game.TransitionMidway -= FreeSpin_TransitionMidway;
         // The free-spin count is shown at the midpoint, while the screen is hidden.
         Game.UI.ShowFreeSpinCount(Convert.ToInt32(UserManager.Instance.User.GetResource("FreeSpin").Count));
     }
