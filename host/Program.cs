@@ -108,7 +108,7 @@ public static class Program
 			item.SimulateUp();
 			break;
 		case "touch":
-			Object(arg).transform.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+			FindObject(arg).transform.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
 			break;
 		case "key":
 			EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
@@ -156,7 +156,7 @@ public static class Program
 
 	// A path whose last name ends in "#n" picks the n-th child of that name (1 for the first), as
 	// for the reels a slot clones from one prefab: "Game/MainSlot/Content/Reel(Clone)#3".
-	static GameObject Object(string path)
+	static GameObject FindObject(string path)
 	{
 		GameObject go = EngineHost.Find(path);
 		int hash = path.LastIndexOf('#');
@@ -177,7 +177,7 @@ public static class Program
 
 	static tk2dUIItem Item(string path)
 	{
-		tk2dUIItem item = Object(path).GetComponent<tk2dUIItem>();
+		tk2dUIItem item = FindObject(path).GetComponent<tk2dUIItem>();
 		if (item == null)
 			throw new ArgumentException("no button at " + path);
 		return item;

@@ -42,7 +42,7 @@ public class BonusGameTests : IDisposable
 	}
 
 	// A credit amount as a text shows it (a ladder step marked "> ").
-	static double Shown(tk2dTextMesh text)
+	static double ShownAmount(tk2dTextMesh text)
 	{
 		return double.Parse(text.text.TrimStart('>', ' ').Replace(",", ""));
 	}
@@ -61,7 +61,7 @@ public class BonusGameTests : IDisposable
 			bonus.Items[item].SimulateClick();
 			EngineHost.RunFor(0.5f);
 		}
-		AssertPaidAndBackOnTheSpin(credits, new[] { 1, 5, 9 }.Sum(i => Shown(bonus.ItemTexts[i])));
+		AssertPaidAndBackOnTheSpin(credits, new[] { 1, 5, 9 }.Sum(i => ShownAmount(bonus.ItemTexts[i])));
 		EngineHost.RunFor(10);
 		Assert.Equal(slot.LastSpin.AllWinnings().SumResource("Credits"), game.UI.Win);
 	}
@@ -76,7 +76,7 @@ public class BonusGameTests : IDisposable
 		bonus.RetryButton.SimulateClick();
 		EngineHost.RunFor(7);
 		bonus.TakeButton.SimulateClick();
-		AssertPaidAndBackOnTheSpin(credits, Shown(bonus.OfferText));
+		AssertPaidAndBackOnTheSpin(credits, ShownAmount(bonus.OfferText));
 	}
 
 	[Fact]
@@ -90,7 +90,7 @@ public class BonusGameTests : IDisposable
 			bonus.Items[item].SimulateClick();
 			EngineHost.RunFor(0.6f);
 		}
-		AssertPaidAndBackOnTheSpin(credits, Shown(bonus.WinningText));
+		AssertPaidAndBackOnTheSpin(credits, ShownAmount(bonus.WinningText));
 	}
 
 	// Each right guess moves the ladder's mark up a step; the wrong one pays the step marked.
@@ -105,7 +105,7 @@ public class BonusGameTests : IDisposable
 		{
 			EngineHost.RunFor(1.1f);
 			int card = (int)Enum.Parse<Rank>(bonus.CardText.text);
-			bool higher = card < 8;
+			bool higher = card < (int)Rank.Eight;
 			(higher ? bonus.HigherButton : bonus.LowerButton).SimulateClick();
 			int next = (int)Enum.Parse<Rank>(bonus.CardText.text);
 			over = higher ? next <= card : next >= card;
@@ -113,7 +113,7 @@ public class BonusGameTests : IDisposable
 				right++;
 		}
 		EngineHost.RunFor(1.1f);
-		AssertPaidAndBackOnTheSpin(credits, Shown(bonus.RewardTexts[right]));
+		AssertPaidAndBackOnTheSpin(credits, ShownAmount(bonus.RewardTexts[right]));
 	}
 
 	[Fact]
@@ -127,7 +127,7 @@ public class BonusGameTests : IDisposable
 			bonus.SpinButton.SimulateClick();
 			EngineHost.RunFor(3);
 		}
-		AssertPaidAndBackOnTheSpin(credits, Shown(bonus.WinningText));
+		AssertPaidAndBackOnTheSpin(credits, ShownAmount(bonus.WinningText));
 	}
 
 	// Each ball's reward is credited as it lands.
@@ -141,9 +141,9 @@ public class BonusGameTests : IDisposable
 		{
 			bonus.DropButton.SimulateClick();
 			EngineHost.RunFor(1.1f);
-			Assert.Equal(credits + Shown(bonus.WinningText), user.Credits);
+			Assert.Equal(credits + ShownAmount(bonus.WinningText), user.Credits);
 		}
-		AssertPaidAndBackOnTheSpin(credits, Shown(bonus.WinningText));
+		AssertPaidAndBackOnTheSpin(credits, ShownAmount(bonus.WinningText));
 	}
 
 	[Fact]
